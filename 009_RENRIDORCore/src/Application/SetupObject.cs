@@ -216,6 +216,12 @@ namespace RENRIDOR.Core.Application
             }
         }
 
+        /// <summary>
+        /// Base address of the cloud service (setup.ini key cloudURL, ending in '/'); when empty the
+        /// cloud connection keeps its built-in address.
+        /// </summary>
+        public String cloudURL { get; set; }
+
         public String DefaultAdminPassword { get; set; }
 
         public String FirstRun { get; set; }
@@ -243,7 +249,7 @@ namespace RENRIDOR.Core.Application
             String path = string.Empty;
             if (!Globals.SimulateCeNotWorkingAtPC)
             {
-                path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             }
             return Path.Combine(path, SETUP_FILE_NAME);
         }

@@ -1,3 +1,4 @@
+using User = RENRIDOR.Core.Model.UserDB.User;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -145,6 +146,8 @@ namespace RENRIDOR_Cloud_Connection.Classes
         public cloudAccess(string btecUser, string btecPassword, string btecToken = "", string proxy = "", int proxyPort = 8080)
         {
             Logger.Info("Starting: CloudAccess");
+            if (!string.IsNullOrEmpty(SetupObject.Instance.cloudURL))
+                baseUri = SetupObject.Instance.cloudURL;
             
             creator = new HttpRequestCreator();
             creator.LogWriter = logger;
@@ -741,7 +744,7 @@ namespace RENRIDOR_Cloud_Connection.Classes
                                 {
                                     Logger.Info("Set appdb again");
                                     // falls aktuelle DB, DB wieder mit renew öffnen
-                                    AppDb = new SqlLiteDb((AppDb as RENRIDOR.Core.Data.SqlLiteDb).Filename);
+                                    AppDb = new SqlLiteDb((AppDb as RENRIDOR.Core.Data.SqlLiteDb).FileName);
                                 }
                                 catch (Exception)
                                 {
