@@ -149,7 +149,7 @@ namespace Telveren
 			get
 			{
 
-				string cb = Assembly.GetExecutingAssembly().GetName().CodeBase;
+				string cb = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
 
 				if (cb.Contains(@"file:///") && SimulateCeNotWorkingAtPC)
 				{

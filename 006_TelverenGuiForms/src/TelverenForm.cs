@@ -1,16 +1,16 @@
-using Telveren.Gui.TelverenReading.CustomThreads;
-using Telveren.Gui.TelverenReading.Forms;
-using Telveren.Gui.TelverenReading.Util;
-using Telveren.Gui.TelverenReading.Values;
+/*using Telveren.Gui.TelverenReading.CustomThreads;*/
+/*using Telveren.Gui.TelverenReading.Forms;*/
+/*using Telveren.Gui.TelverenReading.Util;*/
+/*using Telveren.Gui.TelverenReading.Values;*/
 using Telveren.Gui.Controls;
-using Telveren.Gui.Controls.Dialog;
-using Telveren.Gui.Data;
-using Telveren.Gui.Enums;
-using Telveren.Gui.Exceptions;
+/*using Telveren.Gui.Controls.Dialog;*/
+/*using Telveren.Gui.Data;*/
+/*using Telveren.Gui.Enums;*/
+/*using Telveren.Gui.Exceptions;*/
 using Telveren.Gui.Forms;
-using Telveren.Gui.Logs.Entries;
-using Telveren.Gui.Shutdown;
-using Telveren.Gui.Update;
+/*using Telveren.Gui.Logs.Entries;*/
+/*using Telveren.Gui.Shutdown;*/
+/*using Telveren.Gui.Update;*/
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -22,7 +22,7 @@ using System.Windows.Forms;
 
 namespace Telveren.Gui.Forms
 {
-    public class TelverenForm : Form, IInitializable
+    public partial class TelverenForm : Form, IInitializable
     {
         #region Attributes
         private List<bool> statusIcons;
@@ -41,7 +41,7 @@ namespace Telveren.Gui.Forms
         private TelverenImage subImage;
         public TelverenPanel footerTelverenPanel;
 
-        public enum MenuBarMode { Default = 0, Hidden = 1, Visible = 2 }
+        public enum MenuBarMode { Default = 0, Hidden = 1, Visible = 2, Automatic = Default, Optional = Default, Invisible = Hidden }
 
         /// <summary>
         /// This exception can be thrown, if a form is switched without valid rights of the user.
@@ -896,7 +896,21 @@ namespace Telveren.Gui.Forms
 
         public TelverenForm Pop(int levels = 1)
         {
-            return null;
+            EventHandler popped = _OnPop;
+            if (popped != null)
+            {
+                popped(this, EventArgs.Empty);
+            }
+            TelverenForm form = null;
+            for (int i = 0; i < levels && formStack.Count > 0; i++)
+            {
+                form = formStack[formStack.Count - 1];
+                formStack.RemoveAt(formStack.Count - 1);
+            }
+            if (form == null)
+                throw new InvalidOperationException("Failed to pop " + levels + " form(s)");
+            SwitchForm(form, false);
+            return form;
         }
 
         private EventHandler _OnPop;

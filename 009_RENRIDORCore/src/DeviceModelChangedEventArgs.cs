@@ -10,7 +10,7 @@ using NativeI2C;
 using RENRIDOR.Core.Model.AdminDB;
 
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals;
 using RENRIDOR.Core.Application.Hardware;
 
 namespace RENRIDOR.Core

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using Telveren;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Application.Remote.RemoteProtocol;
+using static RENRIDOR.Core.Application.Remote.RemoteProtocol;
 
 namespace RENRIDOR.Core.Application
 {

@@ -1,7 +1,6 @@
-using Telveren.Globals;
+using static Telveren.Globals;
 using Microsoft.Win32;
 using RENRIDOR.Core.Application.EV;
-using RENRIDOR.Core.HardwareSwitches.BkPrecisionSwitches;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Telveren.Core.Data;
 
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 
 using RENRIDOR.Core.Model.Admin;
 

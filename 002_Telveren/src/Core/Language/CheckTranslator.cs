@@ -20,7 +20,7 @@ namespace Telveren.Core.Language
                 else translation = translation.Replace("${" + element.Key + "}", element.Value.ToString());
             }
 
-            return (Telveren.Core.Globals.DesignMode ? "" : " ") + translation;
+            return (Telveren.Globals.DesignMode ? "" : " ") + translation;
         }
 
         public override string Translate(string key, params object[] substitutions)
@@ -34,7 +34,7 @@ namespace Telveren.Core.Language
                 iFormatter++;
             }
 
-            return (Telveren.Core.Globals.DesignMode ? "" : "") + translation;
+            return (Telveren.Globals.DesignMode ? "" : "") + translation;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Telveren.Core.Logging
         /// </summary>
         public override void directLogger(string category, string message, int type)
         {
-            Debug.WriteLine(DateTime.Now + ": " + message);
+            System.Diagnostics.Debug.WriteLine(DateTime.Now + ": " + message);
             message = null;
         }
 
@@ -64,14 +64,14 @@ namespace Telveren.Core.Logging
                 switch (Format)
                 {
                     case DisplayFormat.DATE_NAME_MESSAGE:
-                        Debug.WriteLine(DateTime.Now + ": " + message);
+                        System.Diagnostics.Debug.WriteLine(DateTime.Now + ": " + message);
                         break;
                     case DisplayFormat.MESSAGE:
-                        Debug.WriteLine(message);
+                        System.Diagnostics.Debug.WriteLine(message);
                         break;
                     // Any unknown Format value falls back to the timestamped form.
                     default:
-                        Debug.WriteLine(DateTime.Now + ": " + message);
+                        System.Diagnostics.Debug.WriteLine(DateTime.Now + ": " + message);
                         break;
                 }
             }

@@ -29,7 +29,7 @@ namespace Telveren.Core.Logging
 			try
 			{
                 _start = DateTime.Now;
-				_startTick = Environment.TickCount;
+				_startTick = System.Environment.TickCount;
 				// Backslash form is needed so the directory split below works for "/" paths too.
 				filename = filename.Replace("/", @"\");
 				int delPos = filename.LastIndexOf(@"\");
@@ -90,7 +90,7 @@ namespace Telveren.Core.Logging
 						{
 							// Masked tick count gives 0..1023; values above 1000 wrap to 1..23 so
 							// the suffix stays three digits.
-							int delta = Environment.TickCount & 1023;
+							int delta = System.Environment.TickCount & 1023;
 							delta = (delta > 1000) ? delta - 1000 : delta;
 
 							string str = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:") + delta.ToString("D3") + "\t" + message;
@@ -150,7 +150,7 @@ namespace Telveren.Core.Logging
 					{
 						using (StreamWriter sW = new StreamWriter(Filename, true))
 						{
-							int delta = Environment.TickCount & 1023;
+							int delta = System.Environment.TickCount & 1023;
 							delta = (delta > 1000) ? delta - 1000 : delta;
 							string str = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:") + delta.ToString("D3") + "\t" + message;
 							sW.WriteLine(str);

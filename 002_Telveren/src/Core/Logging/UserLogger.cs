@@ -27,7 +27,7 @@ namespace Telveren.Core.Logging
             try
             {
 				_start = DateTime.Now;
-                _startTick = Environment.TickCount;
+                _startTick = System.Environment.TickCount;
                 // Forward slashes are turned into backslashes so LastIndexOf finds the directory
                 // part of either style.
                 filename = filename.Replace("/", @"\");
@@ -87,7 +87,7 @@ namespace Telveren.Core.Logging
                         {
                             // Pseudo-milliseconds from the tick counter: masking gives 0..1023,
                             // values 1001..1023 fold to 1..23, so D3 always prints three digits.
-                            int delta = Environment.TickCount & 1023;
+                            int delta = System.Environment.TickCount & 1023;
                             delta = (delta > 1000) ? delta - 1000 : delta;
                             string str = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:") + delta.ToString("D3") + "\t" + message;
                             sW.WriteLine(str);
@@ -142,7 +142,7 @@ namespace Telveren.Core.Logging
                     {
                         using (StreamWriter sW = new StreamWriter(Filename, true))
                         {
-                            int delta = Environment.TickCount & 1023;
+                            int delta = System.Environment.TickCount & 1023;
                             delta = (delta > 1000) ? delta - 1000 : delta;
                             string str = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:") + delta.ToString("D3") + "\t" + message;
                             sW.WriteLine(str);

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Telveren.Tools;
-using Telveren.Tools.Cloning;
+/*using Telveren.Tools.Cloning;*/
 using Telveren;
 using Telveren.Gui.Forms.Input;
 

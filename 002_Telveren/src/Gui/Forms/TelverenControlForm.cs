@@ -8,15 +8,15 @@ using Telveren.Tools;
 using Telveren.Gui;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms.Input;
-using Telveren.Gui.Forms.Info;
-using Telveren.Tools.Cloning;
+/*using Telveren.Gui.Forms.Info;*/
+/*using Telveren.Tools.Cloning;*/
 
 namespace Telveren.Gui.Forms
 {
     /// <summary>
     /// Control-Form mit Next- und BackButtons.
     /// </summary>
-    public class TelverenControlForm : TelverenMenuForm
+    public class ControlForm : TelverenMenuForm
     {
         //Attribute
 
@@ -38,7 +38,7 @@ namespace Telveren.Gui.Forms
         /// <summary>
         /// Initialisiert ein TelverenControlForm.
         /// </summary>
-        public TelverenControlForm()
+        public ControlForm()
         {
             // Builds the OK and back buttons and adds them to the footer panel that the base form
             // supplies.
@@ -66,7 +66,7 @@ namespace Telveren.Gui.Forms
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TelverenControlForm));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ControlForm));
             this.okButton = new Telveren.Gui.Controls.TelverenButtonSmall();
             this.backButton = new Telveren.Gui.Controls.TelverenButtonSmallDark();
             this.footerPanel.SuspendLayout();

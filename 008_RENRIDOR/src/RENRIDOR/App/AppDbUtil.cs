@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Microsoft.Win32;
 using RENRIDOR.Core.Model;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Telveren.Bluetooth;
 using System.Linq;
 using RENRIDOR.Core.Model.UserDB;
-using Telveren.Globals;
+using static Telveren.Globals;
 using InTheHand.Net.Bluetooth;
 using System.Threading;
 using RENRIDOR.Core;
@@ -239,7 +239,7 @@ namespace RENRIDOR.App
         /// </summary>
         public void Work()
         {
-            if (SystemValues.SimulateCeNotWorkingAtPC)
+            if (SimulateCeNotWorkingAtPC)
                 return;
 
             // Remembers the last seen Bluetooth setting so the loop acts only when the user

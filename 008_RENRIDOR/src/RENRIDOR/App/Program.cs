@@ -361,10 +361,10 @@ namespace RENRIDOR.App {
                 //Logger stuff
                 Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
-                var logPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase.ToString()) + @"\Logs\";
+                var logPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\Logs\";
                 var logFileUser = logPath + "UserLogFile.txt";
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logFileUser));
-                Globals.SystemEnvironment = new CeEnvironment();
+                Globals.SystemEnvironment = new Briberen.CeEnvironment();
 
                 AppManager = null;
                 Splash.Step += 1;
@@ -451,7 +451,7 @@ namespace RENRIDOR.App {
 
 
                 #region FileLogger
-                logPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase.ToString())+@"\Logs\";
+                logPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath)+@"\Logs\";
                 // The log age counter increases on every start, and each start writes its own
                 // file. At age 12 the file is LogFile000012.txt, and LogFile000005.txt is deleted,
                 // so seven files are kept. For ages below 8 the older name is negative, such as

@@ -1,5 +1,5 @@
 using Rebex;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR_Cloud_Connection.Classes
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
-using Telveren.Globals;
+using static Telveren.Globals;
 using System.Globalization;
 using System.Collections.Generic;
 

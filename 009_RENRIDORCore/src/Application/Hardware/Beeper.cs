@@ -45,5 +45,11 @@ namespace RENRIDOR.Core.Application.Hardware
             // space-separated argument string.
             if (SystemData.Active.Beep) Process.Start("/FFSDISK/startup/Programm/Beeper.exe", repetitions.ToString() + " " + time.ToString());  
         }
+
+        public void DoBeep(Telveren.Core.Sound.SoundType sound, int time)
+        {
+            // A passed test beeps once, a failed one three times.
+            DoBeep(sound == Telveren.Core.Sound.SoundType.Pass ? 1 : 3, time);
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using FS.NetDCU;
 using System.Threading;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR.Core.Application.Hardware
 {

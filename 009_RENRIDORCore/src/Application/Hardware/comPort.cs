@@ -33,7 +33,7 @@ namespace RENRIDOR.Core.Application.Hardware
         static comPort()
         {
             _start = DateTime.Now;
-            _startTick = Environment.TickCount;
+            _startTick = System.Environment.TickCount;
 
             recvBuffer = new byte[GaugePort.BUFFERSIZE];
             serialData = new object();
@@ -58,7 +58,7 @@ namespace RENRIDOR.Core.Application.Hardware
         /// </summary>
         public static string actualTime()
         {
-            return _start.AddMilliseconds(Environment.TickCount - _startTick).ToString("HH:mm:ss:fff");
+            return _start.AddMilliseconds(System.Environment.TickCount - _startTick).ToString("HH:mm:ss:fff");
         }
 
 

@@ -1,7 +1,8 @@
+using UserDB = RENRIDOR.Core.Model.UserDB;
 using System;
 using System.Collections.Generic;
 
-using Telveren.Globals;
+using static Telveren.Globals;
 
 using RENRIDOR.Core.Model;
 using RENRIDOR.Core.Model.UserDB;

@@ -23,23 +23,23 @@ using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.ControlUtils;
 using Telveren.Gui.Forms.Popup;
 using Telveren.Gui.Messages;
-using Telveren.Gui.Resources;
+/*using Telveren.Gui.Resources;*/
 
-using Telveren.Globals;
+using static Telveren.Globals;
 using HardwareController.HWController;
 using Messages.Readonly.Procedures;
 using Messages.Writable;
 using System.Windows.Forms;
 using RENRIDOR.Core.Model;
 using RENRIDOR.Core.Model.Admin;
-using RENRIDOR.Core.Resources;
+/*using RENRIDOR.Core.Resources;*/
 using RENRIDOR.Core.Services;
 using RENRIDOR.Core.Controls;
 using RENRIDOR.Core.Application;
 using HardwareController.HWController.ThreadManager;
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Resources.Localize;
+/*using RENRIDOR.Core.Resources.Localize;*/
 using RENRIDOR.Core.Application.EV.Dut;
 using RENRIDOR.Core.Application.EV;
 

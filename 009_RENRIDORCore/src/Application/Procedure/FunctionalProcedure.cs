@@ -1,8 +1,9 @@
+using UserDB = RENRIDOR.Core.Model.UserDB;
 using Telveren;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Input;
-using Maev1CommInterface.MAEV1;
+/*using Maev1CommInterface.MAEV1;*/
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Remote;
 using RENRIDOR.Core.Application.Sequencer;
@@ -577,8 +578,8 @@ namespace RENRIDOR.Core.Application.Procedure
                 // mains data instead of the normal measured values.
                 if (RENRIDOR.Core.Application.Procedure.Procedure.EVMode2_3PH_Typ2)
                 {
-                    this.Electricity.CurrentMeasurePV.Value = MAEV1AllData.MaEvMwData.MainsMwDat.mw_ipe_mains;
-                    this.Electricity.PeakMeasurePV.Value = MAEV1AllData.MaEvMwData.MainsMwDat.mw_ipe_mains_max;
+                    this.Electricity.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.MainsMwDat.mw_ipe_mains;
+                    this.Electricity.PeakMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.MainsMwDat.mw_ipe_mains_max;
                     this.Electricity.RefreshData();
                 }
             }

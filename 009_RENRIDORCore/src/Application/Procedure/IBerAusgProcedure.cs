@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Telveren.Globals;
+using static Telveren.Globals;
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Application.Remote.RemoteProtocol;
+using static RENRIDOR.Core.Application.Remote.RemoteProtocol;
 using RENRIDOR.Core.Model;
 using RENRIDOR.Core.Model.UserDB;
 using Thread = System.Threading.Thread;
@@ -371,7 +371,7 @@ namespace RENRIDOR.Core.Application.Procedure
                             // Waits one second before the prompt appears, so a device that is just
                             // switching on is not reported at once.
                             new System.Threading.ManualResetEvent(false).WaitOne(1000);
-                            infoMessage = "PRCD bitte einschalten!".gettext();
+                            infoMessage = Translator._("PRCD bitte einschalten!");
                         }
                     }
                 }

@@ -1,3 +1,4 @@
+using UserDB = RENRIDOR.Core.Model.UserDB;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,3 +1,4 @@
+using UserDB = RENRIDOR.Core.Model.UserDB;
 using RENRIDOR.Core.Model;
 using System;
 using System.Collections.Generic;

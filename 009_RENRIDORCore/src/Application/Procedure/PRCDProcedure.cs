@@ -7,7 +7,7 @@ using Telveren.Core.Base;
 using Telveren.Core.Data;
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Application.Remote.RemoteProtocol;
+using static RENRIDOR.Core.Application.Remote.RemoteProtocol;
 using RENRIDOR.Core.Data;
 using RENRIDOR.Core.Fb.Interface;
 using RENRIDOR.Core.Model;

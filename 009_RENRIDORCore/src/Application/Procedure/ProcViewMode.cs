@@ -8,6 +8,6 @@ namespace RENRIDOR.Core.Application.Procedure
         Default,
         ThreeCols,
         FourColsMax,
-        FourColsMin,
+        FourColsMin, Active, Active_Reactive_Apparent, Active_Reactive_Farthest,
     }
 }

@@ -128,7 +128,7 @@ namespace RENRIDOR.Core.Application.Procedure
                     throw new ProcedureException("There is no procedure running at the moment.");
                 }
 
-                return current.Items.Single<IProcedureValue>(s => s.Ident == ident) as MeasuredValue;
+                return current.Items.Single(s => s.Name == ident);
             }
             catch (Exception ex)
             {

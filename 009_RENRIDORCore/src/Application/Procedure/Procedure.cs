@@ -3,10 +3,10 @@ using System.Linq;
 using Telveren.Core.Remote;
 using Telveren.Core.Services.QCal.Server;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Application.Remote.RemoteProtocol;
+using static RENRIDOR.Core.Application.Remote.RemoteProtocol;
 using RENRIDOR.Core.Hardware.MAEV1.MAEV1Communication;
 using RENRIDOR.Core.Model;
-using Error = RENRIDOR.Core.Application.Remote.RemoteProtocol.Error;
+/*using Error = RENRIDOR.Core.Application.Remote.RemoteProtocol.Error;*/
 using Telveren.Core.Data;
 using Telveren;
 
@@ -226,14 +226,14 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTPPEVMwDat.mw_r_pp_ev;
                             meassurementValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_MeasValue_PP"));
+                                                   v => v.Ident.Equals("gw_EV_MeasValue_PP"));
                             // Bit 0x2 marks the vehicle PP value. It is set whatever the reading,
                             // so this step always counts as measured.
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000002;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_PP"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_PP"));
 
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000002);
@@ -247,12 +247,12 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                               MeasuredValuesEV.Single(
-                                                  v => v.Key.Equals("gw_EV_MeasValue_PP_Min"));
+                                                  v => v.Ident.Equals("gw_EV_MeasValue_PP_Min"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000002;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_PP_Min"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_PP_Min"));
 
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000002);
@@ -279,7 +279,7 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTPPCSMwDat.mw_r_pp_cs;
                             meassurementValue =
                                                                    MeasuredValuesEV.Single(
-                                                                       v => v.Key.Equals("gw_EV_MeasValue_PP_AC"));
+                                                                       v => v.Ident.Equals("gw_EV_MeasValue_PP_AC"));
                             // The charging-station PP entries use bit 0x1, while the vehicle side
                             // uses 0x2. The bits are kept apart because each key is a separate
                             // entry.
@@ -287,7 +287,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                     MeasuredValuesEV.Single(
-                                                        v => v.Key.Equals("gw_EV_ResultFlag_PP_AC"));
+                                                        v => v.Ident.Equals("gw_EV_ResultFlag_PP_AC"));
 
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000001);
@@ -299,12 +299,12 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTPPCSMwDat.mw_r_pp_cs;
                             meassurementValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_MeasValue_PP_AC_Min"));
+                                                   v => v.Ident.Equals("gw_EV_MeasValue_PP_AC_Min"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000001;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_PP_AC_Min"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_PP_AC_Min"));
 
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000001);
@@ -315,7 +315,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_CP_Connection"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_CP_Connection"));
 
                             ///Verbindung mit der PWM fuer Funktionstest soll gretestet werden
                             if (MAEV1CheckCPContinuity())
@@ -323,7 +323,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_CP_Connection"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_CP_Connection"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000004);
                             break;
@@ -389,7 +389,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                     measureValue.CurrentMeasurePV.Value = value;
 
 
-                                    meassurementValue = MeasuredValuesEV.Single(v => v.Key.Equals("gw_EV_MeasValue_PP_Typ_1_1"));
+                                    meassurementValue = MeasuredValuesEV.Single(v => v.Ident.Equals("gw_EV_MeasValue_PP_Typ_1_1"));
 
                                     // Set on every iteration regardless of the reading, so bit
                                     // 0x400 never reflects whether the threshold was reached.
@@ -414,7 +414,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                 InfoMessage = null;
                                 System.Threading.Thread.Sleep(500);
 
-                                sucessValue = MeasuredValuesEV.Single(v => v.Key.Equals("gw_EV_ResultFlag_PP_Typ_1_1"));
+                                sucessValue = MeasuredValuesEV.Single(v => v.Ident.Equals("gw_EV_ResultFlag_PP_Typ_1_1"));
 
                                 sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000400);
 
@@ -454,7 +454,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_3_Phase_Connection"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_3_Phase_Connection"));
                             // 0x800 marks that L1 was measured. 0x20000 is added only for a
                             // strictly in-range voltage: for example, 230.0 qualifies, while 195.0
                             // and 265.0 do not.
@@ -467,7 +467,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_3_Phase_Connection"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_3_Phase_Connection"));
 
                             // The result flag always gets both bits, so this window can only clear
                             // bit 0x20000 in the measurement entry.
@@ -483,14 +483,14 @@ namespace RENRIDOR.Core.Application.Procedure
                             value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.EV3phMwDat.mw_u_ev_l2;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_3_Phase_Connection_2"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_3_Phase_Connection_2"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00001000;
                             if (value < 265.0F && value > 195.0F)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00040000;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_3_Phase_Connection_2"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_3_Phase_Connection_2"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00001000);
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00040000);
@@ -502,14 +502,14 @@ namespace RENRIDOR.Core.Application.Procedure
                             value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.EV3phMwDat.mw_u_ev_l3;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_3_Phase_Connection_3"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_3_Phase_Connection_3"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00002000;
                             if (value < 265.0F && value > 195.0F)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00080000;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_3_Phase_Connection_3"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_3_Phase_Connection_3"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00002000);
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00080000);
@@ -524,14 +524,14 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.MainsMwDat.mw_i_mains_l1;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Stream_Value"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Stream_Value"));
                             // Current steps use bits 0x4000, 0x8000 and 0x10000 without any range
                             // check. They only mark that a value was taken.
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00004000;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_Stream_Value"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_Stream_Value"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00004000);
 
@@ -541,12 +541,12 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.MainsMwDat.mw_i_mains_l2;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Stream_Value_2"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Stream_Value_2"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00008000;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_Stream_Value_2"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_Stream_Value_2"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00008000);
                             break;
@@ -556,12 +556,12 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = value;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Stream_Value_3"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Stream_Value_3"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00010000;
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_Stream_Value_3"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_Stream_Value_3"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00010000);
                             break;
@@ -595,7 +595,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                 System.Threading.Thread.Sleep(1000);
                                 meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_StateA"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_StateA"));
 
                                 if (MAEV1CheckModeA(Maev1CommInterface.GetDUTCPData()) == true)
                                 {
@@ -608,7 +608,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_StateA"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_StateA"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000008);
                             break;
@@ -631,7 +631,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                 System.Threading.Thread.Sleep(1000);
                                 meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_StateB"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_StateB"));
 
                                 if (MAEV1CheckModeB(Maev1CommInterface.GetDUTCPData()) == true)
                                 {
@@ -643,7 +643,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_StateB"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_StateB"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000010);
                             break;
@@ -666,7 +666,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                                 meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_StateC"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_StateC"));
 
                                 if (MAEV1CheckModeC(Maev1CommInterface.GetDUTCPData()) == true)
                                 {
@@ -689,7 +689,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_StateC"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_StateC"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000020);
                             break;
@@ -716,7 +716,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                 System.Threading.Thread.Sleep(1000);
                                 meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_StateD"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_StateD"));
 
                                 if (MAEV1CheckModeD(Maev1CommInterface.GetDUTCPData()) == true)
                                 {
@@ -730,7 +730,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_ResultFlag_StateD"));
+                                                    v => v.Ident.Equals("gw_EV_ResultFlag_StateD"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000080);
                             break;
@@ -743,7 +743,7 @@ namespace RENRIDOR.Core.Application.Procedure
                             measureValue.CurrentMeasurePV.Value = value;
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_StateC_Frequency"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_StateC_Frequency"));
                             // The frequency bit 0x100000 depends only on the cached data still
                             // meeting state C. The frequency value itself is not compared to a
                             // limit here.
@@ -752,7 +752,7 @@ namespace RENRIDOR.Core.Application.Procedure
  
                             sucessValue =
                                                     MeasuredValuesEV.Single(
-                                                        v => v.Key.Equals("gw_EV_ResultFlag_StateC_Frequency"));
+                                                        v => v.Ident.Equals("gw_EV_ResultFlag_StateC_Frequency"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00100000);
                             break;
@@ -783,7 +783,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Meas_Value_Max_Charge_Current"));
+                                                    v => v.Ident.Equals("gw_EV_Meas_Value_Max_Charge_Current"));
 
 
                             // The charger current must not exceed gw_EV_Imax_AC_limit, and
@@ -796,7 +796,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Max_Charge_Current"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Max_Charge_Current"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000040);
                                 
@@ -814,7 +814,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Charge_Current"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Charge_Current"));
 
                             // These fault bits start again at 0x1 but go into
                             // gw_EV_MeasValue_Error_* entries, so they do not collide with the PP
@@ -825,7 +825,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Charge_Current"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Charge_Current"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000001);
                             M_status.E_discon = false;
@@ -843,14 +843,14 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Disable_Current"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Disable_Current"));
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000002;
 
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Disable_Current"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Disable_Current"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000002);
                             M_status.PE_Open_discon = false;
@@ -866,7 +866,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Diode_Current"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Diode_Current"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000004;
@@ -874,7 +874,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Diode_Current"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Diode_Current"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000004);
                             M_status.Di_Short_discon = false;
@@ -896,7 +896,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Charge_Current_Time"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Charge_Current_Time"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000008;
@@ -904,7 +904,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Charge_Current_Time"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Charge_Current_Time"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000008);
                             M_status.E_time = false;
@@ -921,7 +921,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Disable_Current_Time"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Disable_Current_Time"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000010;
@@ -929,7 +929,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Disable_Current_Time"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Disable_Current_Time"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000010);
 
@@ -946,7 +946,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_MeasValue_Error_Diode_Current_Time"));
+                                                    v => v.Ident.Equals("gw_EV_MeasValue_Error_Diode_Current_Time"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000020;
@@ -954,7 +954,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Result_Error_Diode_Current_Time"));
+                                                   v => v.Ident.Equals("gw_EV_Result_Error_Diode_Current_Time"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000020);
                             M_status.Di_Short_time = false;
@@ -968,7 +968,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L1"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L1"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000040;
@@ -976,7 +976,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L1"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L1"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000040);
 
@@ -991,7 +991,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L2"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L2"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000080;
@@ -999,7 +999,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L2"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L2"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000080);
 
@@ -1014,7 +1014,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L3"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_L3"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000100;
@@ -1022,7 +1022,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L3"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_L3"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000100);
 
@@ -1037,7 +1037,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_N"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_N"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000200;
@@ -1045,7 +1045,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_N"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_N"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000200);
 
@@ -1064,7 +1064,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_PE"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_PE"));
 
                             if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000400;
@@ -1072,7 +1072,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_PE"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_PE"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000400);
 
@@ -1088,13 +1088,13 @@ namespace RENRIDOR.Core.Application.Procedure
                             // decides bit 0x800 or 0x1000 directly instead of measure_status.
                             meassurementValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Schuko_L"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Schuko_L"));
                              if (MAEV1_ST_HW_FehlerSequence(M_status, measureValue) == true)
                                  meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00000800;
 
                              sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_Schuko_L"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_Schuko_L"));
 
                              sucessValue.Val = ((UInt32)sucessValue.Val | 0x00000800);
 
@@ -1107,13 +1107,13 @@ namespace RENRIDOR.Core.Application.Procedure
                             M_status.Schuko_N_open = true;
                             meassurementValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Schuko_N"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Schuko_N"));
                              if (MAEV1_ST_HW_FehlerSequence(M_status, measureValue) == true)
                                  meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00001000;
 
                              sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_Schuko_N"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Mains_Voltage_Result_Schuko_N"));
 
                              sucessValue.Val = ((UInt32)sucessValue.Val | 0x00001000);
 
@@ -1267,7 +1267,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Fault"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Fault"));
  
 
                             if (check_one_m_ohm == true)
@@ -1279,7 +1279,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Result_Fault"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Result_Fault"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00002000);
                              // The saved timeout is restored before the fault is removed, so later
@@ -1298,7 +1298,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                              meassurementValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Error_Disconnect_Voltage_PE_Operating"));
+                                                    v => v.Ident.Equals("gw_EV_Error_Disconnect_Voltage_PE_Operating"));
 
                              if (Maev1CommInterface.MAEV1.MAEV1AllData.MaEvMwData.DUTErrorEVMwDat.measure_status == 2)
                                 meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00004000;
@@ -1306,7 +1306,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
                             sucessValue =
                                                MeasuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Error_Disconnect_Voltage_Result_PE_Operating"));
+                                                   v => v.Ident.Equals("gw_EV_Error_Disconnect_Voltage_Result_PE_Operating"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00004000);
 
@@ -1317,14 +1317,14 @@ namespace RENRIDOR.Core.Application.Procedure
 
                         case "Test vollständig":
                             meassurementValue =
-                                               measuredValuesEV.Single(
-                                                   v => v.Key.Equals("gw_EV_Meas_Value_Complete_Measure"));
+                                               MeasuredValuesEV.Single(
+                                                   v => v.Ident.Equals("gw_EV_Meas_Value_Complete_Measure"));
                             meassurementValue.Val = ((UInt32)meassurementValue.Val) | 0x00200000;
 
 
                             sucessValue =
                                                 MeasuredValuesEV.Single(
-                                                    v => v.Key.Equals("gw_EV_Measure_Complete"));
+                                                    v => v.Ident.Equals("gw_EV_Measure_Complete"));
 
                             sucessValue.Val = ((UInt32)sucessValue.Val | 0x00200000);
                             // Only this item sets Maev1TestPlanSeqDone. A plan that stops early,

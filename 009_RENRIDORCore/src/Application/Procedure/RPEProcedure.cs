@@ -2,7 +2,6 @@ using System;
 using Telveren.Core.Hardware.Gauge.Message;
 using Briberen.CANBUS.MAEV1;
 using RENRIDOR.Core.Application.Communication;
-using RENRIDOR.Core.Application.Communication.Robin.Protocol.Definition;
 using RENRIDOR.Core.Application.Hardware;
 using RENRIDOR.Core.Application.Protocol;
 using RENRIDOR.Core.Application.Remote;

@@ -1,3 +1,4 @@
+using UserDB = RENRIDOR.Core.Model.UserDB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -194,7 +195,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 new ProcedureValue<float>(0.0f, "mw_pelv_reserve2"),
             };
 
-            InfoValues.Add(new InfoValue(this, "Grenzwert Leerlaufspg."));
+            InfoValues.Add(new InfoValue(this, "Grenzwert Leerlaufspg.", null));
             // Replaced in OnPreSetControlValues by an "(AC/Peak)" or "(DC/Peak)" line.
             InfoValues.Add(new InfoValue(this, "(RMS/Peak)", "RmsPeakStr"));
 
@@ -238,7 +239,7 @@ namespace RENRIDOR.Core.Application.Procedure
             VoltagePeak.Thresholds.Clear();
             InfoValues.Clear();
 
-            InfoValues.Add(new InfoValue(this, "Grenzwert Leerlaufspg."));
+            InfoValues.Add(new InfoValue(this, "Grenzwert Leerlaufspg.", null));
 
             // A nonzero AC limit selects AC mode; otherwise the DC limit is used.
             GetMeasureValue<float>("mw_pelv_upelv_rms").Comment = UAThreshold.Instance.UA_gw_544_ac > 0.0f ? "Ua-Schw. AC" : "Ua-Schw. DC";

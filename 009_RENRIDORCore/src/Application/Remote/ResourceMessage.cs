@@ -5,8 +5,6 @@ using RENRIDOR.Core.Application.Connection;
 using RENRIDOR.Core.Application.Message;
 using RENRIDOR.Core.Application.Serialization;
 using RENRIDOR.Core.Communication.Protocol;
-using RENRIDOR.Core.Device.Data;
-using RENRIDOR.Core.Device.Data.Configuration;
 using RENRIDOR.Types;
 using Telveren.Core.Extensions;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using RENRIDOR.Core.Application.Active;
 using RENRIDOR.Core.Application.Message;
-using RENRIDOR.Core.Device.Data.Configuration;
 using RENRIDOR.Types;
 
 using Telveren.Comm.Installationscheck;

@@ -1,6 +1,6 @@
 using System;
 using RENRIDOR.Core.Application.Message;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR.Core.Application.Remote
 {

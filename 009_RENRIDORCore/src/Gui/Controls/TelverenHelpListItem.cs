@@ -1,8 +1,9 @@
+using Telveren;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using Telveren.Tools;

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Controls;
 using RENRIDOR.Core.Application.Procedure;
 using RENRIDOR.Core.Model;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Controls;
 using Telveren.Tools;
 using RENRIDOR.Core.Application.Procedure;

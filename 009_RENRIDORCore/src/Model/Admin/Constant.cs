@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Telveren.Core.Data;
-using Telveren.Globals;
+/*using Telveren.Globals;*/
 
 namespace RENRIDOR.Core.Model.Admin
 {
@@ -21,7 +21,7 @@ namespace RENRIDOR.Core.Model.Admin
                     sm_All = new Dictionary<string, Constant>();
                     // Indexer assignment means a duplicate Name keeps the last row instead of
                     // throwing. The cache is never reloaded, so rows added later are not seen.
-                    foreach (Constant constant in DataManager.GetAll<Constant>())
+                    foreach (Constant constant in Telveren.Globals.DataManager.GetAll<Constant>())
                         sm_All[constant.Name] = constant;
                 }
                 return sm_All;

@@ -1,7 +1,7 @@
 using Telveren.Core.Data;
 using Telveren.Core.Util;
 using Telveren.Core.Language;
-using RENRIDOR.Core.Model.Registry;
+using static RENRIDOR.Core.Model.Registry;
 
 namespace RENRIDOR.Core.Model.Admin
 {

@@ -8,7 +8,7 @@ using RENRIDOR.Core.Application.Procedure;
 using RENRIDOR.Core.Model;
 using RENRIDOR.Core.Model.Admin;
 using RENRIDOR.Core.Model.UserDB;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using Newtonsoft.Json;
 
 namespace RENRIDOR.Core.Model.Admin
@@ -312,7 +312,7 @@ namespace RENRIDOR.Core.Model.Admin
                 }
                 else
                 {
-                    name = RENRIDOR.Core.Language.German.Translate(key);
+                    name = RENRIDOR.Core.Model.Admin.Language.German.Translate(key);
                 }
             }
             else if (Ident.StartsWith("RISO"))

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using System.Linq;
 
 namespace RENRIDOR.Core.Model.Admin
@@ -31,7 +31,7 @@ namespace RENRIDOR.Core.Model.Admin
             {
                 if (_all == null)
                 {
-                    _all = DataManager.GetAll<TestType>();
+                    _all = Telveren.Globals.DataManager.GetAll<TestType>();
                 }
                 return _all;
             }
@@ -74,7 +74,7 @@ namespace RENRIDOR.Core.Model.Admin
         {
             // Fetched before the try, so this default is returned if reading the setting or the
             // lookup throws.
-            TestType defaultTestType = DataManager.Get<TestType>(defaultNumber);
+            TestType defaultTestType = Telveren.Globals.DataManager.Get<TestType>(defaultNumber);
             try
             {
                 String settingValue = Config.GetSettingsValue(name);
@@ -84,7 +84,7 @@ namespace RENRIDOR.Core.Model.Admin
                     settingValue = defaultNumber.ToString();
                     Config.SetSetting(name, settingValue);
                 }
-                defaultTestType = DataManager.Get<TestType>(settingValue);
+                defaultTestType = Telveren.Globals.DataManager.Get<TestType>(settingValue);
             }
             catch (Exception ex)
             {
@@ -135,7 +135,7 @@ namespace RENRIDOR.Core.Model.Admin
         public static TestType GetLastTestType(RuleSet ruleset)
         {
             // A null or unmatched ruleset returns id 1.
-            TestType lastTestType = DataManager.Get<TestType>(1);
+            TestType lastTestType = Telveren.Globals.DataManager.Get<TestType>(1);
 
             if (ruleset != null)
             {
@@ -166,7 +166,7 @@ namespace RENRIDOR.Core.Model.Admin
                     lastTestType.Name = removeNorm(lastTestType.Name);
                 }
               
-                else lastTestType = DataManager.Get<TestType>(1);
+                else lastTestType = Telveren.Globals.DataManager.Get<TestType>(1);
         }
         return lastTestType;
         }

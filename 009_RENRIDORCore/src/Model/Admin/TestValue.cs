@@ -1,7 +1,7 @@
 using System;
 using Telveren.Core.Data;
 using param = Telveren.Core.Data.DbParameter;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR.Core.Model.Admin
 {

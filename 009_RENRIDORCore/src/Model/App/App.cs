@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using System;
 using System.Linq;
 

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using Telveren.Core.Data;
 using Telveren.Core.Util;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using Telveren.Measure;
 using Telveren.Measure.Data;
 using Newtonsoft.Json;

@@ -5,7 +5,7 @@ using System.Data;
 using System.Threading;
 using Telveren.Core.Data;
 using Telveren.Core;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using Telveren.Tools;
 using RENRIDOR.Core.Model.Admin;
 using RENRIDOR.Core.Model.UserDB;

@@ -1,7 +1,8 @@
+using Telveren;
 namespace RENRIDOR.Core.Model.App
 {
     using Telveren.Core.Data;
-    using Telveren.Globals;
+    using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
     using RENRIDOR.Core.Application.Procedure;
     using RENRIDOR.Core.Model.Admin;
     using RENRIDOR.Core.Model.UserDB;

@@ -2,7 +2,7 @@ namespace RENRIDOR.Core.Model.App
 {
     using System;
 	using Telveren.Core.Data;
-    using Telveren.Globals;
+    using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 
     /// <summary>
     /// Maps to the Systemdaten table; each property marked DbColumn is read and written under its

@@ -1,7 +1,7 @@
 using Telveren.Core.Data;
 using RENRIDOR.Core.Model.Admin;
 using RENRIDOR.Core.Model.UserDB;
-using RENRIDOR.Core.Globals;
+/*using RENRIDOR.Core.Globals;*/
 
 namespace RENRIDOR.Core.Model.App
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using Telveren.Core.Language;
 using RENRIDOR.Core.Data.UserDB;
 

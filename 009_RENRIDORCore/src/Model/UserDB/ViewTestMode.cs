@@ -1,6 +1,7 @@
+using Telveren;
 using System;
 using System.Collections.Generic;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR.Core.Model.UserDB
 {

@@ -1,3 +1,4 @@
+using Telveren;
 using System;
 using Telveren.Core.Data;
 using System.Collections.Generic;
@@ -139,7 +140,7 @@ namespace RENRIDOR.Core.Model.UserDB
         public WLANNetwork Network { get; set; }
         public ConnectionManager.CM_CONNECTION_STATE State
         {
-            get { return (ConnectionManager.CM_CONNECTION_STATE)(uint)((Instance.CurrentSSID == SSID) ? (uint)Instance.CurrentState : 0); }
+            get { return (ConnectionManager.CM_CONNECTION_STATE)(uint)((ConnectionManager.Instance.CurrentSSID == SSID) ? (uint)ConnectionManager.Instance.CurrentState : 0); }
         }
 
         public String StateText
@@ -147,8 +148,8 @@ namespace RENRIDOR.Core.Model.UserDB
             get
             {
                 String str = "";
-                if (Instance.CurrentSSID == SSID)
-                    str = GetStateString(Instance.CurrentState);
+                if (ConnectionManager.Instance.CurrentSSID == SSID)
+                    str = GetStateString(ConnectionManager.Instance.CurrentState);
                 else
                 {
                     if (Network != null)

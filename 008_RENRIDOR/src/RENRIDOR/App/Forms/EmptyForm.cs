@@ -5,7 +5,7 @@ using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using RENRIDOR.App.Helpers;
 using RENRIDOR.Core;
-using Telveren.Globals;
+using static Telveren.Globals;
 
 namespace RENRIDOR.App.Forms
 {

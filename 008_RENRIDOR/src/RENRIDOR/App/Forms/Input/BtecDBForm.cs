@@ -1,3 +1,4 @@
+using User = RENRIDOR.Core.Model.UserDB.User;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -17,7 +18,7 @@ using RENRIDOR.Core.Data;
 using RENRIDOR.Core.Model.UserDB;
 using static Telveren.Globals;
 using RENRIDOR.App.Forms.Tests.Auto;
-using RENRIDOR.Core.Model.Registry;
+using static RENRIDOR.Core.Model.Registry;
 using RENRIDOR.App.Forms.Settings.Database;
 using System.IO;
 using RENRIDOR_Cloud_Connection.Classes.Btec;
@@ -833,7 +834,7 @@ namespace RENRIDOR.App.Forms.Input
 
                 // The download goes to a temporary name in the same folder, built from the tick
                 // count, and is moved to its final name afterwards.
-                var path = dbDir + "/" + Environment.TickCount.ToString();
+                var path = dbDir + "/" + System.Environment.TickCount.ToString();
                 // Same TabIndex-to-index mapping as RefreshButtons; btecFileList must be filled in
                 // the same order as the list's entries.
                 var idx = (btecFiles.SelectedItem.TabIndex + 1) / 2 - 1;

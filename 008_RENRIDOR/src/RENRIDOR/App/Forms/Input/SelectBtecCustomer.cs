@@ -19,7 +19,6 @@ using Telveren.Gui.Devices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RENRIDOR_Cloud_Connection.Classes.Btec;
-using RENRIDOR.Core.Devices.Traversa_International_Circuit_Breaker_Tester;
 using RENRIDOR_Cloud_Connection.Classes;
 using Telveren.Gui.Forms.Popup;
 

@@ -12,7 +12,7 @@ using Telveren.Gui.Forms.Popup;
 using Telveren.Gui.Forms.Input;
 using RENRIDOR.App.Forms.Settings;
 using RENRIDOR.App.Forms.Settings.Database;
-using RENRIDOR.App.Core.Application.Updates;
+/*using RENRIDOR.App.Core.Application.Updates;*/
 using RENRIDOR.Core;
 using Telveren.Core.Search;
 using RENRIDOR.Core.Model.App;

@@ -1,16 +1,17 @@
+using Telveren;
 namespace RENRIDOR.App.Forms.Settings
 {
     using System;
     using System.Collections.Generic;
     using System.Data;
 
-    using Telveren.Console;
+    /*using Telveren.Console;*/
     using Telveren.Core;
     using Telveren.Core.Data;
     using Telveren.Core.Extensions;
-    using Telveren.Globals;
-    using Telveren.Globals.Communication.Message.Connection;
-    using Telveren.Globals.IO;
+    using static Telveren.Globals;
+    /*using Telveren.Globals.Communication.Message.Connection;*/
+    /*using Telveren.Globals.IO;*/
     using Telveren.Gui.Controls;
     using Telveren.Gui.Forms;
     using Telveren.Gui.Forms.Input;

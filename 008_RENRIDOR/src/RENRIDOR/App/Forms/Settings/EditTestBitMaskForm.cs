@@ -15,7 +15,7 @@ using Telveren.Gui.Controls;
 using Telveren;
 using RENRIDOR.Core.Tools;
 using Telveren.Core.Data.Meta;
-using Telveren.Globals;
+using static Telveren.Globals;
 using RENRIDOR.App.Forms.List;
 using RENRIDOR.Core.Application.FormMasks;
 using RENRIDOR.Core.Application.Procedure;

@@ -16,7 +16,7 @@ using RENRIDOR.Core.Gui.Masks;
 using Telveren;
 using RENRIDOR.Core.Gui.Ratings;
 using RENRIDOR.Core.Application.Remote;
-using RENRIDOR.Core.Application.Remote.RemoteProtocol;
+using static RENRIDOR.Core.Application.Remote.RemoteProtocol;
 using System.Threading;
 using RENRIDOR.Core.Util;
 
@@ -379,43 +379,43 @@ namespace RENRIDOR.App.Forms.Tests
 
 
             //TIMING
-            ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_rsl", "Testzeit RPE-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{RPEProcedure.Instance}), null));
+            ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_rsl", "Testzeit RPE-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{RPEProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_riso", "Testzeit RISO-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            RISOProcedure.RISO_1.Instance, RISOProcedure.RISO_2.Instance, RISOProcedure.RISO_3.Instance, RISOProcedure.RISO_4.Instance, RISOProcedure.RISO_Out.Instance}), null));
+            RISOProcedure.RISO_1.Instance, RISOProcedure.RISO_2.Instance, RISOProcedure.RISO_3.Instance, RISOProcedure.RISO_4.Instance, RISOProcedure.RISO_Out.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_iabl", "Testzeit IABL-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            IAblProcedure.Instance, IPEProcedure.Instance}), null));
+            IAblProcedure.Instance, IPEProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_pabl", "Testzeit PABL-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            PAblProcedure.Instance}), null));
+            PAblProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_iber", "Testzeit IBER-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            IBerProcedure.Instance}), null));
+            IBerProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_iber_ausg", "Testzeit IBER-Ausgangstest (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            IBerAusgProcedure.Instance}), null));
+            IBerAusgProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_funkt", "Testzeit Funktionstest (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            FunctionalProcedure.Instance}), null));
+            FunctionalProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_pelv", "Testzeit Ua-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            PELVProcedure.Instance}), null));
+            PELVProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_u_schw", "Testzeit U-Schweiß-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            SchwProcedure.Instance}), null));
+            SchwProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_prcd", "Testzeit PRCD-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            PRCDProcedure.Instance}), null));
+            PRCDProcedure.Instance})));
 
             ChangeAbleValues.Add(new ChangeAbleValue("Timing", "GW_Testzeit_kabel", "Testzeit Kabel-Test (s)", new Approval(new List<string> { Timings.Instance.Name }, null, null, new List<Procedure>{
-            KabelProcedure.Instance}), null));
+            KabelProcedure.Instance})));
 
             // The polarity delay is approved by a custom function, so it shows only for procedures
             // that allow polarity changes.
-            threshold = new ChangeAbleValue("Timing", "GW_Testzeit_umpolung", "Verzögerungszeit Netzumpolung (ms)", new Approval(new List<string> { Timings.Instance.Name, "Umpolzeit" }, Procedures: null, 
-                CustomFunction: (p) => p.AllowPolarityChanges
-                ), null);
+            threshold = new ChangeAbleValue("Timing", "GW_Testzeit_umpolung", "Verzögerungszeit Netzumpolung (ms)", new Approval(new List<string> { Timings.Instance.Name, "Umpolzeit" }, null, null, procedures: null, 
+                expression: (p) => p.AllowPolarityChanges
+                ));
             threshold.Mask = new IntegerMask(65535, 0);
             ChangeAbleValues.Add(threshold);
 

@@ -1,3 +1,4 @@
+using RENRIDOR.Core.Model.App;
 using System;
 using System.Collections.Generic;
 using System.Linq;

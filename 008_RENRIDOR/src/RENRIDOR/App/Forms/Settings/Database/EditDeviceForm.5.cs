@@ -1,5 +1,5 @@
 using System;
-using Telveren.Globals;
+using static Telveren.Globals;
 using System.Collections.Generic;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Telveren;
 using Telveren.Core.Data;
-using Telveren.Globals;
+using static Telveren.Globals; using DataManager = Telveren.Core.Data.DataManager;
 using Telveren.Gui;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Enums;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Popup;

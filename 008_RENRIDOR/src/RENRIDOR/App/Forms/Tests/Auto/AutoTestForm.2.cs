@@ -1,6 +1,7 @@
+using Telveren;
 using Telveren.Core.Data;
 using Telveren.Core.Extensions;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Input;

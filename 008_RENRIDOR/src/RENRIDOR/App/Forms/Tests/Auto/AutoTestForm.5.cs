@@ -1,3 +1,4 @@
+using RENRIDOR.Core.Data;
 #region using
 
 using System;
@@ -432,7 +433,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
 
                         Refresh();
                          
-                        var localFile = Program.AppDb.FullName;
+                        var localFile = ((IFileDB)Program.AppDb).FullName;
                         Globals.Loading = true;
                         try
                         {

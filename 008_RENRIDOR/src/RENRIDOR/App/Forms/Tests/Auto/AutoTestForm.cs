@@ -1,3 +1,4 @@
+using Popup = Telveren.Gui.Forms.Popup;
 using RENRIDOR.App.Forms.Settings.Database;
 using RENRIDOR.Core.Model.App;
 using RENRIDOR.Core.Model.Admin;

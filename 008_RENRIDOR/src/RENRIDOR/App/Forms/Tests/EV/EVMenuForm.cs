@@ -4,7 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Telveren.Globals;
+using static Telveren.Globals;
 using RENRIDOR.Core.Model.Admin;
 
 namespace RENRIDOR.App.Forms.Tests.EV

@@ -1,9 +1,10 @@
+using Telveren;
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using Telveren.Globals;
+using static Telveren.Globals;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Popup;
 using RENRIDOR.Core.Application;
@@ -209,7 +210,7 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
         {
             Action action = () =>
             {
-                logBox.Text = logBox.Text + log + Environment.NewLine;
+                logBox.Text = logBox.Text + log + System.Environment.NewLine;
                 logBox.SelectionStart = logBox.Text.Length;
                 logBox.ScrollToCaret();
                 logBox.Refresh();

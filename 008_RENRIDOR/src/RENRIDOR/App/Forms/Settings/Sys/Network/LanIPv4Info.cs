@@ -7,7 +7,7 @@ using Telveren;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using Rebex.Net;
-using RENRIDOR.Core.Model.Registry;
+using static RENRIDOR.Core.Model.Registry;
 
 namespace RENRIDOR.App.Forms.Settings.Sys.Network
 {

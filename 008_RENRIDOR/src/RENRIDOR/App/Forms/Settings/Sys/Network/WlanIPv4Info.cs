@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Telveren.Gui.Controls;
 using RENRIDOR.Core.Model;
-using RENRIDOR.Core.Model.Registry;
+using static RENRIDOR.Core.Model.Registry;
 using static Telveren.Globals;
 using System.Linq;
 using System.Net;
