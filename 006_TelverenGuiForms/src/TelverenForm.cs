@@ -958,9 +958,13 @@ namespace Telveren.Gui.Forms
                 throw new InvalidOperationException("Failed to pop to form " + name);
         }
 
+        /// <summary>
+        /// Opens the help screen ("Help") at the given category; the help screen reads it from its Tag.
+        /// </summary>
         public void ShowHelp(string category)
         {
-
+            RegisteredForms["Help"].Form.Tag = category;
+            SwitchTo("Help");
         }
 
         private void ApplyStyles(Control.ControlCollection controls)

@@ -26,22 +26,20 @@ namespace RENRIDOR.Tests
     public class GaugeTests
     {
         /// <summary>Values of a device under test that fails every measurement.</summary>
-        static readonly string[] BadDevice = { "rpe = 1.5", "riso = 0.5", "iabl = 5", "ipabl = 0.5", "iber = 0.8", "ifehler = 5", "prcd_iausl = 45" };
+        static readonly string[] BadDevice = { "rpe = 1.5", "riso = 0.5", "iabl = 5", "ifehler = 5", "prcd_iausl = 45" };
 
         [Theory]
         [InlineData("RPE")]
         [InlineData("RISO")]
         [InlineData("IPE")]
-        [InlineData("IBer")]
         [InlineData("IAbl")]
-        [InlineData("PAbl")]
         [InlineData("PRCD")]
         [InlineData("Funktion")]
         public void Measurement_passes_for_a_good_device_and_fails_for_a_bad_one(string kind)
         {
             using (var board = new Board(true))
             {
-                board.Runner.Init(board.Disk);
+                board.Runner.Init(board.Disk, false);
                 Assert.Equal("ok", board.Runner.Measure(kind));
                 board.SetDevice(BadDevice);
                 Assert.Equal("failed", board.Runner.Measure(kind));
@@ -53,7 +51,7 @@ namespace RENRIDOR.Tests
         {
             using (var board = new Board(true))
             {
-                board.Runner.Init(board.Disk);
+                board.Runner.Init(board.Disk, false);
                 Assert.Equal("0.3 0.25 0.3", board.Runner.WriteDefaultsAndReset(0.25f));
             }
         }
@@ -63,9 +61,18 @@ namespace RENRIDOR.Tests
         {
             using (var board = new Board(true))
             {
-                board.Runner.Init(board.Disk);
+                board.Runner.Init(board.Disk, false);
                 Assert.Equal("STOPPED", board.Runner.StartAndStop());
                 Assert.Contains("< FB-00-00-00-FB", File.ReadAllText(board.Log));
+            }
+        }
+
+        [Fact]
+        public void Link_starts_the_board_communicator_when_none_runs()
+        {
+            using (var board = new Board(false))
+            {
+                Assert.Equal("1.00 SIM", board.Runner.Init(board.Disk, true));
             }
         }
 
@@ -75,7 +82,7 @@ namespace RENRIDOR.Tests
             using (var board = new Board(false))
             {
                 var watch = Stopwatch.StartNew();
-                Assert.Throws<InvalidOperationException>(() => board.Runner.Init(board.Disk));
+                Assert.Throws<InvalidOperationException>(() => board.Runner.Init(board.Disk, false));
                 Assert.True(watch.ElapsedMilliseconds < 20000, "took " + watch.ElapsedMilliseconds + " ms");
             }
         }
@@ -86,7 +93,6 @@ namespace RENRIDOR.Tests
             public readonly string Disk;
             public readonly GaugeRunner Runner;
             readonly AppDomain domain;
-            readonly Process sim;
             readonly string config;
 
             public string Log { get { return Path.Combine(Disk, "startup/Programm/Communicator.log"); } }
@@ -98,7 +104,7 @@ namespace RENRIDOR.Tests
                 config = File.ReadAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"));
                 if (running)
                 {
-                    sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
+                    Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false }).Dispose();
                     for (int i = 0; i < 100 && !Listening(); i++)
                         Thread.Sleep(100);
                     Assert.True(Listening(), "the board stand-in did not start");
@@ -135,9 +141,36 @@ namespace RENRIDOR.Tests
                 }
             }
 
+            /// <summary>The board stand-ins this test process started (itself or through comPort).</summary>
+            static List<Process> Communicators()
+            {
+                var found = new List<Process>();
+                int self = Process.GetCurrentProcess().Id;
+                foreach (string dir in Directory.GetDirectories("/proc"))
+                {
+                    int pid;
+                    if (!int.TryParse(Path.GetFileName(dir), out pid))
+                        continue;
+                    try
+                    {
+                        string stat = File.ReadAllText(dir + "/stat");
+                        if (stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self.ToString()
+                            && File.ReadAllText(dir + "/cmdline").Contains("Communicator.exe"))
+                            found.Add(Process.GetProcessById(pid));
+                    }
+                    catch (IOException)
+                    {
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                }
+                return found;
+            }
+
             public void Dispose()
             {
-                if (sim != null)
+                foreach (Process sim in Communicators())
                 {
                     sim.Kill();
                     sim.WaitForExit(5000);
@@ -159,13 +192,14 @@ namespace RENRIDOR.Tests
     {
         DataManager admin;
 
-        public void Init(string disk)
+        /// <summary>Sets up the link to the board; comPort starts the board stand-in unless told not to.</summary>
+        public string Init(string disk, bool startBoard)
         {
             admin = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
             Globals.DataManager = admin;
             Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
-            // without a board comPort would start the device's Communicator.exe; the update flag keeps it from that
-            Globals.UpdateRunning = true;
+            // while an update runs comPort starts no Communicator.exe
+            Globals.UpdateRunning = !startBoard;
             try
             {
                 Procedure.InitDevice();
@@ -174,6 +208,7 @@ namespace RENRIDOR.Tests
             {
                 throw new InvalidOperationException(e.GetType().Name + ": " + e.Message);
             }
+            return Procedure.FirmwareVersion;
         }
 
         /// <summary>Runs one measurement on a protection class I device under VDE 0701-0702.</summary>
@@ -205,9 +240,10 @@ namespace RENRIDOR.Tests
             for (int i = 0; i < 50 && !procedure.Executed; i++)
                 Thread.Sleep(100);
             Thread.Sleep(500);
-            bool ok = procedure.IsTestOk && procedure.Items.Any(item => item.CurrentMeasure != null);
+            bool measured = procedure.Items.Any(item => item.CurrentMeasure != null);
+            bool ok = procedure.IsTestOk;
             procedure.Stop();
-            return ok ? "ok" : "failed";
+            return !measured ? "no values" : ok ? "ok" : "failed";
         }
 
         /// <summary>

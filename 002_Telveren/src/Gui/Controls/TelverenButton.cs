@@ -89,7 +89,7 @@ namespace Telveren.Gui.Controls
     {
     }
 
-    public class TelverenButtonSmallDark : TelverenButton
+    public class TelverenButtonSmallDark : TelverenButtonSmall
     {
         public TelverenButtonSmallDark()
         {

@@ -15,6 +15,8 @@ namespace RENRIDOR.App {
             } catch (Exception ex) {
                 Globals.Logger.LogException(ex);
             }
+            // Fernsteuerung über die serielle Schnittstelle (COM2).
+            RENRIDOR.Core.Application.Remote.RemoteController.Instance.Start();
             Globals.initializationDone = true;
         }
     }

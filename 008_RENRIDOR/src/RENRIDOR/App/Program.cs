@@ -361,6 +361,8 @@ namespace RENRIDOR.App {
                 //Logger stuff
                 Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
+                // The log view (LogForm) shows the messages kept in memory by this logger.
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
                 var logPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\Logs\";
                 var logFileUser = logPath + "UserLogFile.txt";
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logFileUser));

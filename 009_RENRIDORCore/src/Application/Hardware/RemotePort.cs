@@ -35,10 +35,10 @@ namespace RENRIDOR.Core.Application.Hardware
         public const byte DATA_BIT = 8;
         public const StopBits STOP_BIT = StopBits.One;
 
-        private byte[] recvBuffer;
+        private byte[] recvBuffer = new byte[GaugePort.BUFFERSIZE];
         private int recvIndex;
 
-        private object sync;
+        private object sync = new object();
 
         private static volatile RemotePort remotePort;
 

@@ -147,8 +147,22 @@ namespace RENRIDOR.Core.Application.Hardware
                 if (!Globals.UpdateRunning)
                 {
                     System.Diagnostics.Process p3 = System.Diagnostics.Process.Start("/FFSDISK/startup/Programm/Communicator.exe", "");
-                    client = new TcpClient();
-                    client.Connect("127.0.0.1", 9999);
+                    // The communicator listens only a moment after its start: retry the connect for up to 5 s.
+                    for (int retry = 0; ; retry++)
+                    {
+                        client = new TcpClient();
+                        try
+                        {
+                            client.Connect("127.0.0.1", 9999);
+                            break;
+                        }
+                        catch (SocketException)
+                        {
+                            client.Close();
+                            if (retry >= 50) throw;
+                            Thread.Sleep(100);
+                        }
+                    }
                 }
             }
             catch (Exception)

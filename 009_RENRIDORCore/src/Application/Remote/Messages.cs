@@ -84,6 +84,9 @@ namespace RENRIDOR.Core.Application.Remote
         {
             get
             {
+                // No pairs give no part at all, as a missing part parses to no pairs.
+                if (KeyValuePairs.Count == 0)
+                    return new byte[0];
                 return RemoteBase.ToBytes("{" + string.Join(";", KeyValuePairs.Select(p => p.Key + "=" + p.Value).ToArray()) + "}");
             }
             set
@@ -165,7 +168,8 @@ namespace RENRIDOR.Core.Application.Remote
     }
 
     /// <summary>
-    /// SetDateTime;dd.MM.yyyy HH:mm:ss
+    /// SetDateTime;dd.MM.yyyy HH:mm:ss (or date and time as two arguments: the ';' between them is
+    /// dropped before parsing).
     /// </summary>
     public class DateTimeMessage : TextMessage
     {
@@ -175,7 +179,7 @@ namespace RENRIDOR.Core.Application.Remote
 
         public DateTime DateTime
         {
-            get { return DateTime.ParseExact(Text.Trim(), FORMAT, CultureInfo.InvariantCulture); }
+            get { return DateTime.ParseExact(Text.Trim(), new[] { FORMAT, "dd.MM.yyyyHH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None); }
         }
     }
 
@@ -219,11 +223,17 @@ namespace RENRIDOR.Core.Application.Remote
     }
 
     /// <summary>
-    /// Get/SetRpeCalibration[;values]: the RPE calibration values as text.
+    /// GetRpeCalibration, SetRpeCalibration;{offset=value;gain=value}: the resistance calibration of
+    /// the EV adapter's RPE measurement.
     /// </summary>
-    public class CalibrateRpeMessage : TextMessage
+    public class CalibrateRpeMessage : RemoteBase
     {
-        public CalibrateRpeMessage(string cmd) : base(cmd) { }
+        public CalibrateRpeMessage(string cmd) : base(cmd, new KeyValueMessage("Calibration")) { }
+
+        public Dictionary<string, string> Values
+        {
+            get { return ((KeyValueMessage)Data).KeyValuePairs; }
+        }
     }
 
     /// <summary>

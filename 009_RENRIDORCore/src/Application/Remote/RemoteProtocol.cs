@@ -273,7 +273,7 @@ namespace RENRIDOR.Core.Application.Remote
     }
 
     [Obsolete("??")]
-    private static void GetResource_OnReceive(object sender, EventArgs e)
+    internal static void GetResource_OnReceive(object sender, EventArgs e)
     {
       // The path must hold at least two elements: the last two form the resource name and the rest
       // its namespace. For example, ["Icons", "Test", "Logo", "png"] gives name "Logo.png" and

@@ -5,6 +5,8 @@ using RENRIDOR.App.Forms.Input;
 using RENRIDOR.App.Forms.Login;
 using RENRIDOR.App.Forms.Settings;
 using RENRIDOR.App.Forms.Settings.Database;
+using RENRIDOR.App.Forms.Settings.Enduser;
+using RENRIDOR.App.Forms.Settings.UserManagement;
 using RENRIDOR.App.Forms.Settings.Expert;
 using RENRIDOR.App.Forms.Settings.Expert.Update;
 using RENRIDOR.App.Forms.Settings.Sys;
@@ -26,6 +28,9 @@ namespace RENRIDOR.App.Forms {
             this.Name = "MainForm";
             this.Ident = "Main";
             this.Text = "RENRIDOR";
+            // Vollbild des Geräts: jeder Bildschirm übernimmt beim Umschalten diese Position.
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             RegisterForms();
         }
 
@@ -42,12 +47,35 @@ namespace RENRIDOR.App.Forms {
             new LazyForm(typeof(LoginForm), "Login");
             new LazyForm(typeof(MainMenu), "MainMenu");
             new LazyForm(typeof(SetupForm1), "Setup1");
+            new LazyForm(typeof(SetupForm2), "Setup2");
+            new LazyForm(typeof(SettingsMenu), "SettingsMenu");
+            new LazyForm(typeof(ExpertSettingsMenu), "ExpertSettingsMenu");
+            new LazyForm(typeof(ManageDatabase), "Manage Database");
+            new LazyForm(typeof(SystemDataForm), "SystemData");
+            new LazyForm(typeof(UserManagementMenuForm), "UserManagementMenu");
+            new LazyForm(typeof(EditUserForm), "EditUser");
 
             new LazyForm(typeof(EditTestBitMaskForm), "EditTestBitMaskForm");
             new LazyForm(typeof(EditEVFailureTestBitMaskForm), "EditEVFailureTestBitMaskForm");
             new LazyForm(typeof(ThresholdForm), "ThresholdForm");
 
+            new LazyForm(typeof(Tests.Auto.AutoTestForm), "Auto test");
+            new LazyForm(typeof(EditCustomerForm), "Edit customer");
+            new LazyForm(typeof(EditDeviceForm), "Edit device");
+            new LazyForm(typeof(EditDeviceQuestionsForm), "EditDeviceQuestionsForm");
+            new LazyForm(typeof(EditQuestionsForm), "Edit questions");
+            new LazyForm(typeof(EditSmartMenueDeviceForm), "EditSmartMenueDeviceForm");
+            new LazyForm(typeof(DeviceDataForm), "DeviceDataForm");
+            new LazyForm(typeof(SelectDeviceForm), "SelectDevice");
+            new LazyForm(typeof(Tests.ViewTest.ViewTestForm), "ViewTestForm");
+            new LazyForm(typeof(ProcedurePreviewForm), "ProcedurePreviewForm");
+            new LazyForm(typeof(ProcedureForm), "ProcedureForm");
+            new LazyForm(typeof(ProcedureResultForm), "ProcedureResult");
+            new LazyForm(typeof(TestCompletedForm), "Test completed");
+            new LazyForm(typeof(VDEMenu), "VDEMenu");
+
             new LazyForm(typeof(BtecSettings), "BtecSettings");
+            new LazyForm(typeof(BtecInfoForm), "BtecInfoForm");
             new LazyForm(typeof(BrightnessForm), "Brightness");
             new LazyForm(typeof(HelpForm), "Help");
             new LazyForm(typeof(LanIPv4Info), "LanIPv4Info");

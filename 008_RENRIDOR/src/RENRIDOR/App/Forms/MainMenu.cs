@@ -67,7 +67,6 @@ namespace RENRIDOR.App.Forms {
             button.AutoTranslate = true;
             button.ButtonStyle = TelverenButtonStyle.ImageAndText;
             button.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold);
-            button.ForeColor = System.Drawing.Color.White;
             button.Location = new System.Drawing.Point(x, y);
             button.Name = name;
             button.Size = new System.Drawing.Size(240, 140);

@@ -176,6 +176,13 @@ namespace RENRIDOR_Cloud_Connection.Classes.Btec {
       return val;
     }
     /// <summary>
+    /// The customer properties SelectBtecCustomer asks for all sit in the common group.
+    /// </summary>
+    public int getIdForProperty(btecPropertyType keyValue)
+    {
+      return getIdForProperty((int)keyValue, customerKeyGroup.Common);
+    }
+    /// <summary>
     /// With projects disabled, last_project is ignored. A missing project or an empty name also
     /// shows the translated all-data label.
     /// </summary>

@@ -455,7 +455,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                                     // SingleOrDefault needs an exact, case-sensitive name match.
                                     // It throws when two customers share the name; that exception
                                     // is logged by the catch below and nothing is selected.
-                                    cust = customers.SingleOrDefault(c => c._Kunden_Name == name);
+                                    cust = customers.SingleOrDefault(c => c.Kunden_Name == name);
                                     if (cust != null)
                                     {
                                         ShowWait(Translator._("Lade Kunden..."));
@@ -590,7 +590,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                                     // The match is exact, and it throws if two devices share an
                                     // ID; that exception is logged and nothing is selected, which
                                     // also leaves the start button hidden.
-                                    Device device = devices.SingleOrDefault(c => c._Geraete_ID == name);
+                                    Device device = devices.SingleOrDefault(c => c.Geraete_ID == name);
                                     if (device != null)
                                     {
                                         ShowWait(Translator._("Lade Prüfling..."));

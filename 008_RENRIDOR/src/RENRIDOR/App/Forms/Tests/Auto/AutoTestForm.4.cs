@@ -231,14 +231,14 @@ namespace RENRIDOR.App.Forms.Tests.Auto
             }
 
 
-            if (Customer.Devices.Exists(d => d.ID_device.Auto_ID == SystemData.Active.AutoID))
+            if (Customer.Devices.Exists(d => d.Geraete_ID == SystemData.Active.AutoID))
             {
                 try
                 {
                     do
                     {
                         autoId = SystemData.CalculateNextAutoID();
-                    } while (Customer.Devices.Exists(d => d.ID_device.Auto_ID == SystemData.Active.AutoID));
+                    } while (Customer.Devices.Exists(d => d.Geraete_ID == SystemData.Active.AutoID));
                 }
                 catch (Exception ex)
                 {
@@ -503,7 +503,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
             }
         }
 
-        void smButtonRef(TelverenButtonBig butt, string text, bool visible, bool translate)
+        void smButtonRef(TelverenButtonBig butt, string text, bool visible, bool translate = true)
         {
             butt.Text = translate ? Globals.Translator._(text) : text;
             string rt = butt.Text;

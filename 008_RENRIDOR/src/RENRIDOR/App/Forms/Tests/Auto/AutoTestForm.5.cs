@@ -150,13 +150,13 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                     catch (Exception ex)
                     {
                         // Recovery after a failed CheckSave: the counter is re-seeded from the
-                        // customer's device with the highest Geraete_RawId, so the next computed
+                        // customer's device with the highest Geraete_Index, so the next computed
                         // ID follows the newest record rather than a stale counter value.
                         try
                         {
                             Globals.Logger.LogException(ex);
                             var selectedOrderedDevices =
-                                Customer._Devices.OrderBy(snum => snum.Geraete_RawId).ToList();
+                                Customer._Devices.OrderBy(snum => snum.Geraete_Index).ToList();
                             // With no existing devices the counter is left unchanged and the retry
                             // below starts from the current AutoID.
                             if (selectedOrderedDevices.Count >= 1)

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using RENRIDOR.Core.Model.Admin;
+using RENRIDOR.Core.Model.UserDB;
+using Telveren;
+using Telveren.Gui.Controls;
+using Telveren.Gui.Forms;
+using Telveren.Gui.Forms.Input;
+using Telveren.Gui.Forms.Popup;
+using RENRIDOR.Core.Gui.Controls;
+
+namespace RENRIDOR.App.Forms.Settings.UserManagement
+{
+    /// <summary>
+    /// Benutzer bearbeiten ("EditUser", aus der Benutzerverwaltung für einen neuen, geänderten oder
+    /// kopierten Benutzer): Name, Passwort, Sprache und Rolle. Die Benutzerverwaltung gibt den
+    /// Benutzer vor dem Wechsel (User); OK speichert ihn, Abbrechen verwirft die Änderungen.
+    /// </summary>
+    public class EditUserForm : TelverenMenuForm
+    {
+        private TelverenList telverenList;
+        private TelverenButtonSmallDark saveButton;
+        private TelverenButtonSmallDark backButton;
+
+        public EditUserForm()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Der bearbeitete Benutzer.
+        /// </summary>
+        public User User
+        {
+            get { return (User)telverenList.PersistentObject; }
+            set { telverenList.PersistentObject = value; }
+        }
+
+        public override void OnSwitchTo()
+        {
+            Refresh();
+            base.OnSwitchTo();
+        }
+
+        public override void Refresh()
+        {
+            telverenList.Clear();
+            telverenList.MapTextBox("Username", "Benutzername:");
+            telverenList.AddSpacer(true);
+            // Das Passwort wird nie angezeigt, nur ob eines vergeben ist.
+            telverenList.AddItem(new TelverenListText(telverenList, "Passwort",
+                User != null && !string.IsNullOrEmpty(User.password) ? "*********" : "", passwordButton_Click, true), true);
+            telverenList.AddSpacer(true);
+            telverenList.MapComboBox<Language>("Language", "Sprache", Globals.DataManager.GetAll<Language>(), false, false);
+            telverenList.AddSpacer(true);
+            telverenList.MapComboBox<Role>("Role", "Rolle", Role.AllVisible, false, true);
+            telverenList.AddSpacer(true);
+            base.Refresh();
+        }
+
+        private void passwordButton_Click(object sender, EventArgs e)
+        {
+            KeyboardForm.GetValue<string>(password =>
+            {
+                if (password != null)
+                {
+                    User.password = password;
+                    Refresh();
+                }
+            }, "Passwort", "");
+        }
+
+        private void saveButton_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                telverenList.Save();
+                // Der angemeldete Benutzer sieht seine Änderungen sofort.
+                if (User.ActiveUser != null && User.ActiveUser.Id == User.Id && User.ActiveUser != User)
+                    User.ActiveUser.Refresh();
+                Pop();
+            }
+            catch (Exception ex)
+            {
+                Globals.Logger.LogException(ex);
+                InformationPopup.ShowError(Globals.Translator._("Benutzerdaten sind fehlerhaft"));
+            }
+        }
+
+        private void backButton_Click(object sender, EventArgs e)
+        {
+            // Ein schon gespeicherter Benutzer wird neu gelesen, damit die Änderungen verworfen sind.
+            if (User != null && User.Id > 0)
+                User.Refresh();
+            Pop();
+        }
+
+        private void InitializeComponent()
+        {
+            this.telverenList = new TelverenList();
+            this.saveButton = new TelverenButtonSmallDark();
+            this.backButton = new TelverenButtonSmallDark();
+            this.mainPanel.SuspendLayout();
+            this.footerPanel.SuspendLayout();
+            this.SuspendLayout();
+            this.telverenList.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.telverenList.Name = "telverenList";
+            this.telverenList.Scrollable = true;
+            this.mainPanel.Controls.Add(this.telverenList);
+            this.mainPanel.Size = new System.Drawing.Size(800, 339);
+            this.saveButton.AutoTranslate = true;
+            this.saveButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
+            this.saveButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
+            this.saveButton.ForeColor = System.Drawing.Color.White;
+            this.saveButton.Location = new System.Drawing.Point(530, 8);
+            this.saveButton.Name = "saveButton";
+            this.saveButton.Size = new System.Drawing.Size(120, 44);
+            this.saveButton.Text = "OK";
+            this.saveButton.TextHAlign = TelverenHorizontalAlign.Center;
+            this.saveButton.TextVAlign = TelverenTextVerticalAlign.Middle;
+            this.saveButton.Click += new EventHandler(this.saveButton_Click);
+            this.footerPanel.Controls.Add(this.saveButton);
+            this.backButton.AutoTranslate = true;
+            this.backButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
+            this.backButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
+            this.backButton.ForeColor = System.Drawing.Color.White;
+            this.backButton.Location = new System.Drawing.Point(670, 8);
+            this.backButton.Name = "backButton";
+            this.backButton.Size = new System.Drawing.Size(120, 44);
+            this.backButton.Text = "Abbrechen";
+            this.backButton.TextHAlign = TelverenHorizontalAlign.Center;
+            this.backButton.TextVAlign = TelverenTextVerticalAlign.Middle;
+            this.backButton.Click += new EventHandler(this.backButton_Click);
+            this.footerPanel.Controls.Add(this.backButton);
+            this.footerPanel.Size = new System.Drawing.Size(800, 64);
+            this.ClientSize = new System.Drawing.Size(800, 455);
+            this.Ident = "EditUser";
+            this.Name = "EditUserForm";
+            this.Text = "Benutzer";
+            this.mainPanel.ResumeLayout(false);
+            this.footerPanel.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,475 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using RENRIDOR.App;
+using RENRIDOR.App.Forms;
+using RENRIDOR.Core;
+using RENRIDOR.Core.Data;
+using RENRIDOR.Core.Model.Admin;
+using RENRIDOR.Core.Model.UserDB;
+using Telveren;
+using Telveren.Core.Data;
+using Telveren.Core.Logging;
+using Telveren.Gui.Controls;
+using Telveren.Gui.Forms;
+using Telveren.Gui.Forms.Input;
+using Xunit;
+
+namespace RENRIDOR.Tests
+{
+    /// <summary>
+    /// The cloud jobs (issue 13) from the automatic test screen's smart menu (entries 5 to 7) and the
+    /// cloud settings, against the cloud stand-in (stubs/cloud-sim) started by the test on its own
+    /// port. The program's side runs in its own application domain with its own UI thread.
+    /// </summary>
+    public class CloudJobsTests
+    {
+        const string Upload = "BTEC Upload aktuelle Datenbank";
+        const string Create = "BTEC Datenbank aus Projekt erzeugen";
+        const string Files = "BTEC Dateien";
+
+        [Fact]
+        public void The_account_entered_in_the_settings_logs_in_at_the_next_cloud_action_and_the_token_is_stored()
+        {
+            using (var app = new CloudApp(null, null))
+            {
+                app.Run.Press(Files);
+                Assert.Equal("BtecInfoForm", app.Run.WaitScreen("BtecInfoForm"));
+                app.Run.Press("Einstellungen");
+                Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
+                app.Run.Press("E-Mail:");
+                app.Run.Type("pruefer@example.com");
+                app.Run.Press("BTEC Passwort");
+                app.Run.Type("Start+2026&go");
+                app.Run.Press("OK");
+                app.Run.WaitScreen("AutoTestForm");
+                Assert.Equal("pruefer@example.com|Start+2026&go|", app.UserSql("select CloudUserName||'|'||cloudPassword||'|'||ifnull(CloudToken,'') from Users where id = 1"));
+
+                app.Run.Press(Files);
+                app.Run.WaitScreen("BtecDBForm");
+                string token = app.UserSql("select CloudToken from Users where id = 1");
+                Assert.False(string.IsNullOrEmpty(token));
+                Assert.Equal(1, (int)app.State()["tokens"][token]);
+            }
+        }
+
+        [Fact]
+        public void The_open_test_database_is_uploaded_with_a_comment_and_shown_in_the_file_list()
+        {
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            {
+                app.UserSql("create table if not exists UsersBtecComments (id integer primary key autoincrement, CommentIndex integer, Comment1 text, Comment2 text, Comment3 text, Comment4 text, Comment5 text, Comment6 text, Comment7 text, Comment8 text, Comment9 text, Comment10 text); insert into UsersBtecComments (id, Comment1) values (1, 'Halle 1')");
+                app.Run.Press(Upload);
+                app.Run.WaitScreen("KeyboardForm");
+                app.Run.Type("Halle 2");
+                Assert.Contains("Datei erfolgreich hochgeladen", app.Run.WaitPopup(60000));
+
+                JObject file = app.State()["files"].Cast<JObject>().Single(f => (string)f["file_name"] == "Pruefung.db");
+                Assert.Equal("Halle 2", (string)file["comments"]);
+                Assert.Equal(1, (int)file["project"]);
+                Assert.Equal(2, (int)file["upload_by_device"]);
+                Assert.Equal(new FileInfo(Path.Combine(app.Disk, "DB", "Pruefung.db")).Length, new FileInfo(Path.Combine(app.Disk, "stubs/cloud", (string)file["blob"])).Length);
+                Assert.Equal("Halle 2|Halle 1", app.UserSql("select Comment1||'|'||Comment2 from UsersBtecComments where id = 1"));
+
+                app.Run.AnswerPopup("OK");
+                app.Run.Press(Files);
+                app.Run.WaitScreen("BtecDBForm");
+                Assert.Contains("Pruefung.db", app.Run.Texts());
+            }
+        }
+
+        [Fact]
+        public void A_database_made_from_a_project_is_downloaded_and_opened_as_the_app_database()
+        {
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            {
+                app.Run.Press(Create);
+                app.Run.WaitScreen("SelectBtecProject");
+                app.Run.Select("Werkstatt");
+                app.Run.Press("OK");
+                app.Run.WaitScreen("AutoTestForm", 90000);
+
+                string db = app.Run.AppDbFile();
+                Assert.Matches(@"^Werkstatt \d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
+                Assert.Equal(Path.Combine(app.Disk, "DB"), Path.GetDirectoryName(db));
+                Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
+                Assert.Equal("Schreinerei Holz", app.Run.AppSql("select Kunden_Name from Kunden"));
+                Assert.Contains(app.State()["files"], f => (string)f["file_name"] == Path.GetFileName(db) && (string)f["source"] == "export");
+            }
+        }
+
+        [Fact]
+        public void A_database_made_from_a_customer_is_downloaded_opened_and_removed_from_the_cloud()
+        {
+            using (var app = new CloudApp("service@example.com", "Kunden2026"))
+            {
+                app.Run.Press(Create);
+                app.Run.WaitScreen("SelectBtecCustomer");
+                app.Run.Select("K-2001");
+                app.Run.Press("OK");
+                app.Run.WaitScreen("AutoTestForm", 90000);
+
+                string db = app.Run.AppDbFile();
+                Assert.Matches(@"^K-2001\d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
+                Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
+                Assert.Equal("Bäckerei Sonne", app.Run.AppSql("select Kunden_Name from Kunden"));
+                Assert.DoesNotContain(app.State()["files"], f => (string)f["file_name"] == Path.GetFileName(db));
+            }
+        }
+
+        [Fact]
+        public void A_file_deleted_from_the_list_is_gone_from_the_cloud_and_the_list()
+        {
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            {
+                app.Run.Press(Files);
+                app.Run.WaitScreen("BtecDBForm");
+                string name = (string)app.State()["files"].Cast<JObject>().First(f => (int)f["company"] == 1 && (int)f["project"] == 1)["file_name"];
+                Assert.Contains(name, app.Run.Texts());
+
+                Assert.True(app.Run.DeleteSelectedCloudFile(name));
+                Assert.DoesNotContain(app.State()["files"], f => (string)f["file_name"] == name);
+                Assert.DoesNotContain(name, app.Run.Texts());
+            }
+        }
+
+        [Fact]
+        public void A_wrong_password_opens_the_account_screen()
+        {
+            using (var app = new CloudApp("pruefer@example.com", "falsch"))
+            {
+                app.Run.Press(Files);
+                Assert.Contains("Zugriff verboten! Bitte überprüfen Sie Ihre Benutzerdaten", app.Run.WaitPopup(20000));
+                app.Run.AnswerPopup("OK");
+                Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
+                Assert.Contains("pruefer@example.com", app.Run.Texts());
+            }
+        }
+
+        [Fact]
+        public void An_expired_licence_shows_the_licence_message_and_nothing_is_uploaded()
+        {
+            using (var app = new CloudApp("abgelaufen@example.com", "Alt2020"))
+            {
+                int before = app.State()["files"].Count();
+                app.Run.Press(Upload);
+                Assert.Contains("Zugriff verboten! Lizenz abgelaufen", app.Run.WaitPopup(20000));
+                app.Run.AnswerPopup("OK");
+                Assert.Equal("AutoTestForm", app.Run.WaitScreen("AutoTestForm"));
+                Assert.Equal(before, app.State()["files"].Count());
+                Assert.DoesNotContain(File.ReadAllLines(Path.Combine(app.Disk, "stubs/cloud/requests.log")), l => l.Contains("files_upload"));
+            }
+        }
+
+        /// <summary>
+        /// A stand-in device of a plus model (smart menu) pointing at its own cloud stand-in, an open
+        /// app database, the active user with the given cloud account, and the automatic test screen.
+        /// </summary>
+        sealed class CloudApp : IDisposable
+        {
+            public readonly string Disk;
+            public readonly CloudRunner Run;
+            readonly AppDomain domain;
+            readonly Process cloud;
+
+            public CloudApp(string email, string password)
+            {
+                Disk = Device.Create();
+                int port = FreePort();
+                if (email != null)
+                    UserSql("update Users set CloudUserName = '" + email + "', cloudPassword = '" + password + "' where id = 1");
+
+                var psi = new ProcessStartInfo("bash", Path.Combine(Device.Root, "stubs/cloud-sim/start.sh") + " " + Disk + " --http " + port + " --https 0")
+                { UseShellExecute = false, RedirectStandardOutput = true };
+                cloud = Process.Start(psi);
+                string line = cloud.StandardOutput.ReadLine();
+                Assert.True(line != null && line.StartsWith("cloud-sim:"), "the cloud stand-in did not start: " + line);
+
+                domain = AppDomain.CreateDomain("cloud", null, AppDomain.CurrentDomain.SetupInformation);
+                Run = (CloudRunner)domain.CreateInstanceAndUnwrap(typeof(CloudRunner).Assembly.FullName, typeof(CloudRunner).FullName);
+                Run.Init(Disk, "http://127.0.0.1:" + port + "/");
+            }
+
+            /// <summary>A free loopback port whose number holds none of the status codes the client looks for.</summary>
+            static int FreePort()
+            {
+                while (true)
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, 0);
+                    listener.Start();
+                    int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                    listener.Stop();
+                    if (!new[] { "500", "404", "401", "413", "424", "426", "430", "400", "403" }.Any(c => port.ToString().Contains(c)))
+                        return port;
+                }
+            }
+
+            public JObject State()
+            {
+                return JObject.Parse(File.ReadAllText(Path.Combine(Disk, "stubs/cloud/state.json")));
+            }
+
+            public string UserSql(string sql)
+            {
+                var psi = new ProcessStartInfo("sqlite3", Path.Combine(Disk, "DB", "user.db") + " \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (var p = Process.Start(psi))
+                {
+                    string output = p.StandardOutput.ReadToEnd().Trim();
+                    p.WaitForExit();
+                    return output;
+                }
+            }
+
+            public void Dispose()
+            {
+                try { Run.Stop(); } catch (Exception) { }
+                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                if (!cloud.HasExited)
+                    cloud.Kill();
+                cloud.WaitForExit(5000);
+                cloud.Dispose();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The program's side: the globals as Program.Main sets them, an app database made by the
+    /// program, the screens registered by MainForm, the automatic test screen with its smart menu,
+    /// and a UI thread on which the test presses buttons by their text without waiting for them
+    /// (the cloud screens are modal and the transfers run on the UI thread).
+    /// </summary>
+    public class CloudRunner : MarshalByRefObject
+    {
+        Control ui;
+        Thread thread;
+
+        public void Init(string disk, string cloudURL)
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            thread = new Thread(() =>
+            {
+                ui = new Control();
+                ui.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true, Name = "UI" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            Invoke(() =>
+            {
+                TelverenForm.DEBUG_AUTOMATIC_TEST_MODE = false;
+                Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
+                Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
+                Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
+                Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
+                Globals.SystemEnvironment = new Briberen.CeEnvironment();
+                Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
+                Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
+                Globals.Translator = Language.German;
+                Globals.UpdateRunning = true;
+                Config.APP_DB_DIR = Path.Combine(disk, "DB");
+                // a plus model (smart menu) with this test's cloud stand-in, as setup.ini gives them on the device
+                RENRIDOR.Core.Application.SetupObject.Instance.TypA = "ST 755+";
+                RENRIDOR.Core.Application.SetupObject.Instance.TypB = "ST 755+";
+                RENRIDOR.Core.Application.SetupObject.Instance.cloudURL = cloudURL;
+                User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = 1");
+                Updater.CreateAppDb("Pruefung");
+                MainForm.RegisterForms();
+                // from the main menu to the automatic test, as the program goes
+                TelverenForm.RegisteredForms["MainMenu"].Form.SwitchTo("MainMenu", false);
+                TelverenForm.Current.SwitchTo("Auto test", true, false);
+            });
+        }
+
+        public void Stop()
+        {
+            Invoke(() =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Hide();
+                Application.ExitThread();
+            });
+        }
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        static void PressOn(Control control)
+        {
+            control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        static List<string> Texts(Control form)
+        {
+            return All(form).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
+        }
+
+        /// <summary>The button or list row with that text on the current screen.</summary>
+        static Control Find(string text)
+        {
+            Control found = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenButton && c.Text == text && c.Visible);
+            if (found != null)
+                return found;
+            Control label = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenLabel && c.Text == text);
+            if (label == null)
+                throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.GetType().Name + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values));
+            Control item = label;
+            while (item != null && !(item is TelverenListItem))
+                item = item.Parent;
+            return item ?? label;
+        }
+
+        /// <summary>Presses the button or row with that text; returns without waiting for what it does.</summary>
+        public void Press(string text)
+        {
+            Control target = Invoke(() => Find(text));
+            ui.BeginInvoke((Action)(() => PressOn(target)));
+        }
+
+        /// <summary>Selects the list row with that text.</summary>
+        public void Select(string text)
+        {
+            Invoke(() =>
+            {
+                TelverenListItem item = (TelverenListItem)Find(text);
+                item.Owner.SelectedItem = item;
+            });
+        }
+
+        /// <summary>Types the text on the open keyboard and presses OK (without waiting for what it does).</summary>
+        public void Type(string text)
+        {
+            WaitScreen("KeyboardForm");
+            TelverenButton ok = Invoke(() =>
+            {
+                KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;
+                keyboard.Value = text;
+                return All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK");
+            });
+            ui.BeginInvoke((Action)(() => PressOn(ok)));
+            for (int i = 0; i < 50 && Screen() == "KeyboardForm"; i++)
+                Thread.Sleep(100);
+        }
+
+        public string Screen()
+        {
+            return Invoke(() => TelverenForm.Current == null ? "" : TelverenForm.Current.GetType().Name);
+        }
+
+        /// <summary>Waits until the screen is shown (and no wait box is open); returns the screen then.</summary>
+        public string WaitScreen(string name, int wait = 30000)
+        {
+            string screen = "";
+            for (int i = 0; i < wait / 100; i++)
+            {
+                screen = Screen();
+                if (screen == name && !Globals.IsWaitActive)
+                    return screen;
+                Thread.Sleep(100);
+            }
+            return screen;
+        }
+
+        public List<string> Texts()
+        {
+            return Invoke(() => Texts(TelverenForm.Current));
+        }
+
+        static Form Popup()
+        {
+            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible);
+        }
+
+        /// <summary>Texts of the popup that opens within the time, or an empty list.</summary>
+        public List<string> WaitPopup(int wait)
+        {
+            for (int i = 0; i < wait / 100; i++)
+            {
+                List<string> texts = Invoke(() => Popup() == null ? null : Texts(Popup()));
+                if (texts != null)
+                    return texts;
+                Thread.Sleep(100);
+            }
+            return new List<string>();
+        }
+
+        public void AnswerPopup(string answer)
+        {
+            TelverenButton button = Invoke(() => All(Popup()).OfType<TelverenButton>().Single(b => b.Text == answer));
+            ui.BeginInvoke((Action)(() => PressOn(button)));
+            for (int i = 0; i < 100 && Invoke(() => Popup() != null); i++)
+                Thread.Sleep(100);
+        }
+
+        public string AppDbFile()
+        {
+            return Invoke(() => ((IFileDB)Program.AppDb).FullName);
+        }
+
+        public string AppSql(string sql)
+        {
+            return Invoke(() => Convert.ToString(Program.AppDb.GetValueByQuery(sql)));
+        }
+
+        public string Setting(string key)
+        {
+            return Invoke(() => Config.GetSettingsValue(key));
+        }
+
+        /// <summary>
+        /// Deletes the cloud file of that list row through the file screen's cloud connection and
+        /// reloads the list (the screen has no delete button of its own).
+        /// </summary>
+        public bool DeleteSelectedCloudFile(string name)
+        {
+            return Invoke(() =>
+            {
+                var form = (RENRIDOR.App.Forms.Input.BtecDBForm)TelverenForm.Current;
+                Select(name);
+                var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                var list = (List<RENRIDOR_Cloud_Connection.Classes.Btec.btecFilesEntry>)typeof(RENRIDOR.App.Forms.Input.BtecDBForm).GetField("btecFileList", flags).GetValue(form);
+                var btec = (RENRIDOR_Cloud_Connection.Classes.cloudAccess)typeof(RENRIDOR.App.Forms.Input.BtecDBForm).GetField("btec", flags).GetValue(form);
+                bool deleted = btec.deleteFile(list.Single(f => f.file_name == name).id.ToString());
+                form.RefreshBtecFileList(true);
+                return deleted;
+            });
+        }
+
+        T Invoke<T>(Func<T> function)
+        {
+            T result = default(T);
+            Exception error = null;
+            ui.Invoke((Action)(() =>
+            {
+                try { result = function(); }
+                catch (Exception ex) { error = ex; }
+            }));
+            if (error != null)
+                throw new Exception("on the UI thread: " + error);
+            return result;
+        }
+
+        void Invoke(Action action)
+        {
+            Invoke<object>(() => { action(); return null; });
+        }
+    }
+}

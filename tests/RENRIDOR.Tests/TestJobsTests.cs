@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using RENRIDOR.App;
+using RENRIDOR.App.Forms;
+using RENRIDOR.App.Forms.Tests.Auto;
+using RENRIDOR.Core;
+using RENRIDOR.Core.Application.Procedure;
+using RENRIDOR.Core.Data;
+using RENRIDOR.Core.Model.Admin;
+using RENRIDOR.Core.Model.App;
+using RENRIDOR.Core.Model.UserDB;
+using Telveren;
+using Telveren.Core.Data;
+using Telveren.Core.Logging;
+using Telveren.Gui.Controls;
+using Telveren.Gui.Forms;
+using Telveren.Gui.Forms.Input;
+using Xunit;
+
+namespace RENRIDOR.Tests
+{
+    /// <summary>
+    /// The test jobs from the main menu (issue 8) through the program's screens on a stand-in device
+    /// with the measuring-board stand-in: test databases, customers, devices, test sequences and
+    /// limits, the automatic test and a manual sequence. The program's side runs in a fresh
+    /// application domain with its own UI thread (see TestJobsRunner).
+    /// </summary>
+    public class TestJobsTests
+    {
+        /// <summary>Values of a device under test whose protective conductor resistance is too high.</summary>
+        static readonly string[] BadRpe = { "rpe = 1.5" };
+
+        [Fact]
+        public void Automatic_test_runs_to_the_saved_result_and_next_test_date_and_the_last_test_is_reviewed()
+        {
+            using (var app = new TestJobsApp(true))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                Assert.Equal("Auto test", app.Run.Screen());
+                app.Run.Press("startButton_Click");
+                // the standard test run: protective conductor, insulation, protective conductor current, function
+                for (int step = 0; step < 4; step++)
+                {
+                    Assert.True(app.Run.WaitScreen("ProcedurePreviewForm", 30) == "ProcedurePreviewForm", app.Run.Diag());
+                    app.Run.Press("startButton_Click");
+                    Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
+                }
+                Assert.True(app.Run.WaitScreen("Test completed", 30) == "Test completed", app.Run.Diag());
+                List<string> texts = app.Run.Texts();
+                Assert.Contains("Prüfling in Ordnung!", texts);
+                Assert.Equal(4, texts.Count(t => t == "gut"));
+                app.Run.Press("saveButton_Click");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 20));
+
+                Assert.Equal("1|1|4", app.Run.AppSql("select count(*)||'|'||min(success)||'|'||(select count(*) from SqProcedures) from Sequences"));
+                Assert.Equal("1", app.Run.AppSql("select count(*) from Ergebnisse"));
+                string next = DateTime.Now.Date.AddMonths(12).ToString("yyyy-MM-dd");
+                Assert.StartsWith(next, app.Run.AppSql("select Geraete_Datum_Naechste_Pruefung from Geraete where Geraete_ID = '4711'"));
+
+                app.Run.PressAndChoose("toggleLastTest", 0);
+                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 10));
+                texts = app.Run.Texts();
+                Assert.Contains("Prüfling in Ordnung!", texts);
+                Assert.DoesNotContain("Speichern", app.Run.VisibleButtons());
+                app.Run.Press("backButton_Click");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 10));
+            }
+        }
+
+        [Fact]
+        public void A_failed_measurement_rates_the_automatic_test_failed()
+        {
+            using (var app = new TestJobsApp(true))
+            {
+                app.SetDevice(BadRpe);
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                app.Run.Press("startButton_Click");
+                for (int step = 0; step < 4; step++)
+                {
+                    Assert.Equal("ProcedurePreviewForm", app.Run.WaitScreen("ProcedurePreviewForm", 30));
+                    app.Run.Press("startButton_Click");
+                    app.Run.WaitScreen("ProcedureForm", 10);
+                }
+                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 30));
+                Assert.Contains("Prüfling fehlerhaft!", app.Run.Texts());
+                app.Run.Press("saveButton_Click");
+                app.Run.WaitScreen("Auto test", 20);
+                Assert.Equal("0|1", app.Run.AppSql("select min(success)||'|'||(select count(*) from SqProcedures where success = 0) from Sequences"));
+                // a failed device is due again at once
+                Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), app.Run.AppSql("select Geraete_Datum_Naechste_Pruefung from Geraete where Geraete_ID = '4711'"));
+            }
+        }
+
+        [Fact]
+        public void Start_without_a_selected_device_does_nothing()
+        {
+            using (var app = new TestJobsApp(false))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", null);
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                app.Run.Press("startButton_Click");
+                Thread.Sleep(1000);
+                Assert.Equal("Auto test", app.Run.Screen());
+                Assert.Contains("Fieses Timing", app.Run.Logs());
+                Assert.Equal("0", app.Run.AppSql("select count(*) from Sequences"));
+            }
+        }
+    }
+
+    /// <summary>A stand-in device (with the board stand-in when asked) and the program's domain.</summary>
+    sealed class TestJobsApp : IDisposable
+    {
+        public readonly string Disk;
+        public readonly TestJobsRunner Run;
+        readonly AppDomain domain;
+        readonly Process sim;
+        readonly string config;
+
+        public TestJobsApp(bool board)
+        {
+            Disk = Device.Create();
+            config = File.ReadAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"));
+            if (board)
+            {
+                if (System.Environment.GetEnvironmentVariable("DEVRUN") == null) Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
+                if (!Listening()) sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
+                for (int i = 0; i < 100 && !Listening(); i++)
+                    Thread.Sleep(100);
+                Assert.True(Listening(), "the board stand-in did not start");
+            }
+            domain = AppDomain.CreateDomain("testjobs", null, AppDomain.CurrentDomain.SetupInformation);
+            Run = (TestJobsRunner)domain.CreateInstanceAndUnwrap(typeof(TestJobsRunner).Assembly.FullName, typeof(TestJobsRunner).FullName);
+            Run.Init(Disk, board);
+        }
+
+        /// <summary>Sets values of the device under test (the board stand-in reads its config again).</summary>
+        public void SetDevice(string[] lines)
+        {
+            string text = config;
+            foreach (string line in lines)
+            {
+                string key = line.Split('=')[0].Trim();
+                text = string.Join("\n", text.Split('\n').Select(l => l.StartsWith(key + " ") ? line : l));
+            }
+            File.WriteAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"), text);
+        }
+
+        static bool Listening()
+        {
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    client.Connect("127.0.0.1", 9999);
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        public void Dispose()
+        {
+            try { Run.Stop(); } catch (Exception) { }
+            if (sim != null)
+            {
+                sim.Kill();
+                sim.WaitForExit(5000);
+                sim.Dispose();
+            }
+            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+        }
+    }
+
+    /// <summary>
+    /// The program's side: the globals as Program.Main sets them, the screens registered by MainForm,
+    /// and a UI thread on which the test presses buttons (by text or by their handler's name, as the
+    /// program's automatic test mode does) and answers keyboards, choice lists and popups.
+    /// </summary>
+    public class TestJobsRunner : MarshalByRefObject
+    {
+        Control ui;
+        string disk;
+        readonly RecordingLogger logger = new RecordingLogger();
+
+        class RecordingLogger : ILogger
+        {
+            public readonly List<string> Lines = new List<string>();
+            void Add(string line) { lock (Lines) Lines.Add(line); }
+            public void Debug(string message) { }
+            public void Info(string message) { Add(message); }
+            public void Warn(string message) { Add(message); }
+            public void User(string message) { Add(message); }
+            public void Error(string message) { Add(message); }
+            public void LogException(Exception ex) { Add(ex.ToString()); }
+        }
+
+        public void Init(string disk, bool board)
+        {
+            this.disk = disk;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                ui = new Control();
+                ui.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true, Name = "UI" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            Invoke(() =>
+            {
+                TelverenForm.DEBUG_AUTOMATIC_TEST_MODE = false;
+                Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
+                Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
+                Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
+                Globals.Logger = logger;
+                Globals.SystemEnvironment = new Briberen.CeEnvironment();
+                Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
+                Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
+                Globals.Translator = Language.German;
+                // the device's database folder by the disk's own path: other tests may point /FFSDISK elsewhere meanwhile
+                Config.APP_DB_DIR = Path.Combine(disk, "DB");
+                // the board link: the test starts the board stand-in itself
+                Globals.UpdateRunning = true;
+                if (board)
+                    Procedure.InitDevice();
+                Program.Runtime = new Runtime();
+                MainForm.RegisterForms();
+                User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = 1");
+            });
+        }
+
+        public void Stop()
+        {
+            Invoke(() =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Hide();
+                Application.ExitThread();
+            });
+        }
+
+        /// <summary>
+        /// A test database as a new one is made (Updater.CreateAppDb), with a customer and, when an
+        /// id is given, a device of the standard test run, created as the hub's "new" does.
+        /// </summary>
+        public void CreateDbCustomerDevice(string db, string customer, string deviceId)
+        {
+            Invoke(() =>
+            {
+                Assert.True(Updater.CreateAppDb(db));
+                Customer c = Program.AppManager.Create<Customer>();
+                c.Kunden_Name = customer;
+                c.Save();
+                Config.SetSetting("LastCustomerIndex", c.Kunden_Index.ToString());
+                if (deviceId != null)
+                {
+                    RENRIDOR.Core.Model.App.Device d = RENRIDOR.Core.Model.App.Device.Create(c, null, deviceId, null);
+                    d.Geraete_Bezeichnung = "Bohrmaschine";
+                    d.Geraete_Pruefintervall = 12;
+                    d.Save();
+                    Config.SetSetting("LastDeviceIndex", d.Geraete_Index.ToString());
+                }
+            });
+        }
+
+        public void StartAt(string ident)
+        {
+            Invoke(() => TelverenForm.RegisteredForms[ident].Form.SwitchTo(ident, false));
+        }
+
+        public string Screen()
+        {
+            return Invoke(() => TelverenForm.Current.Ident);
+        }
+
+        /// <summary>Waits until the screen is shown; returns the screen shown then.</summary>
+        public string WaitScreen(string ident, int seconds)
+        {
+            for (int i = 0; i < seconds * 10 && Screen() != ident; i++)
+                Thread.Sleep(100);
+            return Screen();
+        }
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        static void PressOn(Control control)
+        {
+            control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Presses the visible button with that text on the current screen.</summary>
+        public void Click(string text)
+        {
+            Invoke(() => PressOn(All(TelverenForm.Current).First(c => c is TelverenButton && c.Text == text && c.Visible)));
+        }
+
+        /// <summary>
+        /// Calls the current screen's handler of that name, as the program's automatic test mode
+        /// presses buttons; it runs on the UI thread after this returns, so dialogs it opens can be
+        /// answered.
+        /// </summary>
+        public void Press(string handler)
+        {
+            Invoke(() =>
+            {
+                TelverenForm form = TelverenForm.Current;
+                MethodInfo method = form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                ui.BeginInvoke((Action)(() => method.Invoke(form, new object[] { null, EventArgs.Empty })));
+            });
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Presses the handler and picks the entry at that index in the choice list it opens.</summary>
+        public void PressAndChoose(string handler, int index)
+        {
+            Press(handler);
+            for (int i = 0; i < 100; i++)
+            {
+                bool done = Invoke(() =>
+                {
+                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
+                    if (options == null)
+                        return false;
+                    ListBox list = All(options).OfType<ListBox>().First();
+                    list.SelectedIndex = index;
+                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+                    return true;
+                });
+                if (done)
+                    return;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no choice list");
+        }
+
+        /// <summary>What the screen and any open dialog show, and the log: for failure messages.</summary>
+        public string Diag()
+        {
+            string shown = Invoke(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Where(f => f.Visible)
+                .Select(f => f.Name + ": " + string.Join(", ", All(f).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToArray())).ToArray()));
+            return shown + "\n" + Logs();
+        }
+
+        public List<string> Texts()
+        {
+            return Invoke(() => All(TelverenForm.Current).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList());
+        }
+
+        public List<string> VisibleButtons()
+        {
+            return Invoke(() => All(TelverenForm.Current).Where(c => c is TelverenButton && c.Visible).Select(c => c.Text).ToList());
+        }
+
+        public string Logs()
+        {
+            lock (logger.Lines)
+                return string.Join("\n", logger.Lines.ToArray());
+        }
+
+        public string AppSql(string sql)
+        {
+            string db = Path.Combine(disk, "DB", Invoke(() => ((IFileDB)Program.AppDb).FileName));
+            var psi = new ProcessStartInfo("sqlite3", "\"" + db + "\" \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd().Trim();
+                string error = p.StandardError.ReadToEnd().Trim();
+                p.WaitForExit();
+                if (error.Length > 0)
+                    throw new InvalidOperationException(db + ": " + error);
+                return output;
+            }
+        }
+
+        T Invoke<T>(Func<T> function)
+        {
+            T result = default(T);
+            Exception error = null;
+            ui.Invoke((Action)(() =>
+            {
+                try { result = function(); }
+                catch (Exception ex) { error = ex; }
+            }));
+            if (error != null)
+                throw new Exception("on the UI thread: " + error);
+            return result;
+        }
+
+        void Invoke(Action action)
+        {
+            Invoke<object>(() => { action(); return null; });
+        }
+    }
+}
