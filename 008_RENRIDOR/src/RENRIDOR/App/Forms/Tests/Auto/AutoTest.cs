@@ -73,10 +73,12 @@ namespace RENRIDOR.App.Forms.Tests.Auto
         }
 
         /// <summary>
-        /// Der Test ist gespeichert: zurück zum Automatiktest.
+        /// Der Test ist gespeichert: der Prüfling wird neu gelesen (nächste Prüfung, Ergebnisse),
+        /// dann zurück zum Automatiktest.
         /// </summary>
         public void Completed()
         {
+            device.Refresh();
             Finish();
         }
 
