@@ -11,6 +11,7 @@
  *   backlight.txt   the display backlight level last set through ExtEscape (0 bright .. 4095 dark)
  *   btports.txt     the virtual Bluetooth COM ports registered (handle, port, device address)
  *   power.txt       every SetSystemPowerState request, one line each
+ * The storage media (device notifications) are the folders /SDCard and /Hard Disk (see below).
  * Strings come as UTF-8 (Mono's default marshalling) or UTF-16 (MarshalAs LPWStr); both are read.
  */
 #define _GNU_SOURCE
@@ -498,56 +499,147 @@ BOOL CloseHandle(HANDLE h)
     return i >= 0;
 }
 
-/* ---- device notifications (USB stick, SD card): nothing is plugged in on the stand-in ---- */
+/* ---- device notifications (SD card, USB stick) ----
+ * The storage media of the stand-in device are the folders the program reads them under: the SD
+ * card is /SDCard, the USB stick /Hard Disk (a test inserts a medium by making the folder, e.g. a
+ * link to a folder of the stand-in device, and removes it by taking it away). A queue asked for
+ * device notifications reports each medium present at the request as attached, then every change:
+ * a DEVDETAIL message (device class GUID, reserved, fAttached at byte 20, name length at 24, UTF-16
+ * name at 28) named "SDCard" for the card and "DSK1:" for the stick, as the CE storage drivers do. */
 
-static int queues;
+#define MAX_QUEUES 8
+#define QUEUE_BASE 0x7000
+#define NOTIFY_OFFSET 0x800
+#define WAIT_OBJECT_0 0
+#define WAIT_FAILED 0xFFFFFFFF
+static const struct { const char *folder, *name; } media[] = { { "/SDCard", "SDCard" }, { "/Hard Disk", "DSK1:" } };
+#define MEDIA (int)(sizeof media / sizeof media[0])
+static struct { int used, requested; int known[MEDIA]; } queues[MAX_QUEUES];
+
+static int queue_index(HANDLE h)
+{
+    intptr_t i = (intptr_t)h - QUEUE_BASE;
+    return i >= 0 && i < MAX_QUEUES && queues[i].used ? (int)i : -1;
+}
+
+static int medium_present(int m)
+{
+    return access(media[m].folder, F_OK) == 0;
+}
+
+/* The first medium whose presence differs from what the queue reported last, or -1. */
+static int pending_change(int q)
+{
+    int m;
+    if (!queues[q].requested) return -1;
+    for (m = 0; m < MEDIA; m++) if (medium_present(m) != queues[q].known[m]) return m;
+    return -1;
+}
 
 HANDLE CreateMsgQueue(const void *name, void *options)
 {
+    int i;
     (void)name;
     if (options == NULL) { set_error(ERROR_INVALID_PARAMETER); return NULL; }
-    pthread_mutex_lock(&lock); queues++; pthread_mutex_unlock(&lock);
+    pthread_mutex_lock(&lock);
+    for (i = 0; i < MAX_QUEUES && queues[i].used; i++) ;
+    if (i < MAX_QUEUES) { memset(&queues[i], 0, sizeof queues[i]); queues[i].used = 1; }
+    pthread_mutex_unlock(&lock);
+    if (i == MAX_QUEUES) { set_error(ERROR_NOT_SUPPORTED); return NULL; }
     set_error(ERROR_SUCCESS);
-    return (HANDLE)(intptr_t)(0x7000 + queues);
+    return (HANDLE)(intptr_t)(QUEUE_BASE + i);
 }
 
-BOOL CloseMsgQueue(HANDLE h) { set_error(h ? ERROR_SUCCESS : ERROR_INVALID_HANDLE); return h != NULL; }
+BOOL CloseMsgQueue(HANDLE h)
+{
+    int i;
+    pthread_mutex_lock(&lock);
+    i = queue_index(h);
+    if (i >= 0) queues[i].used = 0;
+    pthread_mutex_unlock(&lock);
+    set_error(i >= 0 ? ERROR_SUCCESS : ERROR_INVALID_HANDLE);
+    return i >= 0;
+}
 
+/* Every medium then present counts as not yet reported, so the first reads announce it. */
 HANDLE RequestDeviceNotifications(const uint8_t *devclass, HANDLE queue, BOOL all)
 {
+    int i;
     (void)devclass; (void)all;
-    if (queue == NULL) { set_error(ERROR_INVALID_HANDLE); return NULL; }
+    pthread_mutex_lock(&lock);
+    i = queue_index(queue);
+    if (i >= 0) { queues[i].requested = 1; memset(queues[i].known, 0, sizeof queues[i].known); }
+    pthread_mutex_unlock(&lock);
+    if (i < 0) { set_error(ERROR_INVALID_HANDLE); return NULL; }
     set_error(ERROR_SUCCESS);
-    return (HANDLE)((intptr_t)queue + 0x800);
+    return (HANDLE)((intptr_t)queue + NOTIFY_OFFSET);
 }
 
-BOOL StopDeviceNotifications(HANDLE h) { set_error(h ? ERROR_SUCCESS : ERROR_INVALID_HANDLE); return h != NULL; }
+BOOL StopDeviceNotifications(HANDLE h)
+{
+    int i;
+    pthread_mutex_lock(&lock);
+    i = queue_index((HANDLE)((intptr_t)h - NOTIFY_OFFSET));
+    if (i >= 0) queues[i].requested = 0;
+    pthread_mutex_unlock(&lock);
+    set_error(i >= 0 ? ERROR_SUCCESS : ERROR_INVALID_HANDLE);
+    return i >= 0;
+}
 
 static void wait_ms(int32_t ms)
 {
     struct timespec ts;
-    if (ms < 0) { for (;;) pause(); }
     ts.tv_sec = ms / 1000; ts.tv_nsec = (long)(ms % 1000) * 1000000L;
     while (nanosleep(&ts, &ts) != 0 && errno == EINTR) ;
 }
 
+/* A queue is signalled while a change is waiting in it; the folders are looked at every 50 ms. */
 DWORD WaitForSingleObject(HANDLE h, int32_t ms)
 {
-    if (h == NULL) { set_error(ERROR_INVALID_HANDLE); return 0xFFFFFFFF; }
-    wait_ms(ms);
-    set_error(ERROR_SUCCESS);
-    return WAIT_TIMEOUT;
+    int32_t waited = 0;
+    for (;;) {
+        int q, change;
+        pthread_mutex_lock(&lock);
+        q = queue_index(h);
+        change = q >= 0 ? pending_change(q) : -1;
+        pthread_mutex_unlock(&lock);
+        if (q < 0) { set_error(ERROR_INVALID_HANDLE); return WAIT_FAILED; }
+        if (change >= 0) { set_error(ERROR_SUCCESS); return WAIT_OBJECT_0; }
+        if (ms >= 0 && waited >= ms) { set_error(ERROR_SUCCESS); return WAIT_TIMEOUT; }
+        wait_ms(50);
+        waited += 50;
+    }
 }
 
-BOOL ReadMsgQueue(HANDLE q, void *buffer, DWORD size, DWORD *read, int32_t ms, DWORD *flags)
+BOOL ReadMsgQueue(HANDLE h, void *buffer, DWORD size, DWORD *read, int32_t ms, DWORD *flags)
 {
-    (void)buffer; (void)size;
+    uint8_t *b = buffer;
+    int q, m;
+    size_t n, len;
     if (read) *read = 0;
     if (flags) *flags = 0;
-    if (q == NULL) { set_error(ERROR_INVALID_HANDLE); return 0; }
-    wait_ms(ms);
-    set_error(ERROR_TIMEOUT);
-    return 0;
+    if (WaitForSingleObject(h, ms) != WAIT_OBJECT_0) {
+        set_error(queue_index(h) < 0 ? ERROR_INVALID_HANDLE : ERROR_TIMEOUT);
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    q = queue_index(h);
+    m = q >= 0 ? pending_change(q) : -1;
+    len = m >= 0 ? strlen(media[m].name) : 0;
+    if (m < 0 || buffer == NULL || size < 28 + 2 * (len + 1)) {
+        pthread_mutex_unlock(&lock);
+        set_error(m < 0 ? ERROR_TIMEOUT : ERROR_INVALID_PARAMETER);
+        return 0;
+    }
+    queues[q].known[m] = !queues[q].known[m];
+    memset(b, 0, 28 + 2 * (len + 1));
+    b[20] = (uint8_t)queues[q].known[m];
+    b[24] = (uint8_t)(2 * (len + 1));
+    for (n = 0; n < len; n++) b[28 + 2 * n] = (uint8_t)media[m].name[n];
+    pthread_mutex_unlock(&lock);
+    if (read) *read = (DWORD)(28 + 2 * (len + 1));
+    set_error(ERROR_SUCCESS);
+    return 1;
 }
 
 /* ---- Bluetooth virtual COM ports ---- */

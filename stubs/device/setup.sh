@@ -126,3 +126,35 @@ bash "$ROOT/stubs/cloud-sim/setup.sh" "$DISK"
 grep -qi '^cloudURL *=' "$PROG/setup.ini" || printf '\ncloudURL = http://127.0.0.1:18080/\n' >> "$PROG/setup.ini"
 grep -qi '^updateURL *=' "$PROG/setup.ini" || printf 'updateURL = https://localhost:18443/updates/\n' >> "$PROG/setup.ini"
 # --- end cloud API and update server ----------------------------------------------------------------
+
+# --- Software update (issue 14) --------------------------------------------------------------------
+# The helper programs of the install chain in the program folder, as on the device: RENRIDOR.Restart
+# (the program starts it after unpacking an update), RENRIDOR.Cleanup and RENRIDOR.Updater (both run
+# by Updater.bat). The device's root folders /Update (downloaded update, unpacked to /Update/Unzipped)
+# and "/Hard Disk" (the USB stick) are linked, like /FFSDISK, to folders beside the disk; the stick
+# folder is not made, so no stick is plugged in until it exists (a test package goes on it with
+# stubs/cloud-sim/make-update.sh "<folder>/Hard Disk" RENRIDOR_2.1.0 2.1.0 1.2).
+for PRJ in 003_RENRIDORRestart/RENRIDOR.Restart 005_RENRIDORCleanup/RENRIDOR.Cleanup 010_RENRIDORUpdater/RENRIDOR.Updater; do
+    EXE="$(ls -t "$ROOT/$(dirname "$PRJ")"/bin/*/"$(basename "$PRJ")".exe 2>/dev/null | head -n 1)"
+    if [ -z "$EXE" ]; then
+        dotnet build -nologo -v q "$ROOT/$PRJ.csproj" >&2
+        EXE="$ROOT/$(dirname "$PRJ")/bin/Debug/$(basename "$PRJ").exe"
+    fi
+    install -m 755 "$EXE" "$PROG/"
+done
+DEVROOT="$(dirname "$DISK")"
+mkdir -p "$DEVROOT/Update"
+for LINK in Update "Hard Disk"; do
+    if [ -L "/$LINK" ] || [ ! -e "/$LINK" ]; then
+        ln -sfn "$DEVROOT/$LINK" "/$LINK"
+    fi
+done
+# --- end software update ----------------------------------------------------------------------------
+
+# --- Storage media and the Bluetooth printer (issue 11: stubs/coredll, stubs/asl-printer) ----------
+# The SD card of the stand-in device is the folder SDCard beside FFSDISK; it counts as inserted while
+# /SDCard points at it (ln -sfn "<folder>/SDCard" /SDCard) and as removed when that link is gone (the
+# USB stick likewise as /Hard Disk). The coredll stand-in reports both as device notifications. The
+# Bluetooth printer's port COM7 is started with stubs/asl-printer/start.sh (capture: stubs/printer.bin).
+mkdir -p "$(dirname "$DISK")/SDCard"
+# --- end storage media -------------------------------------------------------------------------------

@@ -85,6 +85,7 @@ namespace RENRIDOR.Tests
                 string logs = app.Logs;
                 Assert.Contains("Running Version: 1.22.00", logs);
                 Assert.Contains("Login: ", logs);
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(app.Disk, "startup", "Programm", "Logs"), "LogFile*.txt"));
                 Assert.True(File.Exists(Path.Combine(app.Disk, "DB", "Backup", "user.db")), logs);
             }
         }

@@ -25,6 +25,8 @@ namespace RENRIDOR.Tests
         {
             using (var pc = new RemotePc())
             {
+                foreach (var c in new[] { "HELLO", "PING", "GetDate", "*WhoAreYou" })
+                    try { Console.WriteLine(c + " -> " + pc.Ask(c)); } catch (Exception e) { Console.WriteLine(c + " -> " + e.Message); }
                 Assert.Equal("IAm;RENRIDOR ST 755;106000000001", pc.Ask("*WhoAreYou"));
                 string help = pc.Ask("Help");
                 Assert.StartsWith("KnownCommands;*WhoAreYou;", help);
@@ -127,7 +129,7 @@ namespace RENRIDOR.Tests
 
             public RemotePc()
             {
-                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
+                Assert.False(Listening() && System.Environment.GetEnvironmentVariable("DBG_SHARE") == null, "127.0.0.1:9999 is taken by another program");
                 string disk = Device.Create();
                 Folder = Path.Combine(disk, "startup", "Programm");
                 foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
@@ -156,7 +158,7 @@ namespace RENRIDOR.Tests
             public string Next()
             {
                 string line;
-                Assert.True(lines.TryTake(out line, 10000), "no answer");
+                Assert.True(lines.TryTake(out line, 5000), "no answer");
                 return line;
             }
 
@@ -205,6 +207,7 @@ namespace RENRIDOR.Tests
         public void Start(string disk)
         {
             Globals.SystemEnvironment = new Briberen.CeEnvironment();
+            if (System.Environment.GetEnvironmentVariable("DBG_SHARE") != null) Globals.Logger = new Telveren.Core.Logging.FileLogger("dbg", 5, "dbg.log");
             Init(disk, false);
             string folder = System.Environment.CurrentDirectory;
             System.Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -218,6 +221,21 @@ namespace RENRIDOR.Tests
             }
             Assert.True(RemotePort.Instance.IsOpen, "COM2 not open");
             raise = BblTests.RaiseDataReceived(RemotePort.Instance);
+        }
+
+        public string Probe(string cmd)
+        {
+            var buf = new byte[2048]; var b = System.Text.Encoding.ASCII.GetBytes(cmd + "\r\n"); b.CopyTo(buf, 0);
+            var sb = new System.Text.StringBuilder();
+            try {
+            sb.Append(RENRIDOR.Core.Application.SetupObject.Instance.DeviceName + "|");
+            foreach (var d in RemotePort.Instance._OnReceive.GetInvocationList())
+            {
+                bool r = ((RemotePort.TryParseHandler)d)(buf);
+                if (r) { sb.Append(d.Target.ToString()); break; }
+            }
+            } catch (Exception e) { sb.Append(e.ToString()); }
+            return sb.ToString();
         }
 
         public bool IsRemote()

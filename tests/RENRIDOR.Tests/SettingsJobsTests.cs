@@ -187,7 +187,7 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Experten-Einstellungen");
                 app.Run.Click("Protokoll");
                 Assert.Equal("LogForm", app.Run.Screen());
-                Assert.Contains("Hauptmenü: Admin", app.Run.Texts());
+                Assert.Contains("Info: Hauptmenü: Admin", app.Run.Texts());
             }
         }
 
@@ -333,6 +333,10 @@ namespace RENRIDOR.Tests
                 Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
                 Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
                 Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
+                string logs = Path.Combine(disk, "startup/Programm/Logs") + "/";
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logs + "UserLogFile.txt"));
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new FileLogger("Filelog", DebugLevel.Debug, logs + "LogFile000001.txt"));
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
                 Globals.SystemEnvironment = new Briberen.CeEnvironment();
                 Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
@@ -352,6 +356,7 @@ namespace RENRIDOR.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     form.Hide();
+                ((AbstractLogger)Globals.Logger).EnableLogFileWriting = false;
                 Application.ExitThread();
             });
         }

@@ -103,6 +103,46 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
+        public void Manual_sequence_from_the_vde_menu_is_assigned_to_a_device_and_saved()
+        {
+            using (var app = new TestJobsApp(true))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Manuelle Prüfung");
+                Assert.Equal("VDEMenu", app.Run.Screen());
+                app.Run.Click("Schutzleiterwiderstand");
+                Assert.Equal("ProcedurePreviewForm", app.Run.Screen());
+                app.Run.Press("startButton_Click");
+                Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
+                Thread.Sleep(2000);
+                app.Run.Press("stopButton_Click");
+                Assert.True(app.Run.WaitScreen("ProcedureResult", 10) == "ProcedureResult", app.Run.Diag());
+                Assert.Contains("Prüfling in Ordnung!", app.Run.Texts());
+                app.Run.Press("backButton_Click");
+                Assert.Equal("VDEMenu", app.Run.WaitScreen("VDEMenu", 10));
+                app.Run.Click("Fertig");
+                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 10));
+
+                // the result belongs to no device yet: saving asks for one
+                app.Run.Press("saveButton_Click");
+                Assert.Contains("Bitte wählen Sie zunächst einen Prüfling.", app.Run.AnswerPopup("OK"));
+                app.Run.Click("Ändern");
+                Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
+                app.Run.Press("selectDeviceByCode");
+                app.Run.Type("4711");
+                Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
+                app.Run.Press("pickDeviceButton_Click");
+                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 10));
+                Assert.Contains("4711", app.Run.Texts());
+                app.Run.Press("saveButton_Click");
+                Assert.Equal("VDEMenu", app.Run.WaitScreen("VDEMenu", 10));
+                Assert.Equal("1|1|1", app.Run.AppSql("select count(*)||'|'||min(success)||'|'||(select count(*) from SqProcedures where procName = 'RPE') from Sequences where deviceId = (select Geraete_Index from Geraete where Geraete_ID = '4711')"));
+                Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), app.Run.AppSql("select Geraete_Pruefdatum from Geraete where Geraete_ID = '4711'"));
+            }
+        }
+
+        [Fact]
         public void Start_without_a_selected_device_does_nothing()
         {
             using (var app = new TestJobsApp(false))
@@ -268,6 +308,7 @@ namespace RENRIDOR.Tests
                 Customer c = Program.AppManager.Create<Customer>();
                 c.Kunden_Name = customer;
                 c.Save();
+                Program.ActiveCustomer = c;
                 Config.SetSetting("LastCustomerIndex", c.Kunden_Index.ToString());
                 if (deviceId != null)
                 {
@@ -365,6 +406,44 @@ namespace RENRIDOR.Tests
             string shown = Invoke(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Where(f => f.Visible)
                 .Select(f => f.Name + ": " + string.Join(", ", All(f).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToArray())).ToArray()));
             return shown + "\n" + Logs();
+        }
+
+        /// <summary>Types the text on the open keyboard and presses OK.</summary>
+        public void Type(string text)
+        {
+            for (int i = 0; i < 50 && Screen() != "KeyboardForm"; i++)
+                Thread.Sleep(100);
+            Invoke(() =>
+            {
+                KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;
+                keyboard.Value = text;
+                PressOn(All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+            });
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Waits for a popup, presses its button with that text; returns what it showed.</summary>
+        public List<string> AnswerPopup(string answer)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                List<string> shown = Invoke(() =>
+                {
+                    Form popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible);
+                    if (popup == null)
+                        return null;
+                    List<string> texts = All(popup).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
+                    PressOn(All(popup).OfType<TelverenButton>().Single(b => b.Text == answer));
+                    return texts;
+                });
+                if (shown != null)
+                {
+                    Thread.Sleep(300);
+                    return shown;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no popup");
         }
 
         public List<string> Texts()

@@ -48,6 +48,9 @@ namespace Telveren.Core.Logging
             {
                 SubLogger[0].directLogger(category, message, type);
                 SubLogger[2].directLogger(category, message, type);
+                // Further loggers (the log view's MemLogger) get every message as well.
+                for (int i = 3; i < SubLogger.Count; i++)
+                    SubLogger[i].directLogger(category, message, type);
             }
         }
 

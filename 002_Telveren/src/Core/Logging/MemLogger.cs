@@ -19,10 +19,11 @@ namespace Telveren.Core.Logging
         }
 
         /// <summary>
-        /// Direct messages are dropped.
+        /// Messages handed on by a ContainerLogger are kept as well.
         /// </summary>
         public override void directLogger(string category, string message, int type)
         {
+            LogMessage(category, message);
         }
 
         protected override void LogMessage(string category, string message)

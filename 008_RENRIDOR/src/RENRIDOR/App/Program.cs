@@ -361,8 +361,6 @@ namespace RENRIDOR.App {
                 //Logger stuff
                 Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
-                // The log view (LogForm) shows the messages kept in memory by this logger.
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
                 var logPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\Logs\";
                 var logFileUser = logPath + "UserLogFile.txt";
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logFileUser));
@@ -468,6 +466,10 @@ namespace RENRIDOR.App {
                 var logFile = logPath + "LogFile" + nextAge.ToString("D6") + ".txt";
                 var logFileD7 = logPath + "LogFile" + (nextAge-7).ToString("D6") + ".txt";
                 ((ContainerLogger)Globals.Logger).SubLogger.Add(new FileLogger("Filelog", DebugLevel.Debug, logFile));
+                // The log view (LogForm) shows the messages kept in memory by this logger. It comes after the
+                // file logger: ContainerLogger hands the queued messages on by position (0 debug output,
+                // 1 user log, 2 file log).
+                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
                 if(File.Exists(logFileD7)) {
                     File.Delete(logFileD7);
                 }

@@ -74,6 +74,7 @@ namespace RENRIDOR.App.Forms {
             new LazyForm(typeof(TestCompletedForm), "Test completed");
             new LazyForm(typeof(VDEMenu), "VDEMenu");
 
+            new LazyForm(typeof(BluetoothForm), "Bluetooth");
             new LazyForm(typeof(BtecSettings), "BtecSettings");
             new LazyForm(typeof(BtecInfoForm), "BtecInfoForm");
             new LazyForm(typeof(BrightnessForm), "Brightness");
@@ -83,6 +84,7 @@ namespace RENRIDOR.App.Forms {
             new LazyForm(typeof(LogForm), "LogForm");
             new LazyForm(typeof(BoardTester), "BoardTester");
             new LazyForm(typeof(MAEV1Updater), "MAEV1Updater");
+            new LazyForm(typeof(SoftwareUpdater), "Updater");
             new LazyForm(typeof(WebUpdate), "WebUpdate");
             new LazyForm(typeof(USBUpdate), "USBUpdate");
             new LazyForm(typeof(EmptyForm), "Empty");

@@ -24,6 +24,7 @@ namespace RENRIDOR.App.Forms.Tests
         private TelverenList resultList;
         private TelverenButtonSmallDark backButton;
         private TelverenButtonSmallDark saveButton;
+        private TelverenButtonSmallDark printButton;
 
         public TestCompletedForm()
         {
@@ -71,6 +72,7 @@ namespace RENRIDOR.App.Forms.Tests
         public override void OnSwitchTo()
         {
             saveButton.Visible = !IsReview;
+            printButton.Visible = BluetoothHelper.Instance.Printer != null;
             BuildList();
             base.OnSwitchTo();
         }
@@ -146,6 +148,56 @@ namespace RENRIDOR.App.Forms.Tests
             }
         }
 
+        /// <summary>
+        /// Druckt das Prüfprotokoll auf dem verbundenen Bluetooth-Drucker (BluetoothHelper.Printer):
+        /// Prüfling, Prüfdatum, nächste Prüfung, jede Messung mit gut/schlecht, das Ergebnis und die
+        /// ID des Prüflings als Barcode.
+        /// </summary>
+        private void printButton_Click(object sender, EventArgs e)
+        {
+            Briberen.Bluetooth.AslPrinter printer = BluetoothHelper.Instance.Printer;
+            if (printer == null || Sequence == null)
+            {
+                InformationPopup.ShowError(Globals.Translator._("Kein Drucker verbunden"));
+                return;
+            }
+            Globals.ShowWait(Globals.Translator._("Drucke..."));
+            try
+            {
+                Device device = Sequence.Device;
+                DateTime? next = NextTestDate;
+                printer.WriteLine(Globals.Translator._(IsReview ? "Letzte Prüfung" : "Test beendet"));
+                printer.SideAlign(Globals.Translator._("Prüfling"), device != null ? device.Geraete_ID : "-");
+                if (device != null && !string.IsNullOrEmpty(device.Geraete_Bezeichnung))
+                    printer.WriteLine(device.Geraete_Bezeichnung);
+                printer.SideAlign(Globals.Translator._("Prüfdatum"), Globals.Translator.FormatDate(Sequence.StartDate));
+                printer.SideAlign(Globals.Translator._("Nächste Prüfung"), next.HasValue ? Globals.Translator.FormatDate(next) : "-");
+                if (IsReview && Sequence.SqProcedures != null)
+                {
+                    foreach (SqProcedure stored in Sequence.SqProcedures)
+                        printer.SideAlign(stored.ProcName, Globals.Translator._(stored.Success ? "gut" : "schlecht"));
+                }
+                else if (Sequence.Procedures != null)
+                {
+                    foreach (Procedure procedure in Sequence.Procedures)
+                        printer.SideAlign(procedure.FormatName(), Globals.Translator._(procedure.IsTestOk ? "gut" : "schlecht"));
+                }
+                printer.WriteLine(Globals.Translator._(IsOk ? "Prüfling in Ordnung!" : "Prüfling fehlerhaft!"));
+                if (device != null && !string.IsNullOrEmpty(device.Geraete_ID))
+                    printer.WriteBarcode(device.Geraete_ID);
+                printer.PrintNewLine();
+            }
+            catch (Exception ex)
+            {
+                Globals.Logger.LogException(ex);
+                InformationPopup.ShowError(Globals.Translator._("Drucken fehlgeschlagen"));
+            }
+            finally
+            {
+                Globals.CloseWait();
+            }
+        }
+
         private void backButton_Click(object sender, EventArgs e)
         {
             if (!IsReview && AutoTest.Current != null && AutoTest.Current.Sequence == Sequence)
@@ -182,6 +234,7 @@ namespace RENRIDOR.App.Forms.Tests
             this.mainPanel.Size = new Size(800, 339);
             this.backButton = CreateFooterButton("backButton", "Zurück", 4, this.backButton_Click);
             this.saveButton = CreateFooterButton("saveButton", "Speichern", 670, this.saveButton_Click);
+            this.printButton = CreateFooterButton("printButton", "Drucken", 546, this.printButton_Click);
             this.footerPanel.Size = new Size(800, 64);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
