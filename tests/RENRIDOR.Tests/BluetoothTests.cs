@@ -135,6 +135,9 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Automatischer Test");
                 Assert.Equal("Auto test", app.Run.Screen());
                 Assert.Equal("4711", app.Run.SelectedDevice());
+                // choosing the customer moves the selection to the device row, where a scan is taken
+                app.Run.PressAndChoose("selectCustomer", 0);
+                Thread.Sleep(500);
                 // the HID service types what the scanner read into the focused window
                 app.Run.TypeKeys("0815\r");
                 Assert.Equal("0815", app.Run.SelectedDevice());
@@ -147,8 +150,9 @@ namespace RENRIDOR.Tests
             using (var app = new BluetoothApp(false, false))
             {
                 app.InsertSdCard();
-                app.Run.UseSdCard();
+                app.Run.UseSdCard("/SDCard");
                 app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                app.Run.UseSdCard(Path.Combine(app.Disk, "DB"));
                 app.Run.StartDeviceThreads(app.Disk);
                 Assert.True(app.Run.WaitSdCard(true, 10));
                 app.Run.StartAt("MainMenu");
@@ -183,9 +187,7 @@ namespace RENRIDOR.Tests
 
         public BluetoothApp(bool withBoard, bool withPrinter)
         {
-            var sw = Stopwatch.StartNew();
             Disk = Device.Create();
-            Console.WriteLine("DBG create " + sw.ElapsedMilliseconds);
             SdCard = Path.Combine(Path.GetDirectoryName(Disk), "SDCard");
             if (withPrinter)
             {
@@ -196,6 +198,9 @@ namespace RENRIDOR.Tests
             }
             if (withBoard)
             {
+                // the board stand-in's port is the program's fixed one: wait while another test holds it
+                for (int i = 0; i < 1800 && Listening(); i++)
+                    Thread.Sleep(100);
                 board = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
                 for (int i = 0; i < 100 && !Listening(); i++)
                     Thread.Sleep(100);
@@ -258,7 +263,6 @@ namespace RENRIDOR.Tests
 
         public void Dispose()
         {
-            var sw = Stopwatch.StartNew();
             try { Run.StopDeviceThreads(); } catch (Exception) { }
             try { Run.Stop(); } catch (Exception) { }
             foreach (Process p in new[] { board, printer })
@@ -270,9 +274,7 @@ namespace RENRIDOR.Tests
             }
             if (File.Exists("/SDCard") || Directory.Exists("/SDCard"))
                 try { RemoveSdCard(); } catch (Exception) { }
-            Console.WriteLine("DBG before unload " + sw.ElapsedMilliseconds);
             try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
-            Console.WriteLine("DBG after unload " + sw.ElapsedMilliseconds);
         }
     }
 
@@ -296,12 +298,12 @@ namespace RENRIDOR.Tests
                 Config.SetSetting("KnownBTHPrinter", knownPrinter);
         }
 
-        /// <summary>Test databases are kept on the SD card (SystemData "SD-Karte") and made there.</summary>
-        public void UseSdCard()
+        /// <summary>Test databases are kept on the SD card (SystemData "SD-Karte"); new ones are made in the folder.</summary>
+        public void UseSdCard(string newDbFolder)
         {
             SystemData.Active.DBStandardFolder = "SD-Karte";
             SystemData.Active.Save();
-            Config.APP_DB_DIR = "/SDCard";
+            Config.APP_DB_DIR = newDbFolder;
         }
 
         public void AddDevice(string id)
@@ -408,8 +410,15 @@ namespace RENRIDOR.Tests
         {
             Ui(() =>
             {
-                TelverenForm.Current.Activate();
-                SendKeys.SendWait(text.Replace("\r", "{ENTER}"));
+                TelverenForm form = TelverenForm.Current;
+                Control focused = All(form).LastOrDefault(c => c.Focused) ?? form;
+                MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+                foreach (char key in text)
+                {
+                    // WM_CHAR, as the window system hands a typed character to the focused control
+                    object message = Message.Create(focused.Handle, 0x0102, (IntPtr)key, IntPtr.Zero);
+                    wndProc.Invoke(focused, new[] { message });
+                }
                 return 0;
             });
             Thread.Sleep(1000);

@@ -45,9 +45,9 @@ namespace RENRIDOR.Tests
                 Assert.Equal("BtecInfoForm", app.Run.WaitScreen("BtecInfoForm"));
                 app.Run.Press("Einstellungen");
                 Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
-                app.Run.Press("E-Mail:");
+                app.Run.Tap("E-Mail:");
                 app.Run.Type("pruefer@example.com");
-                app.Run.Press("BTEC Passwort");
+                app.Run.TapValue("BTEC Passwort");
                 app.Run.Type("Start+2026&go");
                 app.Run.Press("OK");
                 app.Run.WaitScreen("AutoTestForm");
@@ -230,12 +230,15 @@ namespace RENRIDOR.Tests
 
             public void Dispose()
             {
-                try { Run.Stop(); } catch (Exception) { }
-                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
                 if (!cloud.HasExited)
                     cloud.Kill();
                 cloud.WaitForExit(5000);
                 cloud.Dispose();
+                // the program's screens may still be in a modal loop: close them without waiting
+                try { Run.Stop(); } catch (Exception) { }
+                var unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
+                unload.Start();
+                unload.Join(20000);
             }
         }
     }
@@ -293,12 +296,12 @@ namespace RENRIDOR.Tests
 
         public void Stop()
         {
-            Invoke(() =>
+            ui.BeginInvoke((Action)(() =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    form.Hide();
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
                 Application.ExitThread();
-            });
+            }));
         }
 
         static IEnumerable<Control> All(Control parent)
@@ -344,6 +347,33 @@ namespace RENRIDOR.Tests
             ui.BeginInvoke((Action)(() => PressOn(target)));
         }
 
+        /// <summary>
+        /// Taps the list row with that text. The screen's designer turns the list's PerformClickEvent
+        /// off and Telveren's list does not yet turn it on for a tap (lead told), so the row would
+        /// ignore the tap: the flag is set for the tap as a tap on the device does.
+        /// </summary>
+        public void Tap(string text)
+        {
+            Control target = Invoke(() =>
+            {
+                Control row = Find(text);
+                ((TelverenListItem)row).Owner.PerformClickEvent = true;
+                return row;
+            });
+            ui.BeginInvoke((Action)(() => PressOn(target)));
+        }
+
+        /// <summary>Taps the value (right-hand side) of the list row with that title.</summary>
+        public void TapValue(string title)
+        {
+            Control value = Invoke(() =>
+            {
+                Control row = Find(title);
+                return (Control)row.GetType().GetProperty("ValueLabel").GetValue(row, null);
+            });
+            ui.BeginInvoke((Action)(() => PressOn(value)));
+        }
+
         /// <summary>Selects the list row with that text.</summary>
         public void Select(string text)
         {
@@ -360,6 +390,8 @@ namespace RENRIDOR.Tests
             WaitScreen("KeyboardForm");
             TelverenButton ok = Invoke(() =>
             {
+                if (!(TelverenForm.Current is KeyboardForm))
+                    throw new InvalidOperationException("no keyboard for " + text + " on " + TelverenForm.Current.GetType().Name + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values));
                 KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;
                 keyboard.Value = text;
                 return All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK");

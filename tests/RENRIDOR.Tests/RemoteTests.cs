@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using RENRIDOR.Core.Application.Hardware;
@@ -25,8 +24,6 @@ namespace RENRIDOR.Tests
         {
             using (var pc = new RemotePc())
             {
-                foreach (var c in new[] { "HELLO", "PING", "GetDate", "*WhoAreYou" })
-                    try { Console.WriteLine(c + " -> " + pc.Ask(c)); } catch (Exception e) { Console.WriteLine(c + " -> " + e.Message); }
                 Assert.Equal("IAm;RENRIDOR ST 755;106000000001", pc.Ask("*WhoAreYou"));
                 string help = pc.Ask("Help");
                 Assert.StartsWith("KnownCommands;*WhoAreYou;", help);
@@ -97,8 +94,9 @@ namespace RENRIDOR.Tests
         {
             using (var pc = new RemotePc())
             {
+                pc.Send("HELLO");
                 var watch = Stopwatch.StartNew();
-                Assert.Equal("ERROR: unknown command", pc.Ask("HELLO"));
+                Assert.Equal("ERROR: unknown command", pc.Next());
                 Assert.True(watch.ElapsedMilliseconds >= 300, "after " + watch.ElapsedMilliseconds + " ms");
             }
         }
@@ -109,6 +107,10 @@ namespace RENRIDOR.Tests
             using (var pc = new RemotePc())
             {
                 Assert.StartsWith("ERROR: Invalid serial number: Serial=107000000000", pc.Ask("SetSerialNumber;Serial=107000000000"));
+                // the message's parse fails: reported as a command it was unable to set
+                while (!pc.Next().StartsWith("ERROR:  Unable to set SetSerialNumber."))
+                {
+                }
                 Assert.Equal("IAm;RENRIDOR ST 755;106000000001", pc.Ask("*WhoAreYou"));
                 Assert.Contains("seriennummer = 106000000001", File.ReadAllText(Path.Combine(pc.Folder, "setup.ini")));
             }
@@ -126,10 +128,11 @@ namespace RENRIDOR.Tests
             readonly Process pc;
             readonly AppDomain domain;
             readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+            int answered;
 
             public RemotePc()
             {
-                Assert.False(Listening() && System.Environment.GetEnvironmentVariable("DBG_SHARE") == null, "127.0.0.1:9999 is taken by another program");
+                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
                 string disk = Device.Create();
                 Folder = Path.Combine(disk, "startup", "Programm");
                 foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
@@ -147,18 +150,30 @@ namespace RENRIDOR.Tests
                 Runner.Start(disk);
             }
 
-            /// <summary>Sends a command line and returns the first answer line.</summary>
+            /// <summary>
+            /// Sends a command line and returns the first answer line. A PC on the 9600 baud line has
+            /// an answer only after its transmission (10 bits a byte); the pseudo-terminal hands it
+            /// over at once, so the PC waits that long before its next command, as the program drops
+            /// what comes in while it is still sending (RemotePort.Write, then ClearRecvBuffer).
+            /// </summary>
             public string Ask(string command)
             {
+                Send(command);
+                return Next();
+            }
+
+            public void Send(string command)
+            {
+                Thread.Sleep(50 + answered * 10 * 1000 / RemotePort.BAUD_RATE);
                 pc.StandardInput.Write(command + "\n");
                 pc.StandardInput.Flush();
-                return Next();
             }
 
             public string Next()
             {
                 string line;
-                Assert.True(lines.TryTake(out line, 5000), "no answer");
+                Assert.True(lines.TryTake(out line, 10000), "no answer");
+                answered = line.Length + 2;
                 return line;
             }
 
@@ -207,7 +222,6 @@ namespace RENRIDOR.Tests
         public void Start(string disk)
         {
             Globals.SystemEnvironment = new Briberen.CeEnvironment();
-            if (System.Environment.GetEnvironmentVariable("DBG_SHARE") != null) Globals.Logger = new Telveren.Core.Logging.FileLogger("dbg", 5, "dbg.log");
             Init(disk, false);
             string folder = System.Environment.CurrentDirectory;
             System.Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -221,21 +235,6 @@ namespace RENRIDOR.Tests
             }
             Assert.True(RemotePort.Instance.IsOpen, "COM2 not open");
             raise = BblTests.RaiseDataReceived(RemotePort.Instance);
-        }
-
-        public string Probe(string cmd)
-        {
-            var buf = new byte[2048]; var b = System.Text.Encoding.ASCII.GetBytes(cmd + "\r\n"); b.CopyTo(buf, 0);
-            var sb = new System.Text.StringBuilder();
-            try {
-            sb.Append(RENRIDOR.Core.Application.SetupObject.Instance.DeviceName + "|");
-            foreach (var d in RemotePort.Instance._OnReceive.GetInvocationList())
-            {
-                bool r = ((RemotePort.TryParseHandler)d)(buf);
-                if (r) { sb.Append(d.Target.ToString()); break; }
-            }
-            } catch (Exception e) { sb.Append(e.ToString()); }
-            return sb.ToString();
         }
 
         public bool IsRemote()

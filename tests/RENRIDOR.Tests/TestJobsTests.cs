@@ -174,8 +174,8 @@ namespace RENRIDOR.Tests
             config = File.ReadAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"));
             if (board)
             {
-                if (System.Environment.GetEnvironmentVariable("DEVRUN") == null) Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
-                if (!Listening()) sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
+                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
+                sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
                 for (int i = 0; i < 100 && !Listening(); i++)
                     Thread.Sleep(100);
                 Assert.True(Listening(), "the board stand-in did not start");
@@ -218,7 +218,8 @@ namespace RENRIDOR.Tests
             try { Run.Stop(); } catch (Exception) { }
             if (sim != null)
             {
-                sim.Kill();
+                if (!sim.HasExited)
+                    sim.Kill();
                 sim.WaitForExit(5000);
                 sim.Dispose();
             }
@@ -481,11 +482,13 @@ namespace RENRIDOR.Tests
         {
             T result = default(T);
             Exception error = null;
-            ui.Invoke((Action)(() =>
+            IAsyncResult call = ui.BeginInvoke((Action)(() =>
             {
                 try { result = function(); }
                 catch (Exception ex) { error = ex; }
             }));
+            if (!call.AsyncWaitHandle.WaitOne(60000))
+                throw new TimeoutException("the UI thread is blocked on " + TelverenForm.Current.Ident);
             if (error != null)
                 throw new Exception("on the UI thread: " + error);
             return result;

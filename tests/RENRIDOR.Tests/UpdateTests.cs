@@ -81,10 +81,10 @@ namespace RENRIDOR.Tests
                 app.Run.StartAt("MainMenu");
                 app.Run.Click("Einstellungen");
                 app.Run.Click("LAN");
-                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"));
+                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"), string.Join("\n", app.Run.Texts()) + string.Join("\n", app.Run.Logs()));
                 app.Run.Click("Zurück");
                 app.Run.Click("WLAN");
-                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"));
+                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"), string.Join("\n", app.Run.Texts()) + string.Join("\n", app.Run.Logs()));
                 string log = File.ReadAllText(Path.Combine(app.Disk, "stubs/cloud/requests.log"));
                 Assert.Equal(2, log.Split('\n').Count(l => l.Contains(" HEAD /updates/ ") && l.EndsWith(" 200")));
             }
@@ -372,6 +372,11 @@ namespace RENRIDOR.Tests
             ui.BeginInvoke((Action)(() => Press(text)));
             if (AnswerPopup("Möchten Sie das Update", answer) == null)
                 throw new TimeoutException("no question after '" + text + "'");
+        }
+
+        public List<string> Logs()
+        {
+            return Invoke(() => ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values.ToList());
         }
 
         public bool WaitForRow(string title, string value)

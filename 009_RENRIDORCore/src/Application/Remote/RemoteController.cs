@@ -347,7 +347,7 @@ namespace RENRIDOR.Core.Application.Remote
         {
             if (target == null)
                 throw new ArgumentException("No threshold list for " + name + ".");
-            PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.IgnoreCase);
+            PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy | BindingFlags.IgnoreCase);
             if (property == null || !property.CanWrite)
                 throw new ArgumentException("Unknown setting " + name + ".");
             Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
