@@ -45,7 +45,7 @@ namespace RENRIDOR.Tests
                 Assert.Equal("BtecInfoForm", app.Run.WaitScreen("BtecInfoForm"));
                 app.Run.Press("Einstellungen");
                 Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
-                app.Run.Tap("E-Mail:");
+                app.Run.Press("E-Mail:");
                 app.Run.Type("pruefer@example.com");
                 app.Run.TapValue("BTEC Passwort");
                 app.Run.Type("Start+2026&go");
@@ -344,22 +344,6 @@ namespace RENRIDOR.Tests
         public void Press(string text)
         {
             Control target = Invoke(() => Find(text));
-            ui.BeginInvoke((Action)(() => PressOn(target)));
-        }
-
-        /// <summary>
-        /// Taps the list row with that text. The screen's designer turns the list's PerformClickEvent
-        /// off and Telveren's list does not yet turn it on for a tap (lead told), so the row would
-        /// ignore the tap: the flag is set for the tap as a tap on the device does.
-        /// </summary>
-        public void Tap(string text)
-        {
-            Control target = Invoke(() =>
-            {
-                Control row = Find(text);
-                ((TelverenListItem)row).Owner.PerformClickEvent = true;
-                return row;
-            });
             ui.BeginInvoke((Action)(() => PressOn(target)));
         }
 

@@ -410,10 +410,9 @@ namespace RENRIDOR.Tests
             Control label = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenLabel && c.Text == text);
             if (label == null)
                 throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current)));
-            Control item = label;
-            while (item != null && !(item is TelverenListItem))
-                item = item.Parent;
-            return item ?? label;
+            // a text row reacts on its value, the other rows on their labels
+            var text = label.Parent as RENRIDOR.Core.Gui.Controls.TelverenListText;
+            return text != null ? text.ValueLabel : label;
         }
 
         static List<string> Texts(Control form)
@@ -431,8 +430,10 @@ namespace RENRIDOR.Tests
         {
             Invoke(() =>
             {
-                TelverenListItem item = (TelverenListItem)Find(text);
-                item.Owner.SelectedItem = item;
+                Control item = Find(text);
+                while (!(item is TelverenListItem))
+                    item = item.Parent;
+                ((TelverenListItem)item).Owner.SelectedItem = (TelverenListItem)item;
             });
         }
 
@@ -446,7 +447,10 @@ namespace RENRIDOR.Tests
         {
             Invoke(() =>
             {
-                KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;
+                KeyboardForm keyboard = TelverenForm.Current as KeyboardForm;
+                if (keyboard == null)
+                    throw new InvalidOperationException("typing " + text + ": no keyboard but " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current))
+                        + " log: " + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values.Reverse().Take(3)));
                 keyboard.Value = text;
                 PressOn(All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK"));
             });

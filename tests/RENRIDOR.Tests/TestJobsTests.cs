@@ -488,7 +488,9 @@ namespace RENRIDOR.Tests
                 catch (Exception ex) { error = ex; }
             }));
             if (!call.AsyncWaitHandle.WaitOne(60000))
-                throw new TimeoutException("the UI thread is blocked on " + TelverenForm.Current.Ident);
+                throw new TimeoutException("the UI thread is blocked on " + TelverenForm.Current.Ident + ": "
+                    + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.Name + " " + string.Join(", ", All(f).Select(c => c.Text).ToArray())).ToArray())
+                    + "\n" + Logs());
             if (error != null)
                 throw new Exception("on the UI thread: " + error);
             return result;

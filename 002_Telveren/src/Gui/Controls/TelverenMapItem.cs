@@ -147,7 +147,7 @@ namespace Telveren.Gui.Controls
 
         private void ItemClickEvent(object sender, EventArgs e)
         {
-            if (Owner != null && (!Owner.PerformClickEvent || Owner.ReadOnly || Owner.Dragged))
+            if (Owner != null && (Owner.ReadOnly || Owner.Dragged))
             {
                 return;
             }

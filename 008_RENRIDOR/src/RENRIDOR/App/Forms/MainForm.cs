@@ -73,6 +73,7 @@ namespace RENRIDOR.App.Forms {
             new LazyForm(typeof(ProcedureResultForm), "ProcedureResult");
             new LazyForm(typeof(TestCompletedForm), "Test completed");
             new LazyForm(typeof(VDEMenu), "VDEMenu");
+            new LazyForm(typeof(Tests.EV.EVMenuForm), "EVMenu");
 
             new LazyForm(typeof(BluetoothForm), "Bluetooth");
             new LazyForm(typeof(BtecSettings), "BtecSettings");

@@ -23,17 +23,11 @@ namespace RENRIDOR.App.Forms.Setup
         public SetupForm2()
         {
             InitializeComponent();
-        }
-
-        public override void OnSwitchTo()
-        {
             telverenList.PersistentObject = SetupObject;
-            telverenList.Clear();
             telverenList.MapTextBox("Seriennummer", "Seriennummer:", null, false, null, new SerialnumberMask());
             telverenList.AddSpacer(true);
             telverenList.MapTextBox("Nennkapazität", "Nennkapazität (mAh):");
             telverenList.AddSpacer(true);
-            base.OnSwitchTo();
         }
 
         private void saveButton_Click(object sender, EventArgs e)

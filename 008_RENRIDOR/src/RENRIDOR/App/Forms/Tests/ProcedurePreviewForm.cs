@@ -56,7 +56,9 @@ namespace RENRIDOR.App.Forms.Tests
         {
             try
             {
-                Procedure procedure = Program.ActiveTest.Procedure;
+                // Die EV-Betriebsarten (EVMenu, 36 bis 41) misst die EV-Prüfung ihres Elternschritts.
+                TestProcedure parent = Program.ActiveTest.Parent;
+                Procedure procedure = (parent != null && parent.Id == TestProcedure.EVProcedure ? parent : Program.ActiveTest).Procedure;
                 procedure.Sequence = Sequence;
                 procedure.TestProcedure = Program.ActiveTest;
                 procedure.Executed = false;

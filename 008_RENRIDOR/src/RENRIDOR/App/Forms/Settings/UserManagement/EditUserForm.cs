@@ -21,6 +21,7 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
         private TelverenList telverenList;
         private TelverenButtonSmallDark saveButton;
         private TelverenButtonSmallDark backButton;
+        private TelverenListText passwordItem;
 
         public EditUserForm()
         {
@@ -33,7 +34,20 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
         public User User
         {
             get { return (User)telverenList.PersistentObject; }
-            set { telverenList.PersistentObject = value; }
+            set
+            {
+                telverenList.PersistentObject = value;
+                telverenList.Clear();
+                telverenList.MapTextBox("Username", "Benutzername:");
+                telverenList.AddSpacer(true);
+                passwordItem = new TelverenListText(telverenList, "Passwort", "", passwordButton_Click, true);
+                telverenList.AddItem(passwordItem, true);
+                telverenList.AddSpacer(true);
+                telverenList.MapComboBox<Language>("Language", "Sprache", Globals.DataManager.GetAll<Language>(), false, false);
+                telverenList.AddSpacer(true);
+                telverenList.MapComboBox<Role>("Role", "Rolle", Role.AllVisible, false, true);
+                telverenList.AddSpacer(true);
+            }
         }
 
         public override void OnSwitchTo()
@@ -44,17 +58,10 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
 
         public override void Refresh()
         {
-            telverenList.Clear();
-            telverenList.MapTextBox("Username", "Benutzername:");
-            telverenList.AddSpacer(true);
             // Das Passwort wird nie angezeigt, nur ob eines vergeben ist.
-            telverenList.AddItem(new TelverenListText(telverenList, "Passwort",
-                User != null && !string.IsNullOrEmpty(User.password) ? "*********" : "", passwordButton_Click, true), true);
-            telverenList.AddSpacer(true);
-            telverenList.MapComboBox<Language>("Language", "Sprache", Globals.DataManager.GetAll<Language>(), false, false);
-            telverenList.AddSpacer(true);
-            telverenList.MapComboBox<Role>("Role", "Rolle", Role.AllVisible, false, true);
-            telverenList.AddSpacer(true);
+            if (passwordItem != null)
+                passwordItem.Text = User != null && !string.IsNullOrEmpty(User.password) ? "*********" : "";
+            telverenList.FullRefresh();
             base.Refresh();
         }
 
