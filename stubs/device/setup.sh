@@ -158,3 +158,17 @@ done
 # Bluetooth printer's port COM7 is started with stubs/asl-printer/start.sh (capture: stubs/printer.bin).
 mkdir -p "$(dirname "$DISK")/SDCard"
 # --- end storage media -------------------------------------------------------------------------------
+
+# --- Battery server (issue 15) ---------------------------------------------------------------------
+# The program starts the battery server as /FFSDISK/startup/Programm/ST755BatteryApp.exe (the name its
+# start kills old copies by, Program.cs) and asks it on 127.0.0.1:9998; the built RENRIDOR.BatteryApp.exe
+# is installed there under that name, with its libraries when the program's are not there yet. It reads
+# the fuel gauge in /FFSDISK/stubs/I2C2.txt and the mains line in /FFSDISK/stubs/DIO1.txt.
+BATDIR="$(ls -td "$ROOT"/004_RENRIDOR/src/RENRIDOR_Cloud_Test/bin/*/ 2>/dev/null | head -n 1)"
+if [ ! -f "$BATDIR/RENRIDOR.BatteryApp.exe" ]; then
+    dotnet build -nologo -v q "$ROOT/004_RENRIDOR/src/RENRIDOR_Cloud_Test/RENRIDOR.BatteryApp.csproj" >&2
+    BATDIR="$ROOT/004_RENRIDOR/src/RENRIDOR_Cloud_Test/bin/Debug/"
+fi
+cp -rn "$BATDIR/." "$PROG/"
+install -m 755 "$BATDIR/RENRIDOR.BatteryApp.exe" "$PROG/ST755BatteryApp.exe"
+# --- end battery server ------------------------------------------------------------------------------

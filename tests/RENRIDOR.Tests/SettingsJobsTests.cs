@@ -185,6 +185,7 @@ namespace RENRIDOR.Tests
             {
                 app.Run.StartAt("MainMenu", 1);
                 app.Run.Click("Experten-Einstellungen");
+                Thread.Sleep(1000); // the log queue is written every 100 ms
                 app.Run.Click("Protokoll");
                 Assert.Equal("LogForm", app.Run.Screen());
                 Assert.Contains("Info: Hauptmenü: Admin", app.Run.Texts());
@@ -203,7 +204,7 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Reset");
                 app.Run.Click("Testen");
                 Assert.Null(app.Run.OpenPopup(2000));
-                Assert.Contains("< 7E-", File.ReadAllText(app.Log));
+                Assert.Contains("SYSTEM_RESET: defaults restored", File.ReadAllText(app.Log));
                 Assert.DoesNotContain(app.Run.Errors(), l => l.Contains("Falscher RPE Wert"));
             }
         }
@@ -213,13 +214,13 @@ namespace RENRIDOR.Tests
         {
             using (var app = new App(true, "firstRun = true"))
             {
-                Assert.Equal("Setup1", app.Run.StartMainForm());
+                Assert.Equal("SetupForm1", app.Run.StartMainForm());
                 app.Run.Click("Weiter");
                 Assert.Equal("Setup2", app.Run.Screen());
                 app.Run.Click("Seriennummer:");
                 app.Run.Type("106000000042");
                 app.Run.Click("Fertig");
-                Assert.Equal("Login", app.Run.Screen());
+                Assert.Equal("LoginForm", app.Run.ScreenName());
                 string ini = File.ReadAllText(Path.Combine(app.Disk, "startup/Programm/setup.ini"));
                 Assert.Contains("firstRun = false", ini);
                 Assert.Contains("seriennummer = 106000000042", ini);
@@ -232,7 +233,7 @@ namespace RENRIDOR.Tests
         {
             using (var app = new App(true, "firstRun = true"))
             {
-                Assert.Equal("Setup1", app.Run.StartMainForm());
+                Assert.Equal("SetupForm1", app.Run.StartMainForm());
                 app.Run.Click("Weiter");
                 app.Run.Click("Seriennummer:");
                 app.Run.Type("10600");
@@ -267,8 +268,11 @@ namespace RENRIDOR.Tests
                         Thread.Sleep(100);
                     Assert.True(Listening(), "the board stand-in did not start");
                 }
-                domain = AppDomain.CreateDomain("settings", null, AppDomain.CurrentDomain.SetupInformation);
-                Run = (SettingsRunner)domain.CreateInstanceAndUnwrap(typeof(SettingsRunner).Assembly.FullName, typeof(SettingsRunner).FullName);
+                // the program's folder on the device is the domain's base, as for the installed program
+                // (setup.ini is read beside RENRIDOR.Core.dll)
+                var setup = new AppDomainSetup { ApplicationBase = Path.Combine(Disk, "startup/Programm") };
+                domain = AppDomain.CreateDomain("settings", null, setup);
+                Run = (SettingsRunner)domain.CreateInstanceFromAndUnwrap(typeof(SettingsRunner).Assembly.Location, typeof(SettingsRunner).FullName);
                 Run.Init(Disk, board);
             }
 
@@ -377,12 +381,18 @@ namespace RENRIDOR.Tests
             Invoke(() => new MainForm().Show());
             for (int i = 0; i < 50 && (TelverenForm.Current == null || TelverenForm.Current is MainForm); i++)
                 Thread.Sleep(100);
-            return Screen();
+            return Invoke(() => TelverenForm.Current.Name);
         }
 
         public string Screen()
         {
             return Invoke(() => TelverenForm.Current.Ident);
+        }
+
+        /// <summary>The current screen's name (SetupForm1 carries the login's ident).</summary>
+        public string ScreenName()
+        {
+            return Invoke(() => TelverenForm.Current.Name);
         }
 
         static IEnumerable<Control> All(Control parent)
@@ -411,8 +421,8 @@ namespace RENRIDOR.Tests
             if (label == null)
                 throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current)));
             // a text row reacts on its value, the other rows on their labels
-            var text = label.Parent as RENRIDOR.Core.Gui.Controls.TelverenListText;
-            return text != null ? text.ValueLabel : label;
+            var row = label.Parent as RENRIDOR.Core.Gui.Controls.TelverenListText;
+            return row != null ? row.ValueLabel : label;
         }
 
         static List<string> Texts(Control form)

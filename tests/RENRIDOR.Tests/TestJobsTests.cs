@@ -129,6 +129,7 @@ namespace RENRIDOR.Tests
                 Assert.Contains("Bitte wählen Sie zunächst einen Prüfling.", app.Run.AnswerPopup("OK"));
                 app.Run.Click("Ändern");
                 Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
+                app.Run.PressAndChoose("selectCustomer", 0);
                 app.Run.Press("selectDeviceByCode");
                 app.Run.Type("4711");
                 Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
@@ -356,10 +357,11 @@ namespace RENRIDOR.Tests
                 .Invoke(control, new object[] { EventArgs.Empty });
         }
 
-        /// <summary>Presses the visible button with that text on the current screen.</summary>
+        /// <summary>Presses the visible button (or else the label) with that text on the current screen.</summary>
         public void Click(string text)
         {
-            Invoke(() => PressOn(All(TelverenForm.Current).First(c => c is TelverenButton && c.Text == text && c.Visible)));
+            Invoke(() => PressOn(All(TelverenForm.Current).Where(c => c is TelverenButton && c.Text == text && c.Visible)
+                .Concat(All(TelverenForm.Current).Where(c => c is TelverenLabel && c.Text == text)).First()));
         }
 
         /// <summary>
@@ -412,8 +414,10 @@ namespace RENRIDOR.Tests
         /// <summary>Types the text on the open keyboard and presses OK.</summary>
         public void Type(string text)
         {
-            for (int i = 0; i < 50 && Screen() != "KeyboardForm"; i++)
+            for (int i = 0; i < 50 && !Invoke(() => TelverenForm.Current is KeyboardForm); i++)
                 Thread.Sleep(100);
+            if (!Invoke(() => TelverenForm.Current is KeyboardForm))
+                throw new InvalidOperationException("no keyboard: " + Diag());
             Invoke(() =>
             {
                 KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;

@@ -80,11 +80,11 @@ namespace RENRIDOR.Tests
             {
                 app.Run.StartAt("MainMenu");
                 app.Run.Click("Einstellungen");
-                app.Run.Click(System.Environment.GetEnvironmentVariable("FIRSTPAGE") ?? "LAN");
-                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"), app.Run.Screen() + DateTime.Now + string.Join("\n", app.Run.Texts()) + string.Join("\n", app.Run.Logs()));
-                app.Run.Click("Zurück");
                 app.Run.Click("WLAN");
-                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"), app.Run.Screen() + DateTime.Now + string.Join("\n", app.Run.Texts()) + string.Join("\n", app.Run.Logs()));
+                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"));
+                app.Run.Click("Zurück");
+                app.Run.Click("LAN");
+                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Ja"));
                 string log = File.ReadAllText(Path.Combine(app.Disk, "stubs/cloud/requests.log"));
                 Assert.Equal(2, log.Split('\n').Count(l => l.Contains(" HEAD /updates/ ") && l.EndsWith(" 200")));
             }
@@ -374,14 +374,9 @@ namespace RENRIDOR.Tests
                 throw new TimeoutException("no question after '" + text + "'");
         }
 
-        public List<string> Logs()
-        {
-            return Invoke(() => ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values.ToList());
-        }
-
         public bool WaitForRow(string title, string value)
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 100; i++)
             {
                 bool filled = Invoke(() => All(TelverenForm.Current).OfType<TelverenListGridLabels>()
                     .Any(r => r.Labels.Count > 1 && r.Labels[0].Text == title && r.Labels[1].Text == value));

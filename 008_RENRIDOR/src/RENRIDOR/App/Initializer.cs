@@ -18,6 +18,8 @@ namespace RENRIDOR.App {
             // Fernsteuerung über die serielle Schnittstelle (COM2).
             RENRIDOR.Core.Application.Remote.RemoteController.Instance.Start();
             StartDeviceThreads();
+            // Akkuanzeige in der Kopfzeile (Akku-Programm auf TCP 9998).
+            BatteryThread.Start();
             Globals.initializationDone = true;
         }
 

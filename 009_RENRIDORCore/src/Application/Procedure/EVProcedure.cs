@@ -238,6 +238,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 new ProcedureValue<float> (0.0f, "gw_EV_MinTimeModeA"),
                 new ProcedureValue<float> (0.0f, "gw_EV_MinTimeModeB")
             };
+            MeasuredValuesEV.AddRange(ProcedureValueAlias.Maev1TestPlanValues(MeasuredValuesEV));
 
             // The Mode2 PP-PE pair reads the same value, limits and status bit 1 as the Mode3 car
             // pair. They are separate objects so that the Mode2 lists do not share entries with

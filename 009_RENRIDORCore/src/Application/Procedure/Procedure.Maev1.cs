@@ -33,7 +33,13 @@ namespace RENRIDOR.Core.Application.Procedure
 
         public bool Maev1Active { get; set; }
         public bool Maev1StopAllSequences { get; set; }
-        public bool Maev1WaitForMeasureRunning { get; set; }
+        /// <summary>
+        /// True while the measurement runs (started, not paused): the test plan waits for it.
+        /// </summary>
+        public bool Maev1WaitForMeasureRunning
+        {
+            get { return State.CurrentState == ProcedureState.State.STARTED; }
+        }
         public static bool Maev1Reset { get; set; }
         public static bool Maev1TestPlanSeqRunning { get; set; }
         public static bool Maev1TestPlanSeqDone { get; set; }

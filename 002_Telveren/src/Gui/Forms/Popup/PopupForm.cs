@@ -118,11 +118,19 @@ namespace Telveren.Gui.Forms.Popup
             {
                 using (PopupForm popup = new PopupForm(kind, title, message, buttonTexts))
                 {
+                    // Waits like ShowDialog, but leaves the screens enabled: Mono repaints a form that
+                    // is enabled again with Refresh(), which the screens override to rebuild their
+                    // lists (a list's selection would be gone once the popup is answered).
                     Form owner = UiThread.Owner;
                     if (owner != null)
-                        popup.ShowDialog(owner);
+                        popup.Show(owner);
                     else
-                        popup.ShowDialog();
+                        popup.Show();
+                    while (!popup.IsDisposed && popup.Visible)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
                     return popup.Answer;
                 }
             });

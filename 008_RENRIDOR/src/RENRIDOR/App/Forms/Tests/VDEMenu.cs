@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using RENRIDOR.Core.Model.Admin;
 using RENRIDOR.Core.Model.App;
+using RENRIDOR.Core.Model.UserDB;
 using Telveren;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
@@ -51,6 +52,9 @@ namespace RENRIDOR.App.Forms.Tests
                 Program.ActiveSequence = Sequence.Create(RuleSet.VDE_0701_0702_ID);
             if (Sequence.ProtectionClass == null)
                 Sequence.ProtectionClass = ProtectionClass.SK_1;
+            // Eine manuelle Prüfung hat keine Sichtprüfung.
+            if (Sequence.ViewTest == null)
+                Sequence.ViewTest = new Dictionary<ViewQuestion, ViewQuestionAnswer>();
             Text = Sequence.RuleSet != null ? Sequence.RuleSet.Name : "";
             HeaderSubImage = Sequence.SubImage;
             int[] steps = Sequence.RuleSet != null && Sequence.RuleSet.IsVDE_0751 ? Steps0751

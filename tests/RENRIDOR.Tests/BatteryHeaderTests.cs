@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using RENRIDOR.App;
+using RENRIDOR.Core.Application;
+using Telveren.Gui.Forms;
+using Xunit;
+
+namespace RENRIDOR.Tests
+{
+    /// <summary>
+    /// The tester's header shows the charge: the start code's battery thread (BatteryThread.Start, as
+    /// Initializer.InitDevice calls it) starts the battery server that the stand-in device holds as
+    /// /FFSDISK/startup/Programm/ST755BatteryApp.exe, asks it on 127.0.0.1:9998 and shows the charge on
+    /// the current screen. The program's side runs in its own application domain (TestJobsRunner).
+    /// </summary>
+    public class BatteryHeaderTests
+    {
+        [Fact]
+        public void The_current_screens_header_shows_the_simulated_chips_charge()
+        {
+            string disk = Device.Create();
+            AppDomain domain = AppDomain.CreateDomain("battery", null, AppDomain.CurrentDomain.SetupInformation);
+            var run = (BatteryRunner)domain.CreateInstanceAndUnwrap(typeof(BatteryRunner).Assembly.FullName, typeof(BatteryRunner).FullName);
+            try
+            {
+                run.Init(disk, false);
+                run.StartBatteryThread();
+                run.StartAt("SettingsMenu");
+
+                // state of charge of the simulated STC3115: registers 02/03 in 1/512 %
+                Func<double> charge = () =>
+                {
+                    string[] regs = File.ReadAllLines(Path.Combine(disk, "stubs", "I2C2.txt"));
+                    Func<string, int> reg = a => int.Parse(regs.Single(l => l.StartsWith(a + "=")).Substring(3), NumberStyles.HexNumber);
+                    return (reg("02") | reg("03") << 8) / 512.0;
+                };
+                Func<string, bool> shows = text => text != null && text.EndsWith("%") && Math.Abs(double.Parse(text.TrimEnd('%')) - charge()) < 1;
+                string label = run.Header()[0];
+                for (int i = 0; i < 600 && !shows(label); i++)
+                {
+                    Thread.Sleep(100);
+                    label = run.Header()[0];
+                }
+                Assert.True(shows(label), "header: '" + label + "', chip: " + charge() + " %\n" + run.Logs());
+                Assert.True(charge() > 0);
+                Assert.Equal("Resources.Icons.statusBattery.png", run.Header()[1]);
+            }
+            finally
+            {
+                try { run.Stop(); } catch (Exception) { }
+                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                foreach (Process server in Started("ST755BatteryApp.exe"))
+                {
+                    server.Kill();
+                    server.WaitForExit(5000);
+                    server.Dispose();
+                }
+            }
+        }
+
+        /// <summary>The processes of that program this test process started.</summary>
+        static Process[] Started(string program)
+        {
+            string self = Process.GetCurrentProcess().Id.ToString();
+            return Directory.GetDirectories("/proc").Where(dir => dir.Substring(6).All(char.IsDigit)).Where(dir =>
+            {
+                try
+                {
+                    string stat = File.ReadAllText(dir + "/stat");
+                    return stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self && File.ReadAllText(dir + "/cmdline").Contains(program);
+                }
+                catch (IOException) { return false; }
+            }).Select(dir => Process.GetProcessById(int.Parse(dir.Substring(6)))).ToArray();
+        }
+    }
+
+    /// <summary>The program's side: TestJobsRunner's screens and globals, the capacity from setup.ini, the battery thread.</summary>
+    public class BatteryRunner : TestJobsRunner
+    {
+        public void StartBatteryThread()
+        {
+            SetupObject.Instance.Nennkapazität = 2600;
+            BatteryThread.Start();
+        }
+
+        /// <summary>The current screen's battery text and icon.</summary>
+        public string[] Header()
+        {
+            Form form = TelverenForm.Current;
+            return (string[])form.Invoke((Func<string[]>)(() => new[] { TelverenForm.Current.GetBatteryLabel(), TelverenForm.Current.GetBatteryImage() }));
+        }
+    }
+}
