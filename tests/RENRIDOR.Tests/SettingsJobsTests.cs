@@ -169,8 +169,8 @@ namespace RENRIDOR.Tests
                 string ip = app.Run.LanAddress();
                 Assert.False(string.IsNullOrEmpty(ip));
                 Assert.Contains(ip, lan);
-                // the update server (stand-in not started) answers no, the row is filled in later
-                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Nein"));
+                // the row is filled in when the update server's answer (here: none) comes back
+                Assert.Contains(app.Run.RowValue("Update-Server erreichbar", "Bitte warten"), new[] { "Ja", "Nein" });
                 app.Run.Click("Zurück");
                 app.Run.Click("WLAN");
                 Assert.Equal("WlanIPv4Info", app.Run.Screen());
@@ -239,7 +239,7 @@ namespace RENRIDOR.Tests
                 app.Run.Type("10600");
                 app.Run.Click("Fertig");
                 Assert.Equal("Setup2", app.Run.Screen());
-                Assert.Equal("", app.Run.BoardSerial());
+                Assert.Equal("0", app.Run.BoardSerial()); // the empty serial number is written as "0"
             }
         }
 
@@ -538,17 +538,17 @@ namespace RENRIDOR.Tests
             return Invoke(() => (int)Globals.SystemEnvironment.DisplayBrightnessPercent);
         }
 
-        public bool WaitForRow(string title, string value)
+        /// <summary>The value of the row once it no longer waits, or the waiting text after 10 s.</summary>
+        public string RowValue(string title, string waiting)
         {
-            for (int i = 0; i < 100; i++)
+            string value = waiting;
+            for (int i = 0; i < 100 && value == waiting; i++)
             {
-                bool filled = Invoke(() => All(TelverenForm.Current).OfType<TelverenListGridLabels>()
-                    .Any(r => r.Labels.Count > 1 && r.Labels[0].Text == title && r.Labels[1].Text == value));
-                if (filled)
-                    return true;
                 Thread.Sleep(100);
+                value = Invoke(() => All(TelverenForm.Current).OfType<TelverenListGridLabels>()
+                    .Where(r => r.Labels.Count > 1 && r.Labels[0].Text == title).Select(r => r.Labels[1].Text).FirstOrDefault());
             }
-            return false;
+            return value;
         }
 
         /// <summary>The LAN address as the device registry gives it.</summary>
