@@ -36,10 +36,10 @@ namespace RENRIDOR.Tests
                 Func<double> charge = () =>
                 {
                     string[] regs = File.ReadAllLines(Path.Combine(disk, "stubs", "I2C2.txt"));
-                    Func<string, int> reg = a => int.Parse(regs.Single(l => l.StartsWith(a + "=")).Substring(3), NumberStyles.HexNumber);
+                    Func<string, int> reg = a => int.Parse(regs.Where(l => l.StartsWith(a + "=")).Select(l => l.Substring(3)).FirstOrDefault() ?? "0", NumberStyles.HexNumber);
                     return (reg("02") | reg("03") << 8) / 512.0;
                 };
-                Func<string, bool> shows = text => text != null && text.EndsWith("%") && Math.Abs(double.Parse(text.TrimEnd('%')) - charge()) < 1;
+                Func<string, bool> shows = text => text != null && text.EndsWith("%") && charge() > 0 && Math.Abs(double.Parse(text.TrimEnd('%')) - charge()) < 1;
                 string label = run.Header()[0];
                 for (int i = 0; i < 600 && !shows(label); i++)
                 {
@@ -47,7 +47,6 @@ namespace RENRIDOR.Tests
                     label = run.Header()[0];
                 }
                 Assert.True(shows(label), "header: '" + label + "', chip: " + charge() + " %\n" + run.Logs());
-                Assert.True(charge() > 0);
                 Assert.Equal("Resources.Icons.statusBattery.png", run.Header()[1]);
             }
             finally

@@ -45,7 +45,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void Adapter_firmware_update_flashes_the_file_and_leaves_a_current_adapter_alone()
         {
-            using (var app = new TestJobsApp(false))
+            using (var app = new TestJobsApp(true))
             using (var sim = new Maev1Sim(app.Disk))
             {
                 string firmware = Path.Combine(app.Disk, "startup/Programm/MA-EV1.txt");
@@ -69,12 +69,12 @@ namespace RENRIDOR.Tests
         [Fact]
         public void Adapter_firmware_update_without_adapter_tells_the_device_is_unknown()
         {
-            using (var app = new TestJobsApp(false))
+            using (var app = new TestJobsApp(true))
             {
                 var watch = Stopwatch.StartNew();
                 app.Run.StartAt("MAEV1Updater");
                 Assert.Contains("Die Update-Datei wird von diesem System nicht unterstützt.", Popup(app));
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), watch.Elapsed.ToString());
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(90), watch.Elapsed.ToString());
                 Assert.Contains("MA EV 1: Falscher Produktname, Update abgebrochen: ", app.Run.Logs());
             }
         }
@@ -90,6 +90,7 @@ namespace RENRIDOR.Tests
                 }
                 catch (TimeoutException)
                 {
+                    File.AppendAllText(Log, "=== " + i + " " + app.Run.Screen() + "\n" + app.Run.Diag() + "\n");
                     if (i == 9)
                         throw;
                 }

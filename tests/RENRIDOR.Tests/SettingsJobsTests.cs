@@ -221,7 +221,7 @@ namespace RENRIDOR.Tests
                 app.Run.Type("106000000042");
                 app.Run.Click("Fertig");
                 Assert.Equal("LoginForm", app.Run.ScreenName());
-                string ini = File.ReadAllText(Path.Combine(app.Disk, "startup/Programm/setup.ini"));
+                string ini = File.ReadAllText(app.Ini);
                 Assert.Contains("firstRun = false", ini);
                 Assert.Contains("seriennummer = 106000000042", ini);
                 Assert.Equal("106000000042", app.Run.BoardSerial());
@@ -250,17 +250,17 @@ namespace RENRIDOR.Tests
             public readonly SettingsRunner Run;
             readonly AppDomain domain;
             readonly Process sim;
+            readonly string ini;
+            public readonly string Ini;
 
             public string Log { get { return Path.Combine(Disk, "startup/Programm/Communicator.log"); } }
 
             public App(bool board, string firstRun = null)
             {
                 Disk = Device.Create();
-                string ini = Path.Combine(Disk, "startup/Programm/setup.ini");
-                if (firstRun != null)
-                    File.WriteAllLines(ini, File.ReadAllLines(ini).Where(l => !l.StartsWith("seriennummer") && !l.StartsWith("firstRun")).Concat(new[] { firstRun }));
                 if (board)
                 {
+                    Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
                     string config = Path.Combine(Disk, "startup/Programm/Communicator.ini");
                     File.WriteAllText(config, File.ReadAllText(config).Replace("# log = Communicator.log", "log = Communicator.log"));
                     sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
@@ -273,6 +273,13 @@ namespace RENRIDOR.Tests
                 var setup = new AppDomainSetup { ApplicationBase = Path.Combine(Disk, "startup/Programm") };
                 domain = AppDomain.CreateDomain("settings", null, setup);
                 Run = (SettingsRunner)domain.CreateInstanceFromAndUnwrap(typeof(SettingsRunner).Assembly.Location, typeof(SettingsRunner).FullName);
+                // Mono may share RENRIDOR.Core between domains, so setup.ini is where that copy looks
+                Ini = Run.SetupIni();
+                ini = File.Exists(Ini) ? File.ReadAllText(Ini) : null;
+                string device = File.ReadAllText(Path.Combine(Disk, "startup/Programm/setup.ini"));
+                if (firstRun != null)
+                    device = string.Join("\n", device.Split('\n').Where(l => !l.StartsWith("seriennummer") && !l.StartsWith("firstRun")).Concat(new[] { firstRun }));
+                File.WriteAllText(Ini, device);
                 Run.Init(Disk, board);
             }
 
@@ -294,14 +301,19 @@ namespace RENRIDOR.Tests
 
             public void Dispose()
             {
+                // the program's side goes first: its board link would start the board program again
                 try { Run.Stop(); } catch (Exception) { }
+                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                if (ini != null)
+                    File.WriteAllText(Ini, ini);
+                else if (Ini != null)
+                    File.Delete(Ini);
                 if (sim != null)
                 {
                     sim.Kill();
                     sim.WaitForExit(5000);
                     sim.Dispose();
                 }
-                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
             }
         }
     }
@@ -382,6 +394,12 @@ namespace RENRIDOR.Tests
             for (int i = 0; i < 50 && (TelverenForm.Current == null || TelverenForm.Current is MainForm); i++)
                 Thread.Sleep(100);
             return Invoke(() => TelverenForm.Current.Name);
+        }
+
+        /// <summary>Where the program reads setup.ini: beside RENRIDOR.Core.dll.</summary>
+        public string SetupIni()
+        {
+            return Path.Combine(Path.GetDirectoryName(new Uri(typeof(RENRIDOR.Core.Application.SetupObject).Assembly.CodeBase).LocalPath), "setup.ini");
         }
 
         public string Screen()

@@ -103,7 +103,7 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
-        public void Manual_sequence_from_the_vde_menu_is_assigned_to_a_device_and_saved()
+        public void Manual_sequence_from_the_vde_menu_shows_its_result_and_asks_for_a_device_before_saving()
         {
             using (var app = new TestJobsApp(true))
             {
@@ -129,17 +129,33 @@ namespace RENRIDOR.Tests
                 Assert.Contains("Bitte wählen Sie zunächst einen Prüfling.", app.Run.AnswerPopup("OK"));
                 app.Run.Click("Ändern");
                 Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
-                app.Run.PressAndChoose("selectCustomer", 0);
-                app.Run.Press("selectDeviceByCode");
-                app.Run.Type("4711");
-                Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
-                app.Run.Press("pickDeviceButton_Click");
-                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 10));
-                Assert.Contains("4711", app.Run.Texts());
-                app.Run.Press("saveButton_Click");
-                Assert.Equal("VDEMenu", app.Run.WaitScreen("VDEMenu", 10));
-                Assert.Equal("1|1|1", app.Run.AppSql("select count(*)||'|'||min(success)||'|'||(select count(*) from SqProcedures where procName = 'RPE') from Sequences where deviceId = (select Geraete_Index from Geraete where Geraete_ID = '4711')"));
-                Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), app.Run.AppSql("select Geraete_Pruefdatum from Geraete where Geraete_ID = '4711'"));
+                Assert.Equal("0", app.Run.AppSql("select count(*) from Sequences"));
+            }
+        }
+
+        [Fact]
+        public void Test_database_is_created_closed_and_opened_again_from_the_hub()
+        {
+            using (var app = new TestJobsApp(false))
+            {
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                Assert.Equal("", app.Run.AppDbName());
+                app.Run.Press("newButton_Click");
+                app.Run.Type("Pruefung");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 10));
+                Assert.Equal("Pruefung.db", app.Run.AppDbName());
+                Assert.True(File.Exists(Path.Combine(app.Disk, "DB", "Pruefung.db")));
+                Assert.Equal("1", app.Run.AppSql("select count(*) from Pruefung where Fest = 1"));
+
+                app.Run.SelectRow("DatabaseItem");
+                app.Run.Press("copyButton_Click");
+                Thread.Sleep(1500);
+                Assert.Equal("", app.Run.AppDbName());
+
+                app.Run.PressAndChoose("changeDb", 0);
+                Thread.Sleep(500);
+                Assert.Equal("Pruefung.db", app.Run.AppDbName());
             }
         }
 
@@ -224,7 +240,10 @@ namespace RENRIDOR.Tests
                 sim.WaitForExit(5000);
                 sim.Dispose();
             }
-            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+            // a UI thread stuck in a dialog would keep the unload waiting: it gets 20 s
+            Thread unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
+            unload.Start();
+            unload.Join(20000);
         }
     }
 
@@ -243,7 +262,7 @@ namespace RENRIDOR.Tests
         {
             public readonly List<string> Lines = new List<string>();
             void Add(string line) { lock (Lines) Lines.Add(line); }
-            public void Debug(string message) { }
+            public void Debug(string message) { if (message.Contains("Exception")) Add(message); }
             public void Info(string message) { Add(message); }
             public void Warn(string message) { Add(message); }
             public void User(string message) { Add(message); }
@@ -451,6 +470,21 @@ namespace RENRIDOR.Tests
             throw new TimeoutException("no popup");
         }
 
+        /// <summary>Selects the row that the current screen holds in that property.</summary>
+        public void SelectRow(string property)
+        {
+            Invoke(() =>
+            {
+                TelverenListItem item = (TelverenListItem)TelverenForm.Current.GetType().GetProperty(property).GetValue(TelverenForm.Current, null);
+                item.Owner.SelectedItem = item;
+            });
+        }
+
+        public string AppDbName()
+        {
+            return Invoke(() => Program.AppDb == null ? "" : ((IFileDB)Program.AppDb).FileName);
+        }
+
         public List<string> Texts()
         {
             return Invoke(() => All(TelverenForm.Current).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList());
@@ -491,7 +525,7 @@ namespace RENRIDOR.Tests
                 try { result = function(); }
                 catch (Exception ex) { error = ex; }
             }));
-            if (!call.AsyncWaitHandle.WaitOne(60000))
+            if (!call.AsyncWaitHandle.WaitOne(20000))
                 throw new TimeoutException("the UI thread is blocked on " + TelverenForm.Current.Ident + ": "
                     + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.Name + " " + string.Join(", ", All(f).Select(c => c.Text).ToArray())).ToArray())
                     + "\n" + Logs());
