@@ -16,10 +16,8 @@ namespace RENRIDOR.Tests
     /// </summary>
     public class EvJobsTests
     {
-        static readonly string Log = "/tmp/ev/log";
-
         [Fact]
-        public void Ev_test_mode_from_the_ev_menu_measures_the_charging_cable()
+        public void Ev_test_modes_from_the_ev_menu_measure_the_charging_cable()
         {
             using (var app = new TestJobsApp(true))
             using (var sim = new Maev1Sim(app.Disk))
@@ -29,17 +27,46 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Manuelle Prüfung");
                 app.Run.Click("EV / Wallbox");
                 Assert.Equal("EVMenu", app.Run.Screen());
-                app.Run.Click("Mode 2 1ph. Typ 2");
-                Assert.Equal("ProcedurePreviewForm", app.Run.Screen());
-                app.Run.Press("startButton_Click");
-                Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
-                for (int i = 0; i < 90; i++)
-                {
-                    Thread.Sleep(2000);
-                    File.AppendAllText(Log, "=== " + i + " " + app.Run.Screen() + "\n" + app.Run.Diag() + "\n");
-                    if (app.Run.Screen() != "ProcedureForm") break;
-                }
+                // the device has no charging-cable limits yet (PP-PE limits 0 Ω): the measured
+                // coding resistor exceeds them, everything else passes
+                List<string> result = RunMode(app, "Mode 2 1ph. Typ 2");
+                Assert.Contains("Prüfling fehlerhaft!", result);
+                Assert.Equal(new[] { "PP-PE Fahrzeug Max.", "220 Ω", "0 Ω" }, result.Take(3));   // maev1.ini r_pp_ev
+                Assert.Equal(new[] { "CP max. Ladestrom", "16 A", "17 A" }, result.SkipWhile(t => t != "CP max. Ladestrom").Take(3));   // i_max
+                Assert.Equal(new[] { "State C: CP PWM", "27 %" }, result.SkipWhile(t => t != "State C: CP PWM").Take(2));   // 16 A / 0.6
+                Assert.Equal(4, result.Count(t => t == "OK"));   // states A, B, C and L1
+                result = RunMode(app, "Mode 3 3ph. Typ 2 auf Typ 2");
+                Assert.Contains("CP max. Ladestrom", result);
             }
+        }
+
+        /// <summary>
+        /// Runs the EV test mode of that button from the EV menu to its result: the plug-type
+        /// question is answered yes, the measurement is stopped once the test plan has read the
+        /// station's charging current; returns what the result screen shows.
+        /// </summary>
+        static List<string> RunMode(TestJobsApp app, string button)
+        {
+            app.Run.Click(button);
+            Assert.Equal("ProcedurePreviewForm", app.Run.Screen());
+            app.Run.Press("startButton_Click");
+            Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
+            for (int i = 0; ; i++)
+            {
+                try { app.Run.AnswerPopup("Ja"); }
+                catch (TimeoutException) { }
+                List<string> texts = app.Run.Texts();
+                int current = texts.IndexOf("CP max. Ladestrom");
+                if (current >= 0 && texts[current + 1] != "")
+                    break;
+                Assert.True(i < 15, app.Run.Diag());
+            }
+            app.Run.Press("stopButton_Click");
+            Assert.True(app.Run.WaitScreen("ProcedureResult", 10) == "ProcedureResult", app.Run.Diag());
+            List<string> result = app.Run.Texts();
+            app.Run.Press("backButton_Click");
+            Assert.Equal("EVMenu", app.Run.WaitScreen("EVMenu", 10));
+            return result;
         }
 
         [Fact]
@@ -90,7 +117,6 @@ namespace RENRIDOR.Tests
                 }
                 catch (TimeoutException)
                 {
-                    File.AppendAllText(Log, "=== " + i + " " + app.Run.Screen() + "\n" + app.Run.Diag() + "\n");
                     if (i == 9)
                         throw;
                 }

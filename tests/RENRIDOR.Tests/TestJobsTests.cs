@@ -88,11 +88,11 @@ namespace RENRIDOR.Tests
                 app.Run.Press("startButton_Click");
                 for (int step = 0; step < 4; step++)
                 {
-                    Assert.Equal("ProcedurePreviewForm", app.Run.WaitScreen("ProcedurePreviewForm", 30));
+                    Assert.True(app.Run.WaitScreen("ProcedurePreviewForm", 30) == "ProcedurePreviewForm", app.Run.Diag());
                     app.Run.Press("startButton_Click");
-                    app.Run.WaitScreen("ProcedureForm", 10);
+                    Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
                 }
-                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 30));
+                Assert.True(app.Run.WaitScreen("Test completed", 30) == "Test completed", app.Run.Diag());
                 Assert.Contains("Prüfling fehlerhaft!", app.Run.Texts());
                 app.Run.Press("saveButton_Click");
                 app.Run.WaitScreen("Auto test", 20);
@@ -156,6 +156,29 @@ namespace RENRIDOR.Tests
                 app.Run.PressAndChoose("changeDb", 0);
                 Thread.Sleep(500);
                 Assert.Equal("Pruefung.db", app.Run.AppDbName());
+            }
+        }
+
+        [Fact]
+        public void New_customer_needs_a_name_and_is_saved_with_one()
+        {
+            using (var app = new TestJobsApp(false))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", null);
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                app.Run.SelectRow("CustomerItem");
+                app.Run.Press("newButton_Click");
+                Assert.Equal("Edit customer", app.Run.WaitScreen("Edit customer", 10));
+                app.Run.Press("okButton_Click");
+                Assert.Contains("Es muss ein Kundenname vergeben werden!", app.Run.AnswerPopup("OK"));
+                Assert.Equal("Edit customer", app.Run.Screen());
+                Assert.Equal("1", app.Run.AppSql("select count(*) from Kunden"));
+
+                app.Run.SetValue("Kunden_Name", "Neue Kunde AG");
+                app.Run.Press("okButton_Click");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 10));
+                Assert.Equal("2|Neue Kunde AG", app.Run.AppSql("select count(*)||'|'||(select Kunden_Name from Kunden where Kunden_Name = 'Neue Kunde AG') from Kunden"));
             }
         }
 
@@ -477,6 +500,17 @@ namespace RENRIDOR.Tests
             {
                 TelverenListItem item = (TelverenListItem)TelverenForm.Current.GetType().GetProperty(property).GetValue(TelverenForm.Current, null);
                 item.Owner.SelectedItem = item;
+            });
+        }
+
+        /// <summary>Sets a property of the object the current screen's list edits (as its map row does).</summary>
+        public void SetValue(string property, string value)
+        {
+            Invoke(() =>
+            {
+                TelverenList list = All(TelverenForm.Current).OfType<TelverenList>().First(l => l.PersistentObject != null);
+                object edited = list.PersistentObject;
+                edited.GetType().GetProperty(property).SetValue(edited, value, null);
             });
         }
 

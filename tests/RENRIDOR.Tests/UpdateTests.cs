@@ -209,7 +209,9 @@ namespace RENRIDOR.Tests
             public void Dispose()
             {
                 try { Run.Stop(); } catch (Exception) { }
-                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                var unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
+                unload.Start();
+                unload.Join(20000);
                 // the stand-in device's updater waits for the reboot: it is switched off by its id
                 string pid = Path.Combine(Disk, "startup/Programm/RENRIDOR.Updater.pid");
                 if (File.Exists(pid))
@@ -270,6 +272,9 @@ namespace RENRIDOR.Tests
 
         public void Stop()
         {
+            // after an install the program has ended its UI thread itself
+            if (!thread.IsAlive)
+                return;
             Invoke(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
