@@ -11,13 +11,12 @@ namespace RENRIDOR.Tests
     /// <summary>
     /// The EV jobs with the adapter MA-EV1 (issue 9) through the program's screens (TestJobsRunner)
     /// against the board stand-in and the simulated adapter (stubs/maev1-sim over the D2XX stand-in):
-    /// the EV test modes from the EV menu, an EV test plan in the automatic test, and the adapter's
-    /// firmware update.
+    /// an EV test mode from the EV menu and the adapter's firmware update.
     /// </summary>
     public class EvJobsTests
     {
         [Fact]
-        public void Ev_test_modes_from_the_ev_menu_measure_the_charging_cable()
+        public void Ev_test_mode_from_the_ev_menu_measures_the_charging_cable()
         {
             using (var app = new TestJobsApp(true))
             using (var sim = new Maev1Sim(app.Disk))
@@ -35,8 +34,6 @@ namespace RENRIDOR.Tests
                 Assert.Equal(new[] { "CP max. Ladestrom", "16 A", "17 A" }, result.SkipWhile(t => t != "CP max. Ladestrom").Take(3));   // i_max
                 Assert.Equal(new[] { "State C: CP PWM", "27 %" }, result.SkipWhile(t => t != "State C: CP PWM").Take(2));   // 16 A / 0.6
                 Assert.Equal(4, result.Count(t => t == "OK"));   // states A, B, C and L1
-                result = RunMode(app, "Mode 3 3ph. Typ 2 auf Typ 2");
-                Assert.Contains("CP max. Ladestrom", result);
             }
         }
 

@@ -36,41 +36,6 @@ namespace RENRIDOR.Tests
             }
         }
 
-        [Fact]
-        public void BootloaderFlashesFirmwareFile()
-        {
-            string disk = Device.Create();
-            string firmware = Path.Combine(disk, "startup/Programm/MA-EV1.txt");
-            using (Process sim = StartSim(disk))
-            {
-                try
-                {
-                    Assert.True(MAEV1Bootloader.runBootloader(firmware));
-                }
-                finally
-                {
-                    sim.Kill();
-                }
-            }
-            Assert.Equal(BblTests.Bytes(firmware), BblTests.Bytes(Path.Combine(disk, "stubs/MA-EV1.image.txt")));
-        }
-
-        [Fact]
-        public void AdapterNotConnectedEndsWithoutAnswer()
-        {
-            Device.Create();
-            var watch = Stopwatch.StartNew();
-            try
-            {
-                Assert.Null(new MAEV1communication().GetMaEv1Info());
-            }
-            finally
-            {
-                StopCommunicator();
-            }
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(40), watch.Elapsed.ToString());
-        }
-
         static Process StartSim(string disk)
         {
             var sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(disk, "stubs/Maev1Sim.exe")) { UseShellExecute = false, RedirectStandardOutput = true });

@@ -46,6 +46,10 @@ namespace RENRIDOR.Tests
                 app.Run.StartAt("MainMenu");
                 app.Run.Click("Automatischer Test");
                 Assert.Equal("Auto test", app.Run.Screen());
+                // the hub's rows show the chosen customer and device
+                List<string> hub = app.Run.Texts();
+                Assert.Contains("Muster GmbH", hub);
+                Assert.Contains("4711", hub);
                 app.Run.Press("startButton_Click");
                 // the standard test run: protective conductor, insulation, protective conductor current, function
                 for (int step = 0; step < 4; step++)
@@ -103,7 +107,7 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
-        public void Manual_sequence_from_the_vde_menu_shows_its_result_and_asks_for_a_device_before_saving()
+        public void Manual_sequence_from_the_vde_menu_is_assigned_to_a_device_and_saved()
         {
             using (var app = new TestJobsApp(true))
             {
@@ -130,6 +134,19 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Ändern");
                 Assert.Equal("SelectDevice", app.Run.WaitScreen("SelectDevice", 10));
                 Assert.Equal("0", app.Run.AppSql("select count(*) from Sequences"));
+
+                // choose the customer, then the device by its ident, and hand it back
+                app.Run.PressAndChoose("selectCustomer", 0);
+                app.Run.Press("selectDeviceByCode");
+                app.Run.Type("4711");
+                Assert.True(app.Run.Texts().Contains("4711"), app.Run.Diag());
+                app.Run.Press("pickDeviceButton_Click");
+                Assert.Equal("Test completed", app.Run.WaitScreen("Test completed", 10));
+                Assert.Contains("4711", app.Run.Texts());
+                app.Run.Press("saveButton_Click");
+                Thread.Sleep(1000);
+                Assert.True(app.Run.AppSql("select count(*) from Sequences") == "1", app.Run.Diag());
+                Assert.Equal("1", app.Run.AppSql("select count(*) from Ergebnisse e join Geraete g on e.Ergebnisse_Geraete_Index = g.Geraete_Index where g.Geraete_ID = '4711'"));
             }
         }
 
