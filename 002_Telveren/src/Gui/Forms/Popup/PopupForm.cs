@@ -122,10 +122,12 @@ namespace Telveren.Gui.Forms.Popup
                     // is enabled again with Refresh(), which the screens override to rebuild their
                     // lists (a list's selection would be gone once the popup is answered).
                     Form owner = UiThread.Owner;
-                    if (owner != null)
-                        popup.Show(owner);
-                    else
-                        popup.Show();
+                    if (owner == null)
+                    {
+                        popup.ShowDialog();
+                        return popup.Answer;
+                    }
+                    popup.Show(owner);
                     while (!popup.IsDisposed && popup.Visible)
                     {
                         Application.DoEvents();

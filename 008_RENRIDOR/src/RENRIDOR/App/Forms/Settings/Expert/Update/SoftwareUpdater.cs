@@ -12,7 +12,6 @@ using static Telveren.Globals;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Popup;
 using Ionic.Zip;
-using RENRIDOR.Core.Application;
 
 namespace RENRIDOR.App.Forms.Settings.Expert.Update
 {
@@ -49,11 +48,12 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
             base.OnSwitchTo();
             logBox.Text = "";
             backButton.Enabled = false;
-            Tasker.Instance.Add(() =>
+            // Its own thread, not the Tasker: the install must not wait behind the board's jobs.
+            new Thread(() =>
             {
                 new ManualResetEvent(false).WaitOne(1000);
                 DoInstall();
-            }, "UpdateDoInstall");
+            }) { IsBackground = true, Name = "UpdateDoInstall" }.Start();
         }
 
         public void DoInstall()
