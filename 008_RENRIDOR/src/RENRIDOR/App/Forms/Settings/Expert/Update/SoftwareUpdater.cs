@@ -94,7 +94,7 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
             {
                 Logger.LogException(ex);
                 AddLog(ex.Message);
-                InformationPopup.ShowError(ex.Message);
+                Invoke((Action)(() => InformationPopup.ShowError(ex.Message)));
             }
             finally
             {
