@@ -34,13 +34,9 @@ namespace Telveren.Gui.Controls
         public new int Padding { get; set; }
 
         /// <summary>
-        /// Wert des Eintrags; hier das Objekt selbst.
+        /// Angezeigter Wert des Eintrags; getrennt vom Objekt, das der Eintrag trägt.
         /// </summary>
-        public virtual object Value
-        {
-            get { return Object; }
-            set { Object = value; }
-        }
+        public virtual object Value { get; set; }
 
         public bool Selected
         {
@@ -155,7 +151,7 @@ namespace Telveren.Gui.Controls
                 Controls.Add(arrow);
             }
             Controls.Add(Label);
-            Value = text;
+            Object = Value = text;
         }
 
         public TelverenLabel Label { get; set; }
