@@ -589,5 +589,43 @@ namespace RENRIDOR.Tests
         {
             Invoke<object>(() => { action(); return null; });
         }
+
+        /// <summary>Taps the arrow of the list row with that title (rows whose title takes no tap).</summary>
+        public void TapRow(string title)
+        {
+            Invoke(() =>
+            {
+                Control label = All(TelverenForm.Current).First(c => c is TelverenLabel && c.Text == title);
+                PressOn(All(label.Parent).OfType<TelverenImage>().First());
+            });
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Taps the row (or button) with that text and picks the entry at that index in the choice list it opens.</summary>
+        public void ClickAndChoose(string text, int index)
+        {
+            Invoke(() =>
+            {
+                Control row = All(TelverenForm.Current).Where(c => c is TelverenButton && c.Text == text && c.Visible)
+                    .Concat(All(TelverenForm.Current).Where(c => c is TelverenLabel && c.Text == text)).First();
+                ui.BeginInvoke((Action)(() => PressOn(row)));
+            });
+            for (int i = 0; i < 100; i++)
+            {
+                bool done = Invoke(() =>
+                {
+                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
+                    if (options == null)
+                        return false;
+                    All(options).OfType<ListBox>().First().SelectedIndex = index;
+                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+                    return true;
+                });
+                if (done)
+                    return;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no choice list");
+        }
     }
 }

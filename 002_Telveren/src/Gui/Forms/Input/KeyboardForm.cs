@@ -38,6 +38,9 @@ namespace Telveren.Gui.Forms.Input
         {
             Name = "KeyboardForm";
             Ident = "KeyboardForm";
+            // Shown over the calling screen like a dialog: the caller is not left (its OnLeaveFrom
+            // does not run, e.g. ThresholdForm keeps its save handlers) and not entered again.
+            SilentSwitch = true;
 
             inputBox = new TextBox();
             inputBox.Font = new Font("Microsoft Sans Serif", 16F, FontStyle.Regular);

@@ -406,6 +406,7 @@ namespace RENRIDOR.App.Forms.Settings.Database
 						{
 							try
 							{
+								Device.ThresholdList = form.WorkingList;
 								RefreshItems();
 							}
 							catch (Exception exception)

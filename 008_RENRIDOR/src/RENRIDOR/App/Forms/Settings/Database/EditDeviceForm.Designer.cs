@@ -58,7 +58,6 @@ namespace RENRIDOR.App.Forms.Settings.Database
 			this.telverenList.Size = new Size(540, 339);
 			this.telverenList.Scrollable = true;
 			this.telverenList.SelectableItems = true;
-			this.telverenList.SelectedItemChanged += new System.EventHandler(this.telverenList_SelectedItemChanged);
 			this.mainPanel.Controls.Add(this.telverenList);
 			// 
 			// smart menu template slots (right of the list)
@@ -102,6 +101,7 @@ namespace RENRIDOR.App.Forms.Settings.Database
 			this.AutoScaleDimensions = new SizeF(96F, 96F);
 			this.AutoScaleMode = AutoScaleMode.Dpi;
 			this.ClientSize = new Size(800, 455);
+			this.HeaderSubImage = "Database.png";
 			this.Ident = "Edit device";
 			this.Name = "EditDeviceForm";
 			this.Text = "Prüfling";
