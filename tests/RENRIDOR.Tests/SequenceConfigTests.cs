@@ -81,6 +81,7 @@ namespace RENRIDOR.Tests
                 Assert.Equal("32|1|1", app.Run.AppSql("select (g.Geraete_Pruefablauf_2 & 112) ||'|'|| (g.Geraete_EV_Fehlertest & 1) ||'|'|| (p.Pruefung_EV_Fehlertest & 1) from Geraete g join Pruefung p on p.Pruefung_ID = g.Geraete_Pruefablauf_Index where g.Geraete_ID = '4711'"));
             }
         }
+
         [Fact]
         public void Edited_limit_of_a_device_is_saved_and_the_automatic_test_rates_against_it()
         {
@@ -90,7 +91,7 @@ namespace RENRIDOR.Tests
                 EditDevice(app);
                 app.Run.TapRow("Grenzwerte");
                 Assert.True(app.Run.WaitScreen("ThresholdForm", 10) == "ThresholdForm", app.Run.Diag());
-                // the protective conductor limit goes from 0.3 Ω below the stand-in's 0.12 Ω
+                // the protective conductor limit is set below the stand-in's 0.12 Ω
                 app.Run.TapRow("RPE");
                 Assert.True(app.Run.Texts().Contains("RPE VDE 0701-0702 (Ω)"), app.Run.Diag());
                 app.Run.Click("RPE VDE 0701-0702 (Ω)");
