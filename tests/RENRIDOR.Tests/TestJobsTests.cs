@@ -589,5 +589,85 @@ namespace RENRIDOR.Tests
         {
             Invoke<object>(() => { action(); return null; });
         }
+
+        /// <summary>Taps the row with that title on the current screen; what it opens is answered after.</summary>
+        public void TapRow(string title)
+        {
+            Invoke(() =>
+            {
+                TelverenMapItem item = All(TelverenForm.Current).OfType<TelverenMapItem>().First(i => i.Title == title);
+                item.Owner.SelectedItem = item;
+                ui.BeginInvoke((Action)(() => PressOn(item)));
+            });
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Picks the entry with that text in the open choice list.</summary>
+        public void Choose(string entry)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                bool done = Invoke(() =>
+                {
+                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
+                    if (options == null)
+                        return false;
+                    ListBox list = All(options).OfType<ListBox>().First();
+                    list.SelectedIndex = list.Items.IndexOf(entry);
+                    if (list.SelectedIndex < 0)
+                        throw new InvalidOperationException(entry + " is not among " + string.Join(", ", list.Items.Cast<object>().Select(o => o.ToString()).ToArray()));
+                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+                    return true;
+                });
+                if (done)
+                {
+                    Thread.Sleep(300);
+                    return;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no choice list: " + Diag());
+        }
+
+        /// <summary>The text the open keyboard offers.</summary>
+        public string KeyboardText()
+        {
+            for (int i = 0; i < 50 && !Invoke(() => TelverenForm.Current is KeyboardForm); i++)
+                Thread.Sleep(100);
+            return Invoke(() => ((KeyboardForm)TelverenForm.Current).Value);
+        }
+
+        /// <summary>Keys as a barcode scanner or keyboard types them: WM_CHAR to the focused control.</summary>
+        public void Scan(string text)
+        {
+            Invoke(() =>
+            {
+                Control focused = All(TelverenForm.Current).LastOrDefault(c => c.Focused) ?? TelverenForm.Current;
+                MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+                foreach (char key in text)
+                    ui.BeginInvoke((Action)(() => wndProc.Invoke(focused, new object[] { Message.Create(focused.Handle, 0x0102, (IntPtr)key, IntPtr.Zero) })));
+            });
+            Thread.Sleep(500);
+        }
+
+        /// <summary>Starts the program's watch on SD card and USB stick (Initializer); true once both are seen.</summary>
+        public bool WatchMedia(int seconds)
+        {
+            Invoke(() => Initializer.StartDeviceThreads());
+            for (int i = 0; i < seconds * 10 && !(TelverenForm.HasSdCard && TelverenForm.HasUsb); i++)
+                Thread.Sleep(100);
+            return TelverenForm.HasSdCard && TelverenForm.HasUsb;
+        }
+
+        /// <summary>The device model, as setup.ini's typA/typB give it (plus models have Auto-ID and the smart menu).</summary>
+        public void UseModel(string type)
+        {
+            Invoke(() => { RENRIDOR.Core.Application.SetupObject.Instance.TypA = type; RENRIDOR.Core.Application.SetupObject.Instance.TypB = type; });
+        }
+
+        public string AppDbPath()
+        {
+            return Invoke(() => Program.AppDb == null ? "" : ((IFileDB)Program.AppDb).FullName);
+        }
     }
 }

@@ -652,7 +652,7 @@ namespace Telveren.Core.Data
                 }
                 ReadValues(obj, pt, table.Rows[0]);
                 obj.Resolved = false;
-                Resolve(obj, false);
+                Resolve(obj, true);
                 obj.MarkClean();
             }
         }

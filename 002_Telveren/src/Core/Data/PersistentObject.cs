@@ -370,7 +370,8 @@ namespace Telveren.Core.Data
         }
 
         /// <summary>
-        /// Reads the row again; the lazy references and lists load again on their next use.
+        /// Reads the row again with its references and lists, the lazy ones included (callers
+        /// refresh an object to fill a list that is still null).
         /// </summary>
         public virtual void Refresh()
         {

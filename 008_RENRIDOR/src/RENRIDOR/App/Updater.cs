@@ -90,18 +90,25 @@ namespace RENRIDOR.App
         }
 
         /// <summary>
-        /// Creates the application database APP_DB_DIR/name.db with the schema, its version rows
-        /// and the fixed test runs of the admin database, and opens it. False if it exists already.
+        /// Creates the application database name.db in the standard folder of the system data (SD
+        /// card, USB stick, else APP_DB_DIR) with the schema, its version rows and the fixed test
+        /// runs of the admin database, and opens it. False if it exists already.
         /// </summary>
         public static bool CreateAppDb(string name)
         {
-            string file = Path.Combine(Config.APP_DB_DIR, name + ".db");
+            string folder = Config.APP_DB_DIR;
+            string standard = RENRIDOR.Core.Model.UserDB.SystemData.Active.DBStandardFolder ?? "";
+            if (standard.Equals("SD-Karte") || standard.Contains("SDCARD"))
+                folder = "/SDCard";
+            else if (standard.Equals("USB-Stick") || standard.Contains("Hard Disk"))
+                folder = "/Hard Disk";
+            string file = Path.Combine(folder, name + ".db");
             if (File.Exists(file))
             {
                 Globals.Logger.Warn("Updater: " + file + " exists already");
                 return false;
             }
-            Directory.CreateDirectory(Config.APP_DB_DIR);
+            Directory.CreateDirectory(folder);
             SqlLiteDb db = new SqlLiteDb(file);
             db.ExecuteStatement(Script("app.sql"));
             Execute(db, "INSERT INTO DbInfos (Ident, Value) VALUES ('DB-Version', @p0)", Constant.DbVersion.ToString());

@@ -58,7 +58,8 @@ namespace RENRIDOR.App.Forms.Settings.Database
 			this.telverenList.Size = new Size(540, 339);
 			this.telverenList.Scrollable = true;
 			this.telverenList.SelectableItems = true;
-			this.telverenList.SelectedItemChanged += new System.EventHandler(this.telverenList_SelectedItemChanged);
+			// telverenList_SelectedItemChanged is not wired to this list: it rebuilds the list and
+			// selects its first row, so on the list's own selection it would call itself endlessly.
 			this.mainPanel.Controls.Add(this.telverenList);
 			// 
 			// smart menu template slots (right of the list)

@@ -71,6 +71,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                     KeyboardForm.GetValue<string>(delegate(string value)
                     {
                         Department.Name = value;
+                        Department.Save();
                     }, "Abteilung", Department.Name);
                 else if (SelectedItem == DeviceItem1 || SelectedItem == DeviceItem2 || SelectedItem == OverdueItem || SelectedItem == TestRunItem)
                 {
