@@ -52,7 +52,7 @@ namespace RENRIDOR.Tests
             finally
             {
                 try { run.Stop(); } catch (Exception) { }
-                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                Device.Unload(domain);
                 foreach (Process server in Started("ST755BatteryApp.exe"))
                 {
                     server.Kill();
@@ -90,8 +90,7 @@ namespace RENRIDOR.Tests
         /// <summary>The current screen's battery text and icon.</summary>
         public string[] Header()
         {
-            Form form = TelverenForm.Current;
-            return (string[])form.Invoke((Func<string[]>)(() => new[] { TelverenForm.Current.GetBatteryLabel(), TelverenForm.Current.GetBatteryImage() }));
+            return Invoke(() => new[] { TelverenForm.Current.GetBatteryLabel(), TelverenForm.Current.GetBatteryImage() });
         }
     }
 }

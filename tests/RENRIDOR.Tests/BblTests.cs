@@ -37,7 +37,7 @@ namespace RENRIDOR.Tests
                     var port = new SerialPort(link);
                     var bbl = new BBL(port);
                     bbl.StateChanged += (s, e) => states.Add(e);
-                    RaiseDataReceived(port);
+                    Device.RaiseDataReceived(port);
                     bbl.Connect();
                     WaitFor(states, BBL.BootLoaderState.CONNECTED);
                     Assert.True(bbl.Flash(firmware));
@@ -51,29 +51,6 @@ namespace RENRIDOR.Tests
                 }
             }
             Assert.Equal(Bytes(firmware), Bytes(Path.Combine(stubs, "MA-EV1.image.txt")));
-        }
-
-        /// <summary>Mono's SerialPort raises no DataReceived: the test raises the handlers the program
-        /// subscribed whenever the stand-in has sent bytes.</summary>
-        internal static Timer RaiseDataReceived(SerialPort port)
-        {
-            object key = typeof(SerialPort).GetField("data_received", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port);
-            var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component)
-                .GetProperty("Events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port, null);
-            object busy = new object();
-            return new Timer(o =>
-            {
-                if (!System.Threading.Monitor.TryEnter(busy))
-                    return;
-                try
-                {
-                    var handler = events[key] as SerialDataReceivedEventHandler;
-                    if (handler != null && port.IsOpen && port.BytesToRead > 0)
-                        handler(port, null);
-                }
-                catch (Exception) { }
-                finally { System.Threading.Monitor.Exit(busy); }
-            }, null, 20, 20);
         }
 
         static Process Start(string file, string args)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -197,34 +196,10 @@ namespace RENRIDOR.Tests
                     Thread.Sleep(100);
             }
             if (withBoard)
-            {
-                // the board stand-in's port is the program's fixed one: wait while another test holds it
-                for (int i = 0; i < 1800 && Listening(); i++)
-                    Thread.Sleep(100);
-                board = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
-                for (int i = 0; i < 100 && !Listening(); i++)
-                    Thread.Sleep(100);
-                Assert.True(Listening(), "the board stand-in did not start");
-            }
+                board = Device.StartBoard(Disk);
             domain = AppDomain.CreateDomain("bluetooth", null, AppDomain.CurrentDomain.SetupInformation);
             Run = (BluetoothRunner)domain.CreateInstanceAndUnwrap(typeof(BluetoothRunner).Assembly.FullName, typeof(BluetoothRunner).FullName);
             Run.Init(Disk, withBoard);
-        }
-
-        static bool Listening()
-        {
-            try
-            {
-                using (var client = new TcpClient())
-                {
-                    client.Connect("127.0.0.1", 9999);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
         }
 
         /// <summary>Inserts the stand-in device's SD card: /SDCard appears.</summary>
@@ -274,7 +249,7 @@ namespace RENRIDOR.Tests
             }
             if (File.Exists("/SDCard") || Directory.Exists("/SDCard"))
                 try { RemoveSdCard(); } catch (Exception) { }
-            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+            Device.Unload(domain);
         }
     }
 
@@ -313,11 +288,6 @@ namespace RENRIDOR.Tests
             d.Save();
         }
 
-        public string Setting(string key)
-        {
-            return Config.GetSettingsValue(key);
-        }
-
         /// <summary>
         /// Starts the threads as the program's start does, in the program's folder (Mono opens the
         /// port "COM7" there), and raises the printer's DataReceived handlers once its port is open.
@@ -335,7 +305,7 @@ namespace RENRIDOR.Tests
                     if (port != null && port != raised && port.IsOpen)
                     {
                         lock (raisers)
-                            raisers.Add(BblTests.RaiseDataReceived(port));
+                            raisers.Add(Device.RaiseDataReceived(port));
                         raised = port;
                     }
                     Thread.Sleep(20);
@@ -371,20 +341,9 @@ namespace RENRIDOR.Tests
             return Wait(() => TelverenForm.HasSdCard == present, seconds);
         }
 
-        static bool Wait(Func<bool> condition, int seconds)
-        {
-            for (int i = 0; i < seconds * 10; i++)
-            {
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return condition();
-        }
-
         public bool BluetoothIconShown()
         {
-            return Ui(() =>
+            return Invoke(() =>
             {
                 TelverenForm form = TelverenForm.Current;
                 form.UpdateHeader();
@@ -396,19 +355,14 @@ namespace RENRIDOR.Tests
         /// <summary>Taps the list entry with that text on the current screen.</summary>
         public void ClickEntry(string text)
         {
-            Ui(() =>
-            {
-                Control label = All(TelverenForm.Current).First(c => c is TelverenLabel && c.Text == text);
-                label.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(label, new object[] { EventArgs.Empty });
-                return 0;
-            });
+            Invoke(() => PressOn(All(TelverenForm.Current).First(c => c is TelverenLabel && c.Text == text)));
             Thread.Sleep(300);
         }
 
         /// <summary>Keys as a keyboard (the scanner through the HID service) types them into the focused window.</summary>
         public void TypeKeys(string text)
         {
-            Ui(() =>
+            Invoke(() =>
             {
                 TelverenForm form = TelverenForm.Current;
                 Control focused = All(form).LastOrDefault(c => c.Focused) ?? form;
@@ -419,44 +373,13 @@ namespace RENRIDOR.Tests
                     object message = Message.Create(focused.Handle, 0x0102, (IntPtr)key, IntPtr.Zero);
                     wndProc.Invoke(focused, new[] { message });
                 }
-                return 0;
             });
             Thread.Sleep(1000);
         }
 
         public string SelectedDevice()
         {
-            return Ui(() => AutoTestForm.Instance.Device == null ? null : AutoTestForm.Instance.Device.Geraete_ID);
-        }
-
-        public string AppDb()
-        {
-            return Ui(() => Program.AppDb == null ? null : ((IFileDB)Program.AppDb).FullName);
-        }
-
-        static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        static T Ui<T>(Func<T> function)
-        {
-            T result = default(T);
-            Exception error = null;
-            Control ui = TelverenForm.Current ?? Application.OpenForms.Cast<Control>().First();
-            ui.Invoke((Action)(() =>
-            {
-                try { result = function(); }
-                catch (Exception ex) { error = ex; }
-            }));
-            if (error != null)
-                throw new Exception("on the UI thread: " + error);
-            return result;
+            return Invoke(() => AutoTestForm.Instance.Device == null ? null : AutoTestForm.Instance.Device.Geraete_ID);
         }
     }
 }

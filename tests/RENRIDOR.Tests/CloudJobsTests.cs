@@ -41,20 +41,20 @@ namespace RENRIDOR.Tests
         {
             using (var app = new CloudApp(null, null))
             {
-                app.Run.Press(Files);
-                Assert.Equal("BtecInfoForm", app.Run.WaitScreen("BtecInfoForm"));
-                app.Run.Press("Einstellungen");
-                Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
-                app.Run.Press("E-Mail:");
+                app.Run.Tap(Files);
+                Assert.Equal("BtecInfoForm", app.Run.WaitForm("BtecInfoForm"));
+                app.Run.Tap("Einstellungen");
+                Assert.Equal("BtecSettings", app.Run.WaitForm("BtecSettings"));
+                app.Run.Tap("E-Mail:");
                 app.Run.Type("pruefer@example.com");
                 app.Run.TapValue("BTEC Passwort");
                 app.Run.Type("Start+2026&go");
-                app.Run.Press("OK");
-                app.Run.WaitScreen("AutoTestForm");
+                app.Run.Tap("OK");
+                app.Run.WaitForm("AutoTestForm");
                 Assert.Equal("pruefer@example.com|Start+2026&go|", app.UserSql("select CloudUserName||'|'||cloudPassword||'|'||ifnull(CloudToken,'') from Users where id = 1"));
 
-                app.Run.Press(Files);
-                app.Run.WaitScreen("BtecDBForm");
+                app.Run.Tap(Files);
+                app.Run.WaitForm("BtecDBForm");
                 string token = app.UserSql("select CloudToken from Users where id = 1");
                 Assert.False(string.IsNullOrEmpty(token));
                 Assert.Equal(1, (int)app.State()["tokens"][token]);
@@ -67,8 +67,8 @@ namespace RENRIDOR.Tests
             using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
             {
                 app.UserSql("create table if not exists UsersBtecComments (id integer primary key autoincrement, CommentIndex integer, Comment1 text, Comment2 text, Comment3 text, Comment4 text, Comment5 text, Comment6 text, Comment7 text, Comment8 text, Comment9 text, Comment10 text); insert into UsersBtecComments (id, Comment1) values (1, 'Halle 1')");
-                app.Run.Press(Upload);
-                app.Run.WaitScreen("KeyboardForm");
+                app.Run.Tap(Upload);
+                app.Run.WaitForm("KeyboardForm");
                 app.Run.Type("Halle 2");
                 Assert.Contains("Datei erfolgreich hochgeladen", app.Run.WaitPopup(60000));
 
@@ -80,8 +80,8 @@ namespace RENRIDOR.Tests
                 Assert.Equal("Halle 2|Halle 1", app.UserSql("select Comment1||'|'||Comment2 from UsersBtecComments where id = 1"));
 
                 app.Run.AnswerPopup("OK");
-                app.Run.Press(Files);
-                app.Run.WaitScreen("BtecDBForm");
+                app.Run.Tap(Files);
+                app.Run.WaitForm("BtecDBForm");
                 Assert.Contains("Pruefung.db", app.Run.Texts());
             }
         }
@@ -91,13 +91,13 @@ namespace RENRIDOR.Tests
         {
             using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
             {
-                app.Run.Press(Create);
-                app.Run.WaitScreen("SelectBtecProject");
+                app.Run.Tap(Create);
+                app.Run.WaitForm("SelectBtecProject");
                 app.Run.Select("Werkstatt");
-                app.Run.Press("OK");
-                app.Run.WaitScreen("AutoTestForm", 90000);
+                app.Run.Tap("OK");
+                app.Run.WaitForm("AutoTestForm", 90000);
 
-                string db = app.Run.AppDbFile();
+                string db = app.Run.AppDb();
                 Assert.Matches(@"^Werkstatt \d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
                 Assert.Equal(Path.Combine(app.Disk, "DB"), Path.GetDirectoryName(db));
                 Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
@@ -111,13 +111,13 @@ namespace RENRIDOR.Tests
         {
             using (var app = new CloudApp("service@example.com", "Kunden2026"))
             {
-                app.Run.Press(Create);
-                app.Run.WaitScreen("SelectBtecCustomer");
+                app.Run.Tap(Create);
+                app.Run.WaitForm("SelectBtecCustomer");
                 app.Run.Select("K-2001");
-                app.Run.Press("OK");
-                app.Run.WaitScreen("AutoTestForm", 90000);
+                app.Run.Tap("OK");
+                app.Run.WaitForm("AutoTestForm", 90000);
 
-                string db = app.Run.AppDbFile();
+                string db = app.Run.AppDb();
                 Assert.Matches(@"^K-2001\d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
                 Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
                 Assert.Equal("Bäckerei Sonne", app.Run.AppSql("select Kunden_Name from Kunden"));
@@ -130,8 +130,8 @@ namespace RENRIDOR.Tests
         {
             using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
             {
-                app.Run.Press(Files);
-                app.Run.WaitScreen("BtecDBForm");
+                app.Run.Tap(Files);
+                app.Run.WaitForm("BtecDBForm");
                 string name = (string)app.State()["files"].Cast<JObject>().First(f => (int)f["company"] == 1 && (int)f["project"] == 1)["file_name"];
                 Assert.Contains(name, app.Run.Texts());
 
@@ -146,10 +146,10 @@ namespace RENRIDOR.Tests
         {
             using (var app = new CloudApp("pruefer@example.com", "falsch"))
             {
-                app.Run.Press(Files);
+                app.Run.Tap(Files);
                 Assert.Contains("Zugriff verboten! Bitte überprüfen Sie Ihre Benutzerdaten", app.Run.WaitPopup(20000));
                 app.Run.AnswerPopup("OK");
-                Assert.Equal("BtecSettings", app.Run.WaitScreen("BtecSettings"));
+                Assert.Equal("BtecSettings", app.Run.WaitForm("BtecSettings"));
                 Assert.Contains("pruefer@example.com", app.Run.Texts());
             }
         }
@@ -160,10 +160,10 @@ namespace RENRIDOR.Tests
             using (var app = new CloudApp("abgelaufen@example.com", "Alt2020"))
             {
                 int before = app.State()["files"].Count();
-                app.Run.Press(Upload);
+                app.Run.Tap(Upload);
                 Assert.Contains("Zugriff verboten! Lizenz abgelaufen", app.Run.WaitPopup(20000));
                 app.Run.AnswerPopup("OK");
-                Assert.Equal("AutoTestForm", app.Run.WaitScreen("AutoTestForm"));
+                Assert.Equal("AutoTestForm", app.Run.WaitForm("AutoTestForm"));
                 Assert.Equal(before, app.State()["files"].Count());
                 Assert.DoesNotContain(File.ReadAllLines(Path.Combine(app.Disk, "stubs/cloud/requests.log")), l => l.Contains("files_upload"));
             }
@@ -236,115 +236,55 @@ namespace RENRIDOR.Tests
                 cloud.Dispose();
                 // the program's screens may still be in a modal loop: close them without waiting
                 try { Run.Stop(); } catch (Exception) { }
-                var unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
-                unload.Start();
-                unload.Join(20000);
+                Device.Unload(domain);
             }
         }
     }
 
     /// <summary>
-    /// The program's side: the globals as Program.Main sets them, an app database made by the
-    /// program, the screens registered by MainForm, the automatic test screen with its smart menu,
-    /// and a UI thread on which the test presses buttons by their text without waiting for them
+    /// The program's side: TestJobsRunner's globals and screens, an app database made by the program,
+    /// the automatic test screen with its smart menu, and presses that do not wait for what they do
     /// (the cloud screens are modal and the transfers run on the UI thread).
     /// </summary>
-    public class CloudRunner : MarshalByRefObject
+    public class CloudRunner : TestJobsRunner
     {
-        Control ui;
-        Thread thread;
+        public CloudRunner()
+        {
+            // calls wait for the UI thread without a limit, as long as the program keeps it busy
+            uiWait = Timeout.Infinite;
+        }
 
         public void Init(string disk, string cloudURL)
         {
-            ManualResetEvent ready = new ManualResetEvent(false);
-            thread = new Thread(() =>
-            {
-                ui = new Control();
-                ui.CreateControl();
-                ready.Set();
-                Application.Run();
-            }) { IsBackground = true, Name = "UI" };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            ready.WaitOne();
+            Init(disk, false);
             Invoke(() =>
             {
-                TelverenForm.DEBUG_AUTOMATIC_TEST_MODE = false;
-                Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
-                Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
-                Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
-                Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
-                Globals.SystemEnvironment = new Briberen.CeEnvironment();
-                Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
-                Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
-                Globals.Translator = Language.German;
-                Globals.UpdateRunning = true;
-                Config.APP_DB_DIR = Path.Combine(disk, "DB");
                 // a plus model (smart menu) with this test's cloud stand-in, as setup.ini gives them on the device
                 RENRIDOR.Core.Application.SetupObject.Instance.TypA = "ST 755+";
                 RENRIDOR.Core.Application.SetupObject.Instance.TypB = "ST 755+";
                 RENRIDOR.Core.Application.SetupObject.Instance.cloudURL = cloudURL;
-                User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = 1");
                 Updater.CreateAppDb("Pruefung");
-                MainForm.RegisterForms();
                 // from the main menu to the automatic test, as the program goes
                 TelverenForm.RegisteredForms["MainMenu"].Form.SwitchTo("MainMenu", false);
                 TelverenForm.Current.SwitchTo("Auto test", true, false);
             });
         }
 
-        public void Stop()
+        public override void Stop()
         {
-            ui.BeginInvoke((Action)(() =>
+            Later(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
                     form.Close();
                 Application.ExitThread();
-            }));
-        }
-
-        static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        static void PressOn(Control control)
-        {
-            control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(control, new object[] { EventArgs.Empty });
-        }
-
-        static List<string> Texts(Control form)
-        {
-            return All(form).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
-        }
-
-        /// <summary>The button or list row with that text on the current screen.</summary>
-        static Control Find(string text)
-        {
-            Control found = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenButton && c.Text == text && c.Visible);
-            if (found != null)
-                return found;
-            Control label = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenLabel && c.Text == text);
-            if (label == null)
-                throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.GetType().Name + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values));
-            Control item = label;
-            while (item != null && !(item is TelverenListItem))
-                item = item.Parent;
-            return item ?? label;
+            });
         }
 
         /// <summary>Presses the button or row with that text; returns without waiting for what it does.</summary>
-        public void Press(string text)
+        public void Tap(string text)
         {
-            Control target = Invoke(() => Find(text));
-            ui.BeginInvoke((Action)(() => PressOn(target)));
+            Control target = Invoke(() => Row(Find(text)));
+            Later(() => PressOn(target));
         }
 
         /// <summary>Taps the value (right-hand side) of the list row with that title.</summary>
@@ -352,102 +292,60 @@ namespace RENRIDOR.Tests
         {
             Control value = Invoke(() =>
             {
-                Control row = Find(title);
+                Control row = Row(Find(title));
                 return (Control)row.GetType().GetProperty("ValueLabel").GetValue(row, null);
             });
-            ui.BeginInvoke((Action)(() => PressOn(value)));
-        }
-
-        /// <summary>Selects the list row with that text.</summary>
-        public void Select(string text)
-        {
-            Invoke(() =>
-            {
-                TelverenListItem item = (TelverenListItem)Find(text);
-                item.Owner.SelectedItem = item;
-            });
+            Later(() => PressOn(value));
         }
 
         /// <summary>Types the text on the open keyboard and presses OK (without waiting for what it does).</summary>
-        public void Type(string text)
+        public override void Type(string text)
         {
-            WaitScreen("KeyboardForm");
+            WaitForm("KeyboardForm");
             TelverenButton ok = Invoke(() =>
             {
                 if (!(TelverenForm.Current is KeyboardForm))
-                    throw new InvalidOperationException("no keyboard for " + text + " on " + TelverenForm.Current.GetType().Name + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values));
+                    throw new InvalidOperationException("no keyboard for " + text + " on " + ScreenType() + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + Logs());
                 KeyboardForm keyboard = (KeyboardForm)TelverenForm.Current;
                 keyboard.Value = text;
                 return All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK");
             });
-            ui.BeginInvoke((Action)(() => PressOn(ok)));
-            for (int i = 0; i < 50 && Screen() == "KeyboardForm"; i++)
+            Later(() => PressOn(ok));
+            for (int i = 0; i < 50 && Invoke(() => ScreenType()) == "KeyboardForm"; i++)
                 Thread.Sleep(100);
         }
 
-        public string Screen()
+        /// <summary>The current screen's class.</summary>
+        static string ScreenType()
         {
-            return Invoke(() => TelverenForm.Current == null ? "" : TelverenForm.Current.GetType().Name);
+            return TelverenForm.Current == null ? "" : TelverenForm.Current.GetType().Name;
         }
 
-        /// <summary>Waits until the screen is shown (and no wait box is open); returns the screen then.</summary>
-        public string WaitScreen(string name, int wait = 30000)
+        /// <summary>Waits until the screen of that class is shown (and no wait box is open); returns the screen then.</summary>
+        public string WaitForm(string type, int wait = 30000)
         {
             string screen = "";
             for (int i = 0; i < wait / 100; i++)
             {
-                screen = Screen();
-                if (screen == name && !Globals.IsWaitActive)
+                screen = Invoke(() => ScreenType());
+                if (screen == type && !Globals.IsWaitActive)
                     return screen;
                 Thread.Sleep(100);
             }
             return screen;
         }
 
-        public List<string> Texts()
+        /// <summary>Presses the answer of the open popup without waiting for what it does, then waits until the popup is gone.</summary>
+        public override List<string> AnswerPopup(string text, string answer)
         {
-            return Invoke(() => Texts(TelverenForm.Current));
-        }
-
-        static Form Popup()
-        {
-            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible);
-        }
-
-        /// <summary>Texts of the popup that opens within the time, or an empty list.</summary>
-        public List<string> WaitPopup(int wait)
-        {
-            for (int i = 0; i < wait / 100; i++)
-            {
-                List<string> texts = Invoke(() => Popup() == null ? null : Texts(Popup()));
-                if (texts != null)
-                    return texts;
-                Thread.Sleep(100);
-            }
-            return new List<string>();
-        }
-
-        public void AnswerPopup(string answer)
-        {
-            TelverenButton button = Invoke(() => All(Popup()).OfType<TelverenButton>().Single(b => b.Text == answer));
-            ui.BeginInvoke((Action)(() => PressOn(button)));
+            List<string> shown = WaitPopup(10000, text);
+            if (shown.Count == 0)
+                return null;
+            TelverenButton button = Invoke(() => All(Popup(text)).OfType<TelverenButton>().Single(b => b.Text == answer));
+            Later(() => PressOn(button));
             for (int i = 0; i < 100 && Invoke(() => Popup() != null); i++)
                 Thread.Sleep(100);
-        }
-
-        public string AppDbFile()
-        {
-            return Invoke(() => ((IFileDB)Program.AppDb).FullName);
-        }
-
-        public string AppSql(string sql)
-        {
-            return Invoke(() => Convert.ToString(Program.AppDb.GetValueByQuery(sql)));
-        }
-
-        public string Setting(string key)
-        {
-            return Invoke(() => Config.GetSettingsValue(key));
+            return shown;
         }
 
         /// <summary>
@@ -456,10 +354,10 @@ namespace RENRIDOR.Tests
         /// </summary>
         public bool DeleteSelectedCloudFile(string name)
         {
+            Select(name);
             return Invoke(() =>
             {
                 var form = (RENRIDOR.App.Forms.Input.BtecDBForm)TelverenForm.Current;
-                Select(name);
                 var flags = BindingFlags.Instance | BindingFlags.NonPublic;
                 var list = (List<RENRIDOR_Cloud_Connection.Classes.Btec.btecFilesEntry>)typeof(RENRIDOR.App.Forms.Input.BtecDBForm).GetField("btecFileList", flags).GetValue(form);
                 var btec = (RENRIDOR_Cloud_Connection.Classes.cloudAccess)typeof(RENRIDOR.App.Forms.Input.BtecDBForm).GetField("btec", flags).GetValue(form);
@@ -467,25 +365,6 @@ namespace RENRIDOR.Tests
                 form.RefreshBtecFileList(true);
                 return deleted;
             });
-        }
-
-        T Invoke<T>(Func<T> function)
-        {
-            T result = default(T);
-            Exception error = null;
-            ui.Invoke((Action)(() =>
-            {
-                try { result = function(); }
-                catch (Exception ex) { error = ex; }
-            }));
-            if (error != null)
-                throw new Exception("on the UI thread: " + error);
-            return result;
-        }
-
-        void Invoke(Action action)
-        {
-            Invoke<object>(() => { action(); return null; });
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
+using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -43,6 +46,65 @@ namespace RENRIDOR.Tests
         public static string Mono(string exe, string args = "", int timeout = 60000)
         {
             return Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + " " + args, timeout);
+        }
+
+        /// <summary>Whether a program listens on the measuring board's fixed port 127.0.0.1:9999.</summary>
+        public static bool BoardListening()
+        {
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    client.Connect("127.0.0.1", 9999);
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Starts the device's measuring-board stand-in (Communicator.exe) and waits until it listens.</summary>
+        public static Process StartBoard(string disk)
+        {
+            Assert.False(BoardListening(), "127.0.0.1:9999 is taken by another program");
+            Process board = Process.Start(new ProcessStartInfo("mono", Path.Combine(disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
+            for (int i = 0; i < 100 && !BoardListening(); i++)
+                Thread.Sleep(100);
+            Assert.True(BoardListening(), "the board stand-in did not start");
+            return board;
+        }
+
+        /// <summary>Unloads the program's domain; a UI thread stuck in a dialog would keep the unload waiting: it gets 20 s.</summary>
+        public static void Unload(AppDomain domain)
+        {
+            Thread unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
+            unload.Start();
+            unload.Join(20000);
+        }
+
+        /// <summary>Mono's SerialPort raises no DataReceived: the test raises the handlers the program
+        /// subscribed whenever the stand-in has sent bytes.</summary>
+        public static Timer RaiseDataReceived(SerialPort port)
+        {
+            object key = typeof(SerialPort).GetField("data_received", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port);
+            var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component)
+                .GetProperty("Events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port, null);
+            object busy = new object();
+            return new Timer(o =>
+            {
+                if (!Monitor.TryEnter(busy))
+                    return;
+                try
+                {
+                    var handler = events[key] as SerialDataReceivedEventHandler;
+                    if (handler != null && port.IsOpen && port.BytesToRead > 0)
+                        handler(port, null);
+                }
+                catch (Exception) { }
+                finally { Monitor.Exit(busy); }
+            }, null, 20, 20);
         }
     }
 }

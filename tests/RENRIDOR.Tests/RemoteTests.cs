@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.Threading;
 using RENRIDOR.Core.Application.Hardware;
 using RENRIDOR.Core.Application.Remote;
@@ -132,19 +131,16 @@ namespace RENRIDOR.Tests
 
             public RemotePc()
             {
-                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
                 string disk = Device.Create();
                 Folder = Path.Combine(disk, "startup", "Programm");
                 foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
                     File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)), true);
-                sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Folder, "Communicator.exe")) { UseShellExecute = false });
+                sim = Device.StartBoard(disk);
                 pc = Process.Start(new ProcessStartInfo("bash", Path.Combine(Device.Root, "stubs/remote-pc/remote-pc.sh") + " " + Folder)
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
                 pc.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
                 pc.BeginOutputReadLine();
                 Assert.StartsWith("ready", Next());
-                for (int i = 0; i < 100 && !Listening(); i++)
-                    Thread.Sleep(100);
                 domain = AppDomain.CreateDomain("remote", null, new AppDomainSetup { ApplicationBase = Folder });
                 Runner = (RemoteRunner)domain.CreateInstanceAndUnwrap(typeof(RemoteRunner).Assembly.FullName, typeof(RemoteRunner).FullName);
                 Runner.Start(disk);
@@ -175,22 +171,6 @@ namespace RENRIDOR.Tests
                 Assert.True(lines.TryTake(out line, 10000), "no answer");
                 answered = line.Length + 2;
                 return line;
-            }
-
-            static bool Listening()
-            {
-                try
-                {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect("127.0.0.1", 9999);
-                        return true;
-                    }
-                }
-                catch (SocketException)
-                {
-                    return false;
-                }
             }
 
             public void Dispose()
@@ -234,7 +214,7 @@ namespace RENRIDOR.Tests
                 System.Environment.CurrentDirectory = folder;
             }
             Assert.True(RemotePort.Instance.IsOpen, "COM2 not open");
-            raise = BblTests.RaiseDataReceived(RemotePort.Instance);
+            raise = Device.RaiseDataReceived(RemotePort.Instance);
         }
 
         public bool IsRemote()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -203,7 +202,7 @@ namespace RENRIDOR.Tests
                 Assert.Equal("BoardTester", app.Run.Screen());
                 app.Run.Click("Reset");
                 app.Run.Click("Testen");
-                Assert.Null(app.Run.OpenPopup(2000));
+                Assert.Empty(app.Run.WaitPopup(2000));
                 Assert.Contains("SYSTEM_RESET: defaults restored", File.ReadAllText(app.Log));
                 Assert.DoesNotContain(app.Run.Errors(), l => l.Contains("Falscher RPE Wert"));
             }
@@ -260,13 +259,9 @@ namespace RENRIDOR.Tests
                 Disk = Device.Create();
                 if (board)
                 {
-                    Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
                     string config = Path.Combine(Disk, "startup/Programm/Communicator.ini");
                     File.WriteAllText(config, File.ReadAllText(config).Replace("# log = Communicator.log", "log = Communicator.log"));
-                    sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
-                    for (int i = 0; i < 100 && !Listening(); i++)
-                        Thread.Sleep(100);
-                    Assert.True(Listening(), "the board stand-in did not start");
+                    sim = Device.StartBoard(Disk);
                 }
                 // the program's folder on the device is the domain's base, as for the installed program
                 // (setup.ini is read beside RENRIDOR.Core.dll)
@@ -283,27 +278,11 @@ namespace RENRIDOR.Tests
                 Run.Init(Disk, board);
             }
 
-            static bool Listening()
-            {
-                try
-                {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect("127.0.0.1", 9999);
-                        return true;
-                    }
-                }
-                catch (SocketException)
-                {
-                    return false;
-                }
-            }
-
             public void Dispose()
             {
                 // the program's side goes first: its board link would start the board program again
                 try { Run.Stop(); } catch (Exception) { }
-                try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                Device.Unload(domain);
                 if (ini != null)
                     File.WriteAllText(Ini, ini);
                 else if (Ini != null)
@@ -319,72 +298,48 @@ namespace RENRIDOR.Tests
     }
 
     /// <summary>
-    /// The program's side: the globals as Program.Main sets them, the screens registered by MainForm,
-    /// and a UI thread on which the test presses buttons and list rows by their text.
+    /// The program's side: TestJobsRunner's globals and screens with the program's own loggers (the
+    /// log view reads them), and a user logged in as the test asks.
     /// </summary>
-    public class SettingsRunner : MarshalByRefObject
+    public class SettingsRunner : TestJobsRunner
     {
-        Control ui;
-        Thread thread;
-        string disk;
-
-        public void Init(string disk, bool board)
+        public SettingsRunner()
         {
-            this.disk = disk;
-            ManualResetEvent ready = new ManualResetEvent(false);
-            thread = new Thread(() =>
-            {
-                ui = new Control();
-                ui.CreateControl();
-                ready.Set();
-                Application.Run();
-            }) { IsBackground = true, Name = "UI" };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            ready.WaitOne();
-            Invoke(() =>
-            {
-                TelverenForm.DEBUG_AUTOMATIC_TEST_MODE = false;
-                Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
-                Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
-                Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
-                Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
-                string logs = Path.Combine(disk, "startup/Programm/Logs") + "/";
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logs + "UserLogFile.txt"));
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new FileLogger("Filelog", DebugLevel.Debug, logs + "LogFile000001.txt"));
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
-                Globals.SystemEnvironment = new Briberen.CeEnvironment();
-                Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
-                Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
-                Globals.Translator = Language.German;
-                // the board link: the test starts the board stand-in itself
-                Globals.UpdateRunning = true;
-                if (board)
-                    Procedure.InitDevice();
-                MainForm.RegisterForms();
-            });
+            // calls wait for the UI thread without a limit, as long as the program keeps it busy
+            uiWait = Timeout.Infinite;
         }
 
-        public void Stop()
+        protected override ILogger NewLogger()
         {
-            Invoke(() =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    form.Hide();
-                ((AbstractLogger)Globals.Logger).EnableLogFileWriting = false;
-                Application.ExitThread();
-            });
+            var logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
+            string logs = Path.Combine(disk, "startup/Programm/Logs") + "/";
+            logger.SubLogger.Add(new DebugOutputLogger("DebugOutputLogger-System", DebugLevel.Debug));
+            logger.SubLogger.Add(new UserLogger("UserLogFile", DebugLevel.Debug, logs + "UserLogFile.txt"));
+            logger.SubLogger.Add(new FileLogger("Filelog", DebugLevel.Debug, logs + "LogFile000001.txt"));
+            logger.SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
+            return logger;
+        }
+
+        /// <summary>The program's log (its MemLogger), read beside the UI thread: a copy made while a line is added is made again.</summary>
+        public override string Logs()
+        {
+            MemLogger mem = ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First();
+            for (int i = 0; ; i++)
+                try { return string.Join("\n", mem.Logs.Values.ToArray()); }
+                catch (InvalidOperationException) when (i < 10) { }
+        }
+
+        public override void Stop()
+        {
+            Invoke(() => ((AbstractLogger)Globals.Logger).EnableLogFileWriting = false);
+            base.Stop();
         }
 
         /// <summary>Logs in the user with that id and shows the screen.</summary>
         public void StartAt(string ident, long userId)
         {
-            Invoke(() =>
-            {
-                User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = " + userId);
-                TelverenForm.RegisteredForms[ident].Form.SwitchTo(ident, false);
-            });
+            Invoke(() => User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = " + userId));
+            StartAt(ident);
         }
 
         /// <summary>Shows the main window as the program does; returns the first screen.</summary>
@@ -402,142 +357,24 @@ namespace RENRIDOR.Tests
             return Path.Combine(Path.GetDirectoryName(new Uri(typeof(RENRIDOR.Core.Application.SetupObject).Assembly.CodeBase).LocalPath), "setup.ini");
         }
 
-        public string Screen()
-        {
-            return Invoke(() => TelverenForm.Current.Ident);
-        }
-
         /// <summary>The current screen's name (SetupForm1 carries the login's ident).</summary>
         public string ScreenName()
         {
             return Invoke(() => TelverenForm.Current.Name);
         }
 
-        static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        static void PressOn(Control control)
-        {
-            control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(control, new object[] { EventArgs.Empty });
-        }
-
-        /// <summary>The button or list row with that text on the current screen (a row: its item).</summary>
-        static Control Find(string text)
-        {
-            Control found = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenButton && c.Text == text && c.Visible);
-            if (found != null)
-                return found;
-            Control label = All(TelverenForm.Current).FirstOrDefault(c => c is TelverenLabel && c.Text == text);
-            if (label == null)
-                throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current)));
-            // a text row reacts on its value, the other rows on their labels
-            var row = label.Parent as RENRIDOR.Core.Gui.Controls.TelverenListText;
-            return row != null ? row.ValueLabel : label;
-        }
-
-        static List<string> Texts(Control form)
-        {
-            return All(form).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
-        }
-
-        public void Click(string text)
-        {
-            Invoke(() => PressOn(Find(text)));
-        }
-
-        /// <summary>Selects the list row with that text.</summary>
-        public void Select(string text)
-        {
-            Invoke(() =>
-            {
-                Control item = Find(text);
-                while (!(item is TelverenListItem))
-                    item = item.Parent;
-                ((TelverenListItem)item).Owner.SelectedItem = (TelverenListItem)item;
-            });
-        }
-
-        public List<string> Texts()
-        {
-            return Invoke(() => Texts(TelverenForm.Current));
-        }
-
-        /// <summary>Types the text on the open keyboard and presses OK.</summary>
-        public void Type(string text)
-        {
-            Invoke(() =>
-            {
-                KeyboardForm keyboard = TelverenForm.Current as KeyboardForm;
-                if (keyboard == null)
-                    throw new InvalidOperationException("typing " + text + ": no keyboard but " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current))
-                        + " log: " + string.Join("\n", ((ContainerLogger)Globals.Logger).SubLogger.OfType<MemLogger>().First().Logs.Values.Reverse().Take(3)));
-                keyboard.Value = text;
-                PressOn(All(keyboard).OfType<TelverenButton>().Single(b => b.Text == "OK"));
-            });
-        }
-
         /// <summary>Presses the row that opens a choice list and picks the entry with that text.</summary>
         public void Choose(string row, string entry)
         {
-            ui.BeginInvoke((Action)(() => PressOn(Find(row))));
-            for (int i = 0; i < 100; i++)
-            {
-                bool done = Invoke(() =>
-                {
-                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
-                    if (options == null)
-                        return false;
-                    ListBox list = All(options).OfType<ListBox>().First();
-                    list.SelectedIndex = list.Items.IndexOf(entry);
-                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
-                    return true;
-                });
-                if (done)
-                    return;
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no choice list");
-        }
-
-        /// <summary>Texts of the open popup, or null when none opens within the time.</summary>
-        public List<string> OpenPopup(int wait)
-        {
-            for (int i = 0; i < wait / 100; i++)
-            {
-                List<string> texts = Invoke(() =>
-                {
-                    Form popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible);
-                    return popup == null ? null : Texts(popup);
-                });
-                if (texts != null)
-                    return texts;
-                Thread.Sleep(100);
-            }
-            return null;
+            Later(() => PressOn(Find(row)));
+            Choose(list => list.Items.IndexOf(entry));
         }
 
         /// <summary>Presses the button, waits for the popup it opens, returns its texts and answers it.</summary>
         public List<string> ClickAndAnswer(string text, string answer)
         {
-            ui.BeginInvoke((Action)(() => PressOn(Find(text))));
-            List<string> shown = OpenPopup(10000);
-            if (shown == null)
-                throw new TimeoutException("no popup after '" + text + "'");
-            Invoke(() =>
-            {
-                Form popup = Application.OpenForms.Cast<Form>().First(f => f.GetType().Name == "PopupForm" && f.Visible);
-                PressOn(All(popup).OfType<TelverenButton>().Single(b => b.Text == answer));
-            });
-            Thread.Sleep(300);
-            return shown;
+            Later(() => PressOn(Find(text)));
+            return AnswerPopup(answer);
         }
 
         /// <summary>Sets the text of the named text box on the current screen; returns it afterwards.</summary>
@@ -613,36 +450,6 @@ namespace RENRIDOR.Tests
         public string AdminSql(string sql)
         {
             return Query(Path.Combine(disk, "DB", "admin.db"), sql);
-        }
-
-        static string Query(string db, string sql)
-        {
-            var psi = new ProcessStartInfo("sqlite3", db + " \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd().Trim();
-                p.WaitForExit();
-                return output;
-            }
-        }
-
-        T Invoke<T>(Func<T> function)
-        {
-            T result = default(T);
-            Exception error = null;
-            ui.Invoke((Action)(() =>
-            {
-                try { result = function(); }
-                catch (Exception ex) { error = ex; }
-            }));
-            if (error != null)
-                throw new Exception("on the UI thread: " + error);
-            return result;
-        }
-
-        void Invoke(Action action)
-        {
-            Invoke<object>(() => { action(); return null; });
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -230,13 +229,7 @@ namespace RENRIDOR.Tests
             Disk = Device.Create();
             config = File.ReadAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"));
             if (board)
-            {
-                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
-                sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false });
-                for (int i = 0; i < 100 && !Listening(); i++)
-                    Thread.Sleep(100);
-                Assert.True(Listening(), "the board stand-in did not start");
-            }
+                sim = Device.StartBoard(Disk);
             domain = AppDomain.CreateDomain("testjobs", null, AppDomain.CurrentDomain.SetupInformation);
             Run = (TestJobsRunner)domain.CreateInstanceAndUnwrap(typeof(TestJobsRunner).Assembly.FullName, typeof(TestJobsRunner).FullName);
             Run.Init(Disk, board);
@@ -254,22 +247,6 @@ namespace RENRIDOR.Tests
             File.WriteAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"), text);
         }
 
-        static bool Listening()
-        {
-            try
-            {
-                using (var client = new TcpClient())
-                {
-                    client.Connect("127.0.0.1", 9999);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
-
         public void Dispose()
         {
             try { Run.Stop(); } catch (Exception) { }
@@ -280,10 +257,7 @@ namespace RENRIDOR.Tests
                 sim.WaitForExit(5000);
                 sim.Dispose();
             }
-            // a UI thread stuck in a dialog would keep the unload waiting: it gets 20 s
-            Thread unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
-            unload.Start();
-            unload.Join(20000);
+            Device.Unload(domain);
         }
     }
 
@@ -294,8 +268,11 @@ namespace RENRIDOR.Tests
     /// </summary>
     public class TestJobsRunner : MarshalByRefObject
     {
-        Control ui;
-        string disk;
+        protected Control ui;
+        Thread thread;
+        protected string disk;
+        /// <summary>How long a call waits for the UI thread (ms) before it reports what blocks it.</summary>
+        protected int uiWait = 20000;
         readonly RecordingLogger logger = new RecordingLogger();
 
         class RecordingLogger : ILogger
@@ -314,7 +291,7 @@ namespace RENRIDOR.Tests
         {
             this.disk = disk;
             ManualResetEvent ready = new ManualResetEvent(false);
-            Thread thread = new Thread(() =>
+            thread = new Thread(() =>
             {
                 ui = new Control();
                 ui.CreateControl();
@@ -330,7 +307,7 @@ namespace RENRIDOR.Tests
                 Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
                 Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
                 Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
-                Globals.Logger = logger;
+                Globals.Logger = NewLogger();
                 Globals.SystemEnvironment = new Briberen.CeEnvironment();
                 Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
                 Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
@@ -347,8 +324,17 @@ namespace RENRIDOR.Tests
             });
         }
 
-        public void Stop()
+        /// <summary>The program's logger: the recording one, unless a runner needs the program's own.</summary>
+        protected virtual ILogger NewLogger()
         {
+            return logger;
+        }
+
+        public virtual void Stop()
+        {
+            // after an install the program has ended its UI thread itself
+            if (!thread.IsAlive)
+                return;
             Invoke(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
@@ -400,7 +386,7 @@ namespace RENRIDOR.Tests
             return Screen();
         }
 
-        static IEnumerable<Control> All(Control parent)
+        protected static IEnumerable<Control> All(Control parent)
         {
             foreach (Control child in parent.Controls)
             {
@@ -410,17 +396,140 @@ namespace RENRIDOR.Tests
             }
         }
 
-        static void PressOn(Control control)
+        protected static void PressOn(Control control)
         {
             control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(control, new object[] { EventArgs.Empty });
         }
 
-        /// <summary>Presses the visible button (or else the label) with that text on the current screen.</summary>
-        public void Click(string text)
+        /// <summary>Runs the action on the UI thread after this returns (what it opens can be answered).</summary>
+        protected void Later(Action action)
         {
-            Invoke(() => PressOn(All(TelverenForm.Current).Where(c => c is TelverenButton && c.Text == text && c.Visible)
-                .Concat(All(TelverenForm.Current).Where(c => c is TelverenLabel && c.Text == text)).First()));
+            ui.BeginInvoke(action);
+        }
+
+        /// <summary>
+        /// The visible button (or else the label) with that text on the current screen; it must be
+        /// there. A text row takes a tap on its value.
+        /// </summary>
+        protected Control Find(string text)
+        {
+            Control found = All(TelverenForm.Current).Where(c => c is TelverenButton && c.Text == text && c.Visible)
+                .Concat(All(TelverenForm.Current).Where(c => c is TelverenLabel && c.Text == text)).FirstOrDefault();
+            if (found == null)
+                throw new InvalidOperationException("no '" + text + "' on " + TelverenForm.Current.Ident + ": " + string.Join(", ", Texts(TelverenForm.Current)) + "\n" + Logs());
+            var row = found.Parent as RENRIDOR.Core.Gui.Controls.TelverenListText;
+            return row != null && found is TelverenLabel ? row.ValueLabel : found;
+        }
+
+        /// <summary>The list row that holds the control (a button: itself).</summary>
+        protected static Control Row(Control control)
+        {
+            Control item = control;
+            while (!(control is TelverenButton) && item != null && !(item is TelverenListItem))
+                item = item.Parent;
+            return item ?? control;
+        }
+
+        protected static List<string> Texts(Control form)
+        {
+            return All(form).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
+        }
+
+        /// <summary>The open popup (the one showing that text, when given), or null.</summary>
+        protected static Form Popup(string text = null)
+        {
+            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible
+                && (text == null || Texts(f).Any(t => t.Contains(text))));
+        }
+
+        /// <summary>Picks the entry (its index in the list) in the choice list that opens.</summary>
+        protected void Choose(Func<ListBox, int> entry)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                bool done = Invoke(() =>
+                {
+                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
+                    if (options == null)
+                        return false;
+                    ListBox list = All(options).OfType<ListBox>().First();
+                    list.SelectedIndex = entry(list);
+                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+                    return true;
+                });
+                if (done)
+                    return;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no choice list");
+        }
+
+        /// <summary>Waits until the condition holds, at most that many seconds.</summary>
+        protected static bool Wait(Func<bool> condition, int seconds)
+        {
+            for (int i = 0; i < seconds * 10; i++)
+            {
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+
+        /// <summary>Runs sqlite3 on the database file; returns its output.</summary>
+        public static string Query(string db, string sql)
+        {
+            var psi = new ProcessStartInfo("sqlite3", "\"" + db + "\" \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd().Trim();
+                string error = p.StandardError.ReadToEnd().Trim();
+                p.WaitForExit();
+                if (error.Length > 0)
+                    throw new InvalidOperationException(db + ": " + error);
+                return output;
+            }
+        }
+
+        /// <summary>Texts of the popup (showing that text, when given) that opens within the time; empty: none.</summary>
+        public List<string> WaitPopup(int wait, string text = null)
+        {
+            for (int i = 0; i < wait / 100; i++)
+            {
+                List<string> texts = Invoke(() => Popup(text) == null ? null : Texts(Popup(text)));
+                if (texts != null)
+                    return texts;
+                Thread.Sleep(100);
+            }
+            return new List<string>();
+        }
+
+        /// <summary>Selects the list row with that text.</summary>
+        public void Select(string text)
+        {
+            Invoke(() =>
+            {
+                TelverenListItem item = (TelverenListItem)Row(Find(text));
+                item.Owner.SelectedItem = item;
+            });
+        }
+
+        public string Setting(string key)
+        {
+            return Config.GetSettingsValue(key);
+        }
+
+        /// <summary>The open test database's file, or null.</summary>
+        public string AppDb()
+        {
+            return Invoke(() => Program.AppDb == null ? null : ((IFileDB)Program.AppDb).FullName);
+        }
+
+        /// <summary>Presses the visible button (or else the label) with that text on the current screen.</summary>
+        public virtual void Click(string text)
+        {
+            Invoke(() => PressOn(Find(text)));
         }
 
         /// <summary>
@@ -443,23 +552,7 @@ namespace RENRIDOR.Tests
         public void PressAndChoose(string handler, int index)
         {
             Press(handler);
-            for (int i = 0; i < 100; i++)
-            {
-                bool done = Invoke(() =>
-                {
-                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
-                    if (options == null)
-                        return false;
-                    ListBox list = All(options).OfType<ListBox>().First();
-                    list.SelectedIndex = index;
-                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
-                    return true;
-                });
-                if (done)
-                    return;
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no choice list");
+            Choose(list => index);
         }
 
         /// <summary>What the screen and any open dialog show, and the log: for failure messages.</summary>
@@ -471,7 +564,7 @@ namespace RENRIDOR.Tests
         }
 
         /// <summary>Types the text on the open keyboard and presses OK.</summary>
-        public void Type(string text)
+        public virtual void Type(string text)
         {
             for (int i = 0; i < 50 && !Invoke(() => TelverenForm.Current is KeyboardForm); i++)
                 Thread.Sleep(100);
@@ -489,14 +582,23 @@ namespace RENRIDOR.Tests
         /// <summary>Waits for a popup, presses its button with that text; returns what it showed.</summary>
         public List<string> AnswerPopup(string answer)
         {
-            for (int i = 0; i < 100; i++)
+            List<string> shown = AnswerPopup(null, answer);
+            if (shown == null)
+                throw new TimeoutException("no popup");
+            return shown;
+        }
+
+        /// <summary>Waits for a popup showing the text (any: null), presses its answer; returns its texts (null: none came).</summary>
+        public virtual List<string> AnswerPopup(string text, string answer)
+        {
+            for (int i = 0; i < 300; i++)
             {
                 List<string> shown = Invoke(() =>
                 {
-                    Form popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible);
+                    Form popup = Popup(text);
                     if (popup == null)
                         return null;
-                    List<string> texts = All(popup).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
+                    List<string> texts = Texts(popup);
                     PressOn(All(popup).OfType<TelverenButton>().Single(b => b.Text == answer));
                     return texts;
                 });
@@ -507,7 +609,7 @@ namespace RENRIDOR.Tests
                 }
                 Thread.Sleep(100);
             }
-            throw new TimeoutException("no popup");
+            return null;
         }
 
         /// <summary>Selects the row that the current screen holds in that property.</summary>
@@ -538,7 +640,7 @@ namespace RENRIDOR.Tests
 
         public List<string> Texts()
         {
-            return Invoke(() => All(TelverenForm.Current).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList());
+            return Invoke(() => Texts(TelverenForm.Current));
         }
 
         public List<string> VisibleButtons()
@@ -546,7 +648,7 @@ namespace RENRIDOR.Tests
             return Invoke(() => All(TelverenForm.Current).Where(c => c is TelverenButton && c.Visible).Select(c => c.Text).ToList());
         }
 
-        public string Logs()
+        public virtual string Logs()
         {
             lock (logger.Lines)
                 return string.Join("\n", logger.Lines.ToArray());
@@ -554,20 +656,10 @@ namespace RENRIDOR.Tests
 
         public string AppSql(string sql)
         {
-            string db = Path.Combine(disk, "DB", Invoke(() => ((IFileDB)Program.AppDb).FileName));
-            var psi = new ProcessStartInfo("sqlite3", "\"" + db + "\" \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd().Trim();
-                string error = p.StandardError.ReadToEnd().Trim();
-                p.WaitForExit();
-                if (error.Length > 0)
-                    throw new InvalidOperationException(db + ": " + error);
-                return output;
-            }
+            return Query(Path.Combine(disk, "DB", Invoke(() => ((IFileDB)Program.AppDb).FileName)), sql);
         }
 
-        T Invoke<T>(Func<T> function)
+        protected T Invoke<T>(Func<T> function)
         {
             T result = default(T);
             Exception error = null;
@@ -576,7 +668,7 @@ namespace RENRIDOR.Tests
                 try { result = function(); }
                 catch (Exception ex) { error = ex; }
             }));
-            if (!call.AsyncWaitHandle.WaitOne(20000))
+            if (!call.AsyncWaitHandle.WaitOne(uiWait))
                 throw new TimeoutException("the UI thread is blocked on " + TelverenForm.Current.Ident + ": "
                     + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.Name + " " + string.Join(", ", All(f).Select(c => c.Text).ToArray())).ToArray())
                     + "\n" + Logs());
@@ -585,7 +677,7 @@ namespace RENRIDOR.Tests
             return result;
         }
 
-        void Invoke(Action action)
+        protected void Invoke(Action action)
         {
             Invoke<object>(() => { action(); return null; });
         }

@@ -209,9 +209,7 @@ namespace RENRIDOR.Tests
             public void Dispose()
             {
                 try { Run.Stop(); } catch (Exception) { }
-                var unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
-                unload.Start();
-                unload.Join(20000);
+                Device.Unload(domain);
                 // the stand-in device's updater waits for the reboot: it is switched off by its id
                 string pid = Path.Combine(Disk, "startup/Programm/RENRIDOR.Updater.pid");
                 if (File.Exists(pid))
@@ -230,151 +228,41 @@ namespace RENRIDOR.Tests
     }
 
     /// <summary>
-    /// The program's side: the globals as Program.Main sets them (setup.ini's update URL), the
-    /// screens registered by MainForm, and a UI thread on which the test presses buttons and list
-    /// rows by their text (on the right of a row, where the update lists take a tap).
+    /// The program's side: TestJobsRunner's globals and screens with setup.ini's update URL; buttons
+    /// and list rows are tapped on their right, where the update lists take a tap.
     /// </summary>
-    public class UpdateRunner : MarshalByRefObject
+    public class UpdateRunner : TestJobsRunner
     {
-        Control ui;
-        Thread thread;
+        public UpdateRunner()
+        {
+            // calls wait for the UI thread without a limit, as long as the program keeps it busy
+            uiWait = Timeout.Infinite;
+        }
 
         public void Init(string disk, string updateURL)
         {
-            ManualResetEvent ready = new ManualResetEvent(false);
-            thread = new Thread(() =>
-            {
-                ui = new Control();
-                ui.CreateControl();
-                ready.Set();
-                Application.Run();
-            }) { IsBackground = true, Name = "UI" };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            ready.WaitOne();
-            Invoke(() =>
-            {
-                TelverenForm.DEBUG_AUTOMATIC_TEST_MODE = false;
-                Globals.MainThreadId = Thread.CurrentThread.ManagedThreadId;
-                Globals.SetSetting = (key, value) => Config.SetSetting(key, value);
-                Globals.GetSettingsValue = key => Config.GetSettingsValue(key);
-                Globals.Logger = new ContainerLogger("ContainerLogger-System", DebugLevel.Debug);
-                ((ContainerLogger)Globals.Logger).SubLogger.Add(new MemLogger("MemLogger-System", DebugLevel.Debug));
-                Globals.SystemEnvironment = new Briberen.CeEnvironment();
-                Globals.DataManager = new DataManager("admin", new SqlLiteDb(Path.Combine(disk, "DB", "admin.db")), Globals.Logger, true);
-                Globals.UserManager = new DataManager("user", new SqlLiteDb(Path.Combine(disk, "DB", "user.db")), Globals.Logger, false);
-                Globals.Translator = Language.German;
-                Globals.UpdateRunning = true;
-                SetupObject.Instance.updateURL = updateURL;
-                MainForm.RegisterForms();
-            });
-        }
-
-        public void Stop()
-        {
-            // after an install the program has ended its UI thread itself
-            if (!thread.IsAlive)
-                return;
-            Invoke(() =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    form.Hide();
-                Application.ExitThread();
-            });
-        }
-
-        /// <summary>Logs in the administrator and shows the screen.</summary>
-        public void StartAt(string ident)
-        {
-            Invoke(() =>
-            {
-                User.ActiveUser = Globals.UserManager.GetEntityWhere<User>("id = 1");
-                TelverenForm.RegisteredForms[ident].Form.SwitchTo(ident, false);
-            });
-        }
-
-        public string Screen()
-        {
-            return Invoke(() => TelverenForm.Current.Ident);
-        }
-
-        public List<string> Texts()
-        {
-            return Invoke(() => Texts(TelverenForm.Current));
-        }
-
-        static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        static List<string> Texts(Control form)
-        {
-            return All(form).Where(c => c is TelverenLabel || c is TelverenButton).Select(c => c.Text).ToList();
+            Init(disk, false);
+            Invoke(() => SetupObject.Instance.updateURL = updateURL);
         }
 
         /// <summary>Taps the button or list row with that text on the current screen, on its right.</summary>
-        static void Press(string text)
+        void Tap(string text)
         {
             TelverenForm form = TelverenForm.Current;
-            Control found = All(form).FirstOrDefault(c => c is TelverenButton && c.Text == text && c.Visible)
-                ?? All(form).FirstOrDefault(c => c is TelverenLabel && c.Text == text);
-            if (found == null)
-                throw new InvalidOperationException("no '" + text + "' on " + form.Ident + ": " + string.Join(", ", Texts(form)));
-            Control item = found;
-            while (!(found is TelverenButton) && item != null && !(item is TelverenListItem))
-                item = item.Parent;
-            item = item ?? found;
+            Control item = Row(Find(text));
             Cursor.Position = new Point(form.Location.X + form.Width - 40, form.Location.Y + form.Height / 2);
-            item.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, new object[] { EventArgs.Empty });
+            PressOn(item);
         }
 
-        public void Click(string text)
+        public override void Click(string text)
         {
-            Invoke(() => Press(text));
-        }
-
-        static Form Popup(string text)
-        {
-            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible
-                && (text == null || Texts(f).Any(t => t.Contains(text))));
-        }
-
-        /// <summary>Waits for a popup showing the text, presses its answer; returns its texts (null: none came).</summary>
-        public List<string> AnswerPopup(string text, string answer)
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                List<string> shown = Invoke(() =>
-                {
-                    Form popup = Popup(text);
-                    if (popup == null)
-                        return null;
-                    List<string> texts = Texts(popup);
-                    All(popup).OfType<TelverenButton>().Single(b => b.Text == answer).GetType()
-                        .GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(All(popup).OfType<TelverenButton>().Single(b => b.Text == answer), new object[] { EventArgs.Empty });
-                    return texts;
-                });
-                if (shown != null)
-                {
-                    Thread.Sleep(300);
-                    return shown;
-                }
-                Thread.Sleep(100);
-            }
-            return null;
+            Invoke(() => Tap(text));
         }
 
         /// <summary>Taps the row without waiting (it asks), then answers the question it asks.</summary>
         public void ClickAndAnswer(string text, string answer)
         {
-            ui.BeginInvoke((Action)(() => Press(text)));
+            Later(() => Tap(text));
             if (AnswerPopup("Möchten Sie das Update", answer) == null)
                 throw new TimeoutException("no question after '" + text + "'");
         }
@@ -390,25 +278,6 @@ namespace RENRIDOR.Tests
                 Thread.Sleep(100);
             }
             return false;
-        }
-
-        T Invoke<T>(Func<T> function)
-        {
-            T result = default(T);
-            Exception error = null;
-            ui.Invoke((Action)(() =>
-            {
-                try { result = function(); }
-                catch (Exception ex) { error = ex; }
-            }));
-            if (error != null)
-                throw new Exception("on the UI thread: " + error);
-            return result;
-        }
-
-        void Invoke(Action action)
-        {
-            Invoke<object>(() => { action(); return null; });
         }
     }
 }

@@ -20,6 +20,9 @@ namespace RENRIDOR.App.Forms.Settings
         private TelverenButtonSmallDark backButton;
 
         /// <summary>Text und Kennung der Einträge, in dieser Reihenfolge.</summary>
+        private readonly string[,] entries;
+
+        /// <summary>Die Einträge der Einstellungen.</summary>
         private static readonly string[,] Entries = {
             { "Benutzerverwaltung", "UserManagementMenu" },
             { "Systemdaten", "SystemData" },
@@ -32,8 +35,18 @@ namespace RENRIDOR.App.Forms.Settings
         };
 
         public SettingsMenu()
+            : this("SettingsMenu", "Einstellungen", Entries)
         {
+        }
+
+        /// <summary>Ein Menü mit diesen Einträgen, wie auch die Experten-Einstellungen.</summary>
+        protected SettingsMenu(string ident, string text, string[,] entries)
+        {
+            this.entries = entries;
             InitializeComponent();
+            this.Ident = ident;
+            this.Name = GetType().Name;
+            this.Text = text;
         }
 
         public override void OnSwitchTo()
@@ -46,12 +59,12 @@ namespace RENRIDOR.App.Forms.Settings
         {
             telverenList.Clear();
             telverenList.AddTopSpacer(true);
-            for (int i = 0; i < Entries.GetLength(0); i++)
+            for (int i = 0; i < entries.GetLength(0); i++)
             {
-                string ident = Entries[i, 1];
+                string ident = entries[i, 1];
                 if (!RegisteredForms.ContainsKey(ident))
                     continue;
-                telverenList.AddLabel(Entries[i, 0], true, 0, false, (sender, e) => Open(ident));
+                telverenList.AddLabel(entries[i, 0], true, 0, false, (sender, e) => Open(ident));
                 telverenList.AddSpacer(true);
             }
             base.Refresh();
@@ -103,9 +116,6 @@ namespace RENRIDOR.App.Forms.Settings
             this.footerPanel.Controls.Add(this.backButton);
             this.footerPanel.Size = new System.Drawing.Size(800, 64);
             this.ClientSize = new System.Drawing.Size(800, 455);
-            this.Ident = "SettingsMenu";
-            this.Name = "SettingsMenu";
-            this.Text = "Einstellungen";
             this.mainPanel.ResumeLayout(false);
             this.footerPanel.ResumeLayout(false);
             this.ResumeLayout(false);

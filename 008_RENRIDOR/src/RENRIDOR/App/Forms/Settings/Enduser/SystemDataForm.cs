@@ -14,7 +14,7 @@ namespace RENRIDOR.App.Forms.Settings.Enduser
     /// Prüfdatenbanken. Wer den Bildschirm öffnet, gibt ihm danach die zu bearbeitenden Daten
     /// (SystemData); OK speichert sie, Abbrechen verwirft die Änderungen.
     /// </summary>
-    public class SystemDataForm : TelverenMenuForm
+    public class SystemDataForm : ControlForm
     {
         /// <summary>Der zuletzt erzeugte Bildschirm (es gibt nur einen, über "SystemData").</summary>
         public static SystemDataForm Instance { get; set; }
@@ -23,8 +23,6 @@ namespace RENRIDOR.App.Forms.Settings.Enduser
         private static readonly List<string> Folders = new List<string> { "FFSDISK", "SD-Karte", "USB-Stick" };
 
         private TelverenList telverenList;
-        private TelverenButtonSmallDark saveButton;
-        private TelverenButtonSmallDark backButton;
 
         public SystemDataForm()
         {
@@ -64,7 +62,7 @@ namespace RENRIDOR.App.Forms.Settings.Enduser
             base.Refresh();
         }
 
-        private void saveButton_Click(object sender, EventArgs e)
+        private void okButton_Click(object sender, EventArgs e)
         {
             try
             {
@@ -89,40 +87,17 @@ namespace RENRIDOR.App.Forms.Settings.Enduser
         private void InitializeComponent()
         {
             this.telverenList = new TelverenList();
-            this.saveButton = new TelverenButtonSmallDark();
-            this.backButton = new TelverenButtonSmallDark();
             this.mainPanel.SuspendLayout();
             this.footerPanel.SuspendLayout();
             this.SuspendLayout();
+            this.okButton.Click += new EventHandler(this.okButton_Click);
+            this.backButton.Text = "Abbrechen";
+            this.backButton.Click += new EventHandler(this.backButton_Click);
             this.telverenList.Dock = System.Windows.Forms.DockStyle.Fill;
             this.telverenList.Name = "telverenList";
             this.telverenList.Scrollable = true;
             this.mainPanel.Controls.Add(this.telverenList);
             this.mainPanel.Size = new System.Drawing.Size(800, 339);
-            this.saveButton.AutoTranslate = true;
-            this.saveButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
-            this.saveButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
-            this.saveButton.ForeColor = System.Drawing.Color.White;
-            this.saveButton.Location = new System.Drawing.Point(530, 8);
-            this.saveButton.Name = "saveButton";
-            this.saveButton.Size = new System.Drawing.Size(120, 44);
-            this.saveButton.Text = "OK";
-            this.saveButton.TextHAlign = TelverenHorizontalAlign.Center;
-            this.saveButton.TextVAlign = TelverenTextVerticalAlign.Middle;
-            this.saveButton.Click += new EventHandler(this.saveButton_Click);
-            this.footerPanel.Controls.Add(this.saveButton);
-            this.backButton.AutoTranslate = true;
-            this.backButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
-            this.backButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
-            this.backButton.ForeColor = System.Drawing.Color.White;
-            this.backButton.Location = new System.Drawing.Point(670, 8);
-            this.backButton.Name = "backButton";
-            this.backButton.Size = new System.Drawing.Size(120, 44);
-            this.backButton.Text = "Abbrechen";
-            this.backButton.TextHAlign = TelverenHorizontalAlign.Center;
-            this.backButton.TextVAlign = TelverenTextVerticalAlign.Middle;
-            this.backButton.Click += new EventHandler(this.backButton_Click);
-            this.footerPanel.Controls.Add(this.backButton);
             this.footerPanel.Size = new System.Drawing.Size(800, 64);
             this.ClientSize = new System.Drawing.Size(800, 455);
             this.Ident = "SystemData";

@@ -16,11 +16,9 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
     /// kopierten Benutzer): Name, Passwort, Sprache und Rolle. Die Benutzerverwaltung gibt den
     /// Benutzer vor dem Wechsel (User); OK speichert ihn, Abbrechen verwirft die Änderungen.
     /// </summary>
-    public class EditUserForm : TelverenMenuForm
+    public class EditUserForm : ControlForm
     {
         private TelverenList telverenList;
-        private TelverenButtonSmallDark saveButton;
-        private TelverenButtonSmallDark backButton;
         private TelverenListText passwordItem;
 
         public EditUserForm()
@@ -77,7 +75,7 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
             }, "Passwort", "");
         }
 
-        private void saveButton_Click(object sender, EventArgs e)
+        private void okButton_Click(object sender, EventArgs e)
         {
             try
             {
@@ -105,40 +103,17 @@ namespace RENRIDOR.App.Forms.Settings.UserManagement
         private void InitializeComponent()
         {
             this.telverenList = new TelverenList();
-            this.saveButton = new TelverenButtonSmallDark();
-            this.backButton = new TelverenButtonSmallDark();
             this.mainPanel.SuspendLayout();
             this.footerPanel.SuspendLayout();
             this.SuspendLayout();
+            this.okButton.Click += new EventHandler(this.okButton_Click);
+            this.backButton.Text = "Abbrechen";
+            this.backButton.Click += new EventHandler(this.backButton_Click);
             this.telverenList.Dock = System.Windows.Forms.DockStyle.Fill;
             this.telverenList.Name = "telverenList";
             this.telverenList.Scrollable = true;
             this.mainPanel.Controls.Add(this.telverenList);
             this.mainPanel.Size = new System.Drawing.Size(800, 339);
-            this.saveButton.AutoTranslate = true;
-            this.saveButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
-            this.saveButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
-            this.saveButton.ForeColor = System.Drawing.Color.White;
-            this.saveButton.Location = new System.Drawing.Point(530, 8);
-            this.saveButton.Name = "saveButton";
-            this.saveButton.Size = new System.Drawing.Size(120, 44);
-            this.saveButton.Text = "OK";
-            this.saveButton.TextHAlign = TelverenHorizontalAlign.Center;
-            this.saveButton.TextVAlign = TelverenTextVerticalAlign.Middle;
-            this.saveButton.Click += new EventHandler(this.saveButton_Click);
-            this.footerPanel.Controls.Add(this.saveButton);
-            this.backButton.AutoTranslate = true;
-            this.backButton.ButtonStyle = TelverenButtonStyle.ImageAndText;
-            this.backButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
-            this.backButton.ForeColor = System.Drawing.Color.White;
-            this.backButton.Location = new System.Drawing.Point(670, 8);
-            this.backButton.Name = "backButton";
-            this.backButton.Size = new System.Drawing.Size(120, 44);
-            this.backButton.Text = "Abbrechen";
-            this.backButton.TextHAlign = TelverenHorizontalAlign.Center;
-            this.backButton.TextVAlign = TelverenTextVerticalAlign.Middle;
-            this.backButton.Click += new EventHandler(this.backButton_Click);
-            this.footerPanel.Controls.Add(this.backButton);
             this.footerPanel.Size = new System.Drawing.Size(800, 64);
             this.ClientSize = new System.Drawing.Size(800, 455);
             this.Ident = "EditUser";
