@@ -3,22 +3,17 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using RENRIDOR.App.Forms;
 using RENRIDOR.Core;
 using RENRIDOR.Core.Application.Hardware;
 using RENRIDOR.Core.Application.Procedure;
-using RENRIDOR.Core.Data;
-using RENRIDOR.Core.Model.Admin;
 using RENRIDOR.Core.Model.UserDB;
 using Telveren;
-using Telveren.Core.Data;
 using Telveren.Core.Logging;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
-using Telveren.Gui.Forms.Input;
 using Xunit;
 
 namespace RENRIDOR.Tests
@@ -363,11 +358,17 @@ namespace RENRIDOR.Tests
             return Invoke(() => TelverenForm.Current.Name);
         }
 
-        /// <summary>Presses the row that opens a choice list and picks the entry with that text.</summary>
+        /// <summary>Presses the row that opens a choice list, picks the entry with that text and waits until the row took it.</summary>
         public void Choose(string row, string entry)
         {
-            Later(() => PressOn(Find(row)));
+            var taken = new ManualResetEvent(false);
+            Later(() =>
+            {
+                try { PressOn(Find(row)); }
+                finally { taken.Set(); }
+            });
             Choose(list => list.Items.IndexOf(entry));
+            taken.WaitOne(10000);
         }
 
         /// <summary>Presses the button, waits for the popup it opens, returns its texts and answers it.</summary>

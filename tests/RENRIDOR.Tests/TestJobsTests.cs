@@ -264,11 +264,12 @@ namespace RENRIDOR.Tests
     /// <summary>
     /// The program's side: the globals as Program.Main sets them, the screens registered by MainForm,
     /// and a UI thread on which the test presses buttons (by text or by their handler's name, as the
-    /// program's automatic test mode does) and answers keyboards, choice lists and popups.
+    /// program's automatic test mode does) and answers keyboards, choice lists and popups. The
+    /// runners of the other jobs' tests build on it.
     /// </summary>
     public class TestJobsRunner : MarshalByRefObject
     {
-        protected Control ui;
+        Control ui;
         Thread thread;
         protected string disk;
         /// <summary>How long a call waits for the UI thread (ms) before it reports what blocks it.</summary>
@@ -402,6 +403,57 @@ namespace RENRIDOR.Tests
                 .Invoke(control, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>Presses the visible button (or else the label) with that text on the current screen.</summary>
+        public virtual void Click(string text)
+        {
+            Invoke(() => PressOn(Find(text)));
+        }
+
+        /// <summary>
+        /// Calls the current screen's handler of that name, as the program's automatic test mode
+        /// presses buttons; it runs on the UI thread after this returns, so dialogs it opens can be
+        /// answered.
+        /// </summary>
+        public void Press(string handler)
+        {
+            Invoke(() =>
+            {
+                TelverenForm form = TelverenForm.Current;
+                MethodInfo method = form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                ui.BeginInvoke((Action)(() => method.Invoke(form, new object[] { null, EventArgs.Empty })));
+            });
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Presses the handler and picks the entry at that index in the choice list it opens.</summary>
+        public void PressAndChoose(string handler, int index)
+        {
+            Press(handler);
+            Choose(list => index);
+        }
+
+        /// <summary>Picks the entry (its index in the list) in the choice list that opens.</summary>
+        protected void Choose(Func<ListBox, int> entry)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                bool done = Invoke(() =>
+                {
+                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
+                    if (options == null)
+                        return false;
+                    ListBox list = All(options).OfType<ListBox>().First();
+                    list.SelectedIndex = entry(list);
+                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+                    return true;
+                });
+                if (done)
+                    return;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no choice list");
+        }
+
         /// <summary>Runs the action on the UI thread after this returns (what it opens can be answered).</summary>
         protected void Later(Action action)
         {
@@ -441,28 +493,6 @@ namespace RENRIDOR.Tests
         {
             return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "PopupForm" && f.Visible
                 && (text == null || Texts(f).Any(t => t.Contains(text))));
-        }
-
-        /// <summary>Picks the entry (its index in the list) in the choice list that opens.</summary>
-        protected void Choose(Func<ListBox, int> entry)
-        {
-            for (int i = 0; i < 100; i++)
-            {
-                bool done = Invoke(() =>
-                {
-                    Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is TelverenComboBoxOptionsForm && f.Visible);
-                    if (options == null)
-                        return false;
-                    ListBox list = All(options).OfType<ListBox>().First();
-                    list.SelectedIndex = entry(list);
-                    PressOn(All(options).OfType<TelverenButton>().Single(b => b.Text == "OK"));
-                    return true;
-                });
-                if (done)
-                    return;
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no choice list");
         }
 
         /// <summary>Waits until the condition holds, at most that many seconds.</summary>
@@ -524,35 +554,6 @@ namespace RENRIDOR.Tests
         public string AppDb()
         {
             return Invoke(() => Program.AppDb == null ? null : ((IFileDB)Program.AppDb).FullName);
-        }
-
-        /// <summary>Presses the visible button (or else the label) with that text on the current screen.</summary>
-        public virtual void Click(string text)
-        {
-            Invoke(() => PressOn(Find(text)));
-        }
-
-        /// <summary>
-        /// Calls the current screen's handler of that name, as the program's automatic test mode
-        /// presses buttons; it runs on the UI thread after this returns, so dialogs it opens can be
-        /// answered.
-        /// </summary>
-        public void Press(string handler)
-        {
-            Invoke(() =>
-            {
-                TelverenForm form = TelverenForm.Current;
-                MethodInfo method = form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                ui.BeginInvoke((Action)(() => method.Invoke(form, new object[] { null, EventArgs.Empty })));
-            });
-            Thread.Sleep(300);
-        }
-
-        /// <summary>Presses the handler and picks the entry at that index in the choice list it opens.</summary>
-        public void PressAndChoose(string handler, int index)
-        {
-            Press(handler);
-            Choose(list => index);
         }
 
         /// <summary>What the screen and any open dialog show, and the log: for failure messages.</summary>
