@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 using RENRIDOR.App;
 using RENRIDOR.Core.Application;
 using Telveren.Gui.Forms;
@@ -53,28 +52,13 @@ namespace RENRIDOR.Tests
             {
                 try { run.Stop(); } catch (Exception) { }
                 Device.Unload(domain);
-                foreach (Process server in Started("ST755BatteryApp.exe"))
+                foreach (Process server in Device.Started("ST755BatteryApp.exe"))
                 {
                     server.Kill();
                     server.WaitForExit(5000);
                     server.Dispose();
                 }
             }
-        }
-
-        /// <summary>The processes of that program this test process started.</summary>
-        static Process[] Started(string program)
-        {
-            string self = Process.GetCurrentProcess().Id.ToString();
-            return Directory.GetDirectories("/proc").Where(dir => dir.Substring(6).All(char.IsDigit)).Where(dir =>
-            {
-                try
-                {
-                    string stat = File.ReadAllText(dir + "/stat");
-                    return stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self && File.ReadAllText(dir + "/cmdline").Contains(program);
-                }
-                catch (IOException) { return false; }
-            }).Select(dir => Process.GetProcessById(int.Parse(dir.Substring(6)))).ToArray();
         }
     }
 

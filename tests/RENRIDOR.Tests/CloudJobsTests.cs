@@ -212,13 +212,7 @@ namespace RENRIDOR.Tests
 
             public string UserSql(string sql)
             {
-                var psi = new ProcessStartInfo("sqlite3", Path.Combine(Disk, "DB", "user.db") + " \"" + sql.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
-                using (var p = Process.Start(psi))
-                {
-                    string output = p.StandardOutput.ReadToEnd().Trim();
-                    p.WaitForExit();
-                    return output;
-                }
+                return TestJobsRunner.Query(Path.Combine(Disk, "DB", "user.db"), sql);
             }
 
             public void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -74,6 +75,32 @@ namespace RENRIDOR.Tests
                 Thread.Sleep(100);
             Assert.True(BoardListening(), "the board stand-in did not start");
             return board;
+        }
+
+        /// <summary>The running processes of that program that this test process started.</summary>
+        public static List<Process> Started(string program)
+        {
+            var found = new List<Process>();
+            string self = Process.GetCurrentProcess().Id.ToString();
+            foreach (string dir in Directory.GetDirectories("/proc"))
+            {
+                int pid;
+                if (!int.TryParse(Path.GetFileName(dir), out pid))
+                    continue;
+                try
+                {
+                    string stat = File.ReadAllText(dir + "/stat");
+                    if (stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self && File.ReadAllText(dir + "/cmdline").Contains(program))
+                        found.Add(Process.GetProcessById(pid));
+                }
+                catch (IOException)
+                {
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+            return found;
         }
 
         /// <summary>Unloads the program's domain; a UI thread stuck in a dialog would keep the unload waiting: it gets 20 s.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Threading;
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Procedure;
@@ -99,16 +98,11 @@ namespace RENRIDOR.Tests
 
             public Board(bool running)
             {
-                Assert.False(Listening(), "127.0.0.1:9999 is taken by another program");
+                Assert.False(Device.BoardListening(), "127.0.0.1:9999 is taken by another program");
                 Disk = Device.Create();
                 config = File.ReadAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"));
                 if (running)
-                {
-                    Process.Start(new ProcessStartInfo("mono", Path.Combine(Disk, "startup/Programm/Communicator.exe")) { UseShellExecute = false }).Dispose();
-                    for (int i = 0; i < 100 && !Listening(); i++)
-                        Thread.Sleep(100);
-                    Assert.True(Listening(), "the board stand-in did not start");
-                }
+                    Device.StartBoard(Disk).Dispose();
                 domain = AppDomain.CreateDomain("gauge", null, AppDomain.CurrentDomain.SetupInformation);
                 Runner = (GaugeRunner)domain.CreateInstanceAndUnwrap(typeof(GaugeRunner).Assembly.FullName, typeof(GaugeRunner).FullName);
             }
@@ -125,52 +119,10 @@ namespace RENRIDOR.Tests
                 File.WriteAllText(Path.Combine(Disk, "startup/Programm/Communicator.ini"), text);
             }
 
-            static bool Listening()
-            {
-                try
-                {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect("127.0.0.1", 9999);
-                        return true;
-                    }
-                }
-                catch (SocketException)
-                {
-                    return false;
-                }
-            }
-
-            /// <summary>The board stand-ins this test process started (itself or through comPort).</summary>
-            static List<Process> Communicators()
-            {
-                var found = new List<Process>();
-                int self = Process.GetCurrentProcess().Id;
-                foreach (string dir in Directory.GetDirectories("/proc"))
-                {
-                    int pid;
-                    if (!int.TryParse(Path.GetFileName(dir), out pid))
-                        continue;
-                    try
-                    {
-                        string stat = File.ReadAllText(dir + "/stat");
-                        if (stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self.ToString()
-                            && File.ReadAllText(dir + "/cmdline").Contains("Communicator.exe"))
-                            found.Add(Process.GetProcessById(pid));
-                    }
-                    catch (IOException)
-                    {
-                    }
-                    catch (ArgumentException)
-                    {
-                    }
-                }
-                return found;
-            }
-
             public void Dispose()
             {
-                foreach (Process sim in Communicators())
+                // the board stand-ins this test process started (itself or through comPort)
+                foreach (Process sim in Device.Started("Communicator.exe"))
                 {
                     sim.Kill();
                     sim.WaitForExit(5000);
