@@ -428,6 +428,9 @@ namespace Telveren.Gui.Forms
             UpdateHeader();
             UpdateFooter();
             SilentSwitch = false;
+            // As on the device, a screen has its window from the start: answers of background
+            // checks come back through Invoke, possibly before the screen is first shown.
+            CreateHandle();
         }
 
         [DefaultValue(false)]

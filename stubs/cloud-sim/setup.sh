@@ -41,14 +41,24 @@ INSERT INTO Departments (parentId, customerId, Name) VALUES (0, 1, 'Verwaltung')
 seed_db "$DATA/blobs/1.db" "Schreinerei Holz" "K-1001" 11
 seed_db "$DATA/blobs/2.db" "Bäckerei Sonne" "K-2001" 21
 
-# Test certificate for localhost, trusted under the scratch HOME and served by HttpListener on 18443.
-if [ ! -f "$SCRATCH/cert/cert.pem" ]; then
+# Test certificate for localhost, made once in the checkout (.device/cert) so that every stand-in
+# device has the same one (a Mono process keeps the trust store it read first), trusted under the
+# scratch HOME and served by HttpListener on 18443.
+CERT="$ROOT/.device/cert"
+if [ ! -f "$CERT/key.pvk" ]; then
+    mkdir -p "$CERT"
     (
-        cd "$SCRATCH/cert"
+        cd "$CERT"
         openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost" \
             -addext "subjectAltName=DNS:localhost" -keyout key.pem -out cert.pem 2>/dev/null
         openssl x509 -in cert.pem -outform DER -out cert.cer
         openssl rsa -in key.pem -outform PVK -pvk-none -out key.pvk 2>/dev/null
+    )
+fi
+if [ ! -f "$SCRATCH/cert/cert.pem" ]; then
+    cp "$CERT/key.pem" "$CERT/cert.pem" "$CERT/cert.cer" "$CERT/key.pvk" "$SCRATCH/cert/"
+    (
+        cd "$SCRATCH/cert"
         HOME="$SCRATCH" XDG_CONFIG_HOME="$SCRATCH/.config" cert-sync --quiet --user cert.pem >/dev/null
         HOME="$SCRATCH" XDG_CONFIG_HOME="$SCRATCH/.config" httpcfg -del -port 18443 >/dev/null 2>&1 || true
         HOME="$SCRATCH" XDG_CONFIG_HOME="$SCRATCH/.config" httpcfg -add -port 18443 -pvk key.pvk -cert cert.cer >/dev/null

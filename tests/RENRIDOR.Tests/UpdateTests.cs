@@ -73,7 +73,7 @@ namespace RENRIDOR.Tests
             }
         }
 
-        [Fact(Skip = "issue 14: the update-server line of the WLAN page stays unanswered in a full run; open")]
+        [Fact]
         public void Lan_and_wlan_pages_say_the_update_server_is_reachable_while_it_runs()
         {
             using (var app = new UpdateApp(true))
