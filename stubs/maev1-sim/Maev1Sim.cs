@@ -13,8 +13,9 @@
 // flashed image is kept in a TI-TXT file (config "image") so that a test can compare it with the file
 // that was flashed; mass erase empties it.
 // State: connection/CP/PP states set by the program, the fault test started last, calibration and
-// device info, and a simulated charging station whose values come from a small config file
-// (maev1.ini beside the program, or --config FILE; read again when it changes).
+// device info, and a simulated charging station and vehicle plug (with a Typ 1 plug's unlock
+// button) whose values come from a small config file (maev1.ini beside the program, or
+// --config FILE; read again when it changes).
 // Two links, both on 127.0.0.1 only:
 //   port     (9997) the USB link through the D2XX stand-in stubs/ftd2xx; its line settings arrive in
 //            the byte stream (0xFF 'B' baud, 0xFF 'D' bits/stop/parity; 0xFF 0xFF = data byte 0xFF)
@@ -374,8 +375,8 @@ namespace Maev1Sim
                         .Concat(Text(c["firmware", "0.9"], 8)).Concat(Text(c["protocol", "1.0"], 6)).ToArray();
                 case 0x50: // PP resistance at the charging-station plug
                     return Floats(a.PpCsMeasured ? Cal(c.F("r_pp_cs", 220)) : 0f);
-                case 0x51: // PP resistance at the vehicle plug
-                    return Floats(a.PpEvMeasured ? Cal(c.F("r_pp_ev", 220)) : 0f);
+                case 0x51: // PP resistance at the vehicle plug; a Typ 1 plug's unlock button opens its switch (S3), adding 330 Ohm
+                    return Floats(a.PpEvMeasured ? Cal(c.F("r_pp_ev", 220) + (c["typ1_button", "released"] == "pressed" ? 330f : 0f)) : 0f);
                 case 0x52: // fault test result
                     {
                         byte st = a.FaultStatus;

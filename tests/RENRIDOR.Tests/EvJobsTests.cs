@@ -11,7 +11,8 @@ namespace RENRIDOR.Tests
     /// <summary>
     /// The EV jobs with the adapter MA-EV1 (issue 9) through the program's screens (TestJobsRunner)
     /// against the board stand-in and the simulated adapter (stubs/maev1-sim over the D2XX stand-in):
-    /// an EV test mode from the EV menu and the adapter's firmware update.
+    /// the EV test modes from the EV menu, the EV plan of the automatic test and the adapter's
+    /// firmware update.
     /// </summary>
     public class EvJobsTests
     {
@@ -26,40 +27,137 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Manuelle Prüfung");
                 app.Run.Click("EV / Wallbox");
                 Assert.Equal("EVMenu", app.Run.Screen());
-                // the device has no charging-cable limits yet (PP-PE limits 0 Ω): the measured
-                // coding resistor exceeds them, everything else passes
                 List<string> result = RunMode(app, "Mode 2 1ph. Typ 2");
-                Assert.Contains("Prüfling fehlerhaft!", result);
-                Assert.Equal(new[] { "PP-PE Fahrzeug Max.", "220 Ω", "0 Ω" }, result.Take(3));   // maev1.ini r_pp_ev
+                // the vehicle plug's coding resistor is taken for a 32 A plug (the question
+                // answered yes): its PP-PE limits apply; the station offers 16 A (i_max)
+                Assert.Contains("Prüfling in Ordnung!", result);
+                Assert.Equal(new[] { "PP-PE Fahrzeug Max.", "220 Ω", "308 Ω" }, result.Take(3));   // maev1.ini r_pp_ev
                 Assert.Equal(new[] { "CP max. Ladestrom", "16 A", "17 A" }, result.SkipWhile(t => t != "CP max. Ladestrom").Take(3));   // i_max
                 Assert.Equal(new[] { "State C: CP PWM", "27 %" }, result.SkipWhile(t => t != "State C: CP PWM").Take(2));   // 16 A / 0.6
                 Assert.Equal(4, result.Count(t => t == "OK"));   // states A, B, C and L1
             }
         }
 
+        [Fact]
+        public void Other_ev_test_modes_measure_typ_1_unlock_station_plug_and_three_phases()
+        {
+            using (var app = new TestJobsApp(true))
+            using (var sim = new Maev1Sim(app.Disk))
+            {
+                sim.Set("i_load", "10");
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Manuelle Prüfung");
+                app.Run.Click("EV / Wallbox");
+                // rows as the result shows them: name, value, limit; values from maev1.ini (the
+                // station's 230 V on 3 phases, 10 A drawn while charging, PP 220 Ω at the station)
+                string typ2 = "PP-PE Fahrzeug Max.|220 Ω|308 Ω|PP-PE Fahrzeug Min.|220 Ω|164 Ω|";   // a 32 A plug
+                string typ1 = "PP-PE Fahrzeug Max.|150 Ω|200 Ω|PP-PE Fahrzeug Min.|150 Ω|100 Ω|";
+                string unlock = "Typ 1 Verriegelung|480 Ω|400 Ω|";   // 150 Ω + 330 Ω while the button is pressed
+                string states = "State A|OK||State B|OK||State C|OK||";
+                string cp = "State C: CP Frequenz|1000 Hz||State C: CP PWM|27 %||State C: CP pos. Spg.|6 VDC||State C: CP neg. Spg.|-12 VDC||CP max. Ladestrom|16 A|17 A|";
+                string station = "PP-PE Ladestation Max.|220 Ω|308 Ω|PP-PE Ladestation Min.|220 Ω|164 Ω|CP Verbindung|OK||";
+                var modes = new[]
+                {
+                    new { Button = "Mode 2 1ph. Typ 1", Rows = typ1 + unlock + states + Phases(1) + cp + "Prüfling in Ordnung!" },
+                    new { Button = "Mode 3 1ph. Typ 2 auf Typ 1", Rows = typ1 + station + Phases(1) + unlock + "Prüfling in Ordnung!" },
+                    new { Button = "Mode 2 3ph. Typ 2", Rows = typ2 + states + Phases(3) + cp + "Prüfling in Ordnung!" },
+                    new { Button = "Mode 3 1ph. Typ 2 auf Typ 2", Rows = typ2 + station + Phases(1) + "Prüfling in Ordnung!" },
+                    new { Button = "Mode 3 3ph. Typ 2 auf Typ 2", Rows = typ2 + station + Phases(3) + "Prüfling in Ordnung!" },
+                };
+                foreach (var mode in modes)
+                {
+                    bool typ1Plug = mode.Button.EndsWith("Typ 1");
+                    sim.Set("r_pp_ev", typ1Plug ? "150" : "220");
+                    sim.Set("typ1_button", "released");
+                    // the test plan polls the plug for the unlock button (up to 30 s): the operator presses it
+                    List<string> result = RunMode(app, mode.Button, texts =>
+                    {
+                        int row = texts.IndexOf("Typ 1 Verriegelung");
+                        if (typ1Plug && row >= 0 && texts[row + 1] != "")
+                            sim.Set("typ1_button", "pressed");
+                    });
+                    Assert.Equal(mode.Button + ": " + mode.Rows, mode.Button + ": " + string.Join("|", result.TakeWhile(t => t != "Testzeit")));
+                }
+            }
+        }
+
+        [Fact]
+        public void Automatic_test_runs_the_ev_plan_against_the_cable_limits_and_saves_it()
+        {
+            using (var app = new TestJobsApp(true))
+            using (var sim = new Maev1Sim(app.Disk))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", "4711");
+                // the charging cable's plugs are rated 13 A (mains) and 20 A (vehicle): the station may
+                // offer 14 A at most, it offers 16 A (maev1.ini i_max)
+                app.Run.SetEvTestRun("4711", "EV Mode 2 1ph. Typ 2", 13, 20);
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                app.Run.Press("startButton_Click");
+                // the standard run's measurements, then the EV plan (its plug-type question answered yes)
+                List<string> ev = null;
+                var watch = Stopwatch.StartNew();
+                while (app.Run.Screen() != "Test completed")
+                {
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(150), app.Run.Diag());
+                    if (app.Run.Screen() == "ProcedurePreviewForm")
+                    {
+                        app.Run.Press("startButton_Click");
+                        Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
+                    }
+                    List<string> texts = app.Run.Texts();
+                    if (texts.Contains("CP max. Ladestrom"))
+                    {
+                        ev = texts;
+                        try { app.Run.AnswerPopup("Ja"); }
+                        catch (TimeoutException) { }
+                    }
+                    else
+                        Thread.Sleep(500);
+                }
+                Assert.Equal(new[] { "CP max. Ladestrom", "14 A" }, ev.SkipWhile(t => t != "CP max. Ladestrom").Where(t => t != "").Take(2));
+                List<string> result = app.Run.Texts();
+                Assert.Contains("Prüfling fehlerhaft!", result);
+                Assert.Equal("schlecht", result[result.IndexOf("EV") + 1]);
+                app.Run.Press("saveButton_Click");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 20));
+
+                Assert.Equal("0|RPE=1,RISO-1=1,IPE=1,Funkt.=1,EV=0", app.Run.AppSql("select (select success from Sequences)||'|'||group_concat(ProcName||'='||success) from SqProcedures"));
+                Assert.Equal("PP-PE Fahrzeug Max.=220 Ω=1;Spannung L1=230.0 V=1;CP max. Ladestrom=16 A=0", app.Run.AppSql(
+                    "select group_concat(Ident||'='||ValueStr||'='||IsValid, ';') from SqProcValues v join SqProcedures p on v.SqProcId = p.Id " +
+                    "where p.ProcName = 'EV' and Ident in ('PP-PE Fahrzeug Max.', 'Spannung L1', 'CP max. Ladestrom')"));
+            }
+        }
+
+        /// <summary>The phase rows of the result: voltage, current and the phase's check for each.</summary>
+        static string Phases(int count)
+        {
+            IEnumerable<int> phases = Enumerable.Range(1, count);
+            return string.Concat(phases.Select(i => "Spannung L" + i + "|230.0 V||").Concat(phases.Select(i => "Strom L" + i + "|10.0 A||"))
+                .Concat(phases.Select(i => "L" + i + "|OK||")));
+        }
+
         /// <summary>
-        /// Runs the EV test mode of that button from the EV menu to its result: the plug-type
-        /// question is answered yes, the measurement is stopped once the test plan has read the
-        /// station's charging current; returns what the result screen shows.
+        /// Runs the EV test mode of that button from the EV menu until the test plan has ended
+        /// the measurement: the plug-type questions are answered yes, the operator sees the
+        /// screen between them; returns what the result screen shows.
         /// </summary>
-        static List<string> RunMode(TestJobsApp app, string button)
+        static List<string> RunMode(TestJobsApp app, string button, Action<List<string>> operator_ = null)
         {
             app.Run.Click(button);
             Assert.Equal("ProcedurePreviewForm", app.Run.Screen());
             app.Run.Press("startButton_Click");
             Assert.True(app.Run.WaitScreen("ProcedureForm", 10) == "ProcedureForm", app.Run.Diag());
-            for (int i = 0; ; i++)
+            for (int i = 0; app.Run.Screen() == "ProcedureForm"; i++)
             {
+                Assert.True(i < 15, app.Run.Diag());
                 try { app.Run.AnswerPopup("Ja"); }
                 catch (TimeoutException) { }
-                List<string> texts = app.Run.Texts();
-                int current = texts.IndexOf("CP max. Ladestrom");
-                if (current >= 0 && texts[current + 1] != "")
-                    break;
-                Assert.True(i < 15, app.Run.Diag());
+                if (operator_ != null)
+                    operator_(app.Run.Texts());
             }
-            app.Run.Press("stopButton_Click");
-            Assert.True(app.Run.WaitScreen("ProcedureResult", 10) == "ProcedureResult", app.Run.Diag());
+            Assert.True(app.Run.Screen() == "ProcedureResult", app.Run.Diag());
             List<string> result = app.Run.Texts();
             app.Run.Press("backButton_Click");
             Assert.Equal("EVMenu", app.Run.WaitScreen("EVMenu", 10));

@@ -589,5 +589,26 @@ namespace RENRIDOR.Tests
         {
             Invoke<object>(() => { action(); return null; });
         }
+
+        /// <summary>
+        /// The device's test run as its editors leave it: the EV mode chosen from the "EV Mode 2"
+        /// list by its title, the charging cable's plug limits (A) in its threshold list.
+        /// </summary>
+        public void SetEvTestRun(string deviceId, string mode2, double mainsPlug, double carPlug)
+        {
+            Invoke(() =>
+            {
+                RENRIDOR.Core.Model.App.Device device = Program.AppManager.GetAll<RENRIDOR.Core.Model.App.Device>().Single(d => d.Geraete_ID == deviceId);
+                // the test database's copy of the run, as the device is loaded from there
+                TestRun run = Program.AppManager.GetAll<TestRun>().Single(r => r.Pruefung_ID == device.TestRun.Pruefung_ID);
+                RENRIDOR.Core.Tools.TestBitMask bits = run.TestBitMask;
+                bits.EV_MODE_2 = RENRIDOR.Core.Tools.TestBitMask.TestChoice.EV_MODE_2.Single(c => c.Title == mode2);
+                bits.Apply();
+                ThresholdList limits = run.ThresholdList;
+                limits.Ev_gw_Imax_AC_Mains_Plug = mainsPlug;
+                limits.Ev_gw_Imax_AC_Car_Plug = carPlug;
+                limits.Save();
+            });
+        }
     }
 }

@@ -375,7 +375,8 @@ namespace RENRIDOR.Core.Application.Procedure
                     ControlReceiver.SyncRecv();
                     MeasureReceiver.SyncRecv();
                     ActualTime = (int)(measureTime.ElapsedMilliseconds / 1000);
-                    if (TargetTime > 0 && ActualTime >= TargetTime && State.CurrentState == ProcedureState.State.STARTED)
+                    // the EV test plan ends the measurement by clearing ProcedureActive (Maev1TestPlanSequencer)
+                    if ((!ProcedureActive || (TargetTime > 0 && ActualTime >= TargetTime)) && State.CurrentState == ProcedureState.State.STARTED)
                     {
                         Stop();
                         break;

@@ -125,14 +125,16 @@ namespace RENRIDOR.Core.Application.Procedure
         }
 
         /// <summary>
-        /// CP connection: with the vehicle in state B the station must answer with its PWM.
+        /// CP connection: with the vehicle asking to charge (state C) the station must answer with
+        /// its PWM. The vehicle stays in C: in the mode 3 plans this item stands where mode 2 has
+        /// its states, and the phase voltages read next need the station switched on.
         /// </summary>
         public bool MAEV1CheckCPContinuity()
         {
-            if (!MAEV1CpSeqSendRepeater("B"))
+            if (!MAEV1CpSeqSendRepeater("C"))
                 return false;
             MAEV1Data.AllMaEV1Data.MwData.MWDataCP cp = Maev1CommInterface.GetDUTCPData();
-            return cp != null && cp.mw_chrg_state == 'B' && cp.mw_pwm_freq > 0.0F;
+            return cp != null && cp.mw_chrg_state == 'C' && cp.mw_pwm_freq > 0.0F;
         }
 
         // CP states by the positive CP voltage (IEC 61851-1): A 12 V, B 9 V, C 6 V, D 3 V, each +-1 V.

@@ -178,14 +178,15 @@ namespace RENRIDOR.Core.Application.Procedure
         public static uint FehlerStatus { get; set; }
         public static int EVCableCurrent { get; set; }
         public static int EVCableCurCarPlug { get; set; }
-        public static bool IsEVCableCurrent13A { get; set; }
-        public static bool IsEVCableCurrent20A { get; set; }
-        public static bool IsEVCableCurrent32A { get; set; }
-        public static bool IsEVCableCurrent63A { get; set; }
-        public static bool IsEVCableCurrent13ACarPlug { get; set; }
-        public static bool IsEVCableCurrent20ACarPlug { get; set; }
-        public static bool IsEVCableCurrent32ACarPlug { get; set; }
-        public static bool IsEVCableCurrent63ACarPlug { get; set; }
+        // the plug ratings the PP checks set (CheckPPCableTypeCar/-Charger), as the limits read them
+        public static bool IsEVCableCurrent13A { get { return EVCableCurrent == 13; } }
+        public static bool IsEVCableCurrent20A { get { return EVCableCurrent == 20; } }
+        public static bool IsEVCableCurrent32A { get { return EVCableCurrent == 32; } }
+        public static bool IsEVCableCurrent63A { get { return EVCableCurrent == 63; } }
+        public static bool IsEVCableCurrent13ACarPlug { get { return EVCableCurCarPlug == 13; } }
+        public static bool IsEVCableCurrent20ACarPlug { get { return EVCableCurCarPlug == 20; } }
+        public static bool IsEVCableCurrent32ACarPlug { get { return EVCableCurCarPlug == 32; } }
+        public static bool IsEVCableCurrent63ACarPlug { get { return EVCableCurCarPlug == 63; } }
         public static bool EV_CP_Connection_Result { get; set; }
         public static bool EV_Get_CP_Connection_Result { get; set; }
         public static bool EV_Fehler_Schuko_L_Result { get; set; }
