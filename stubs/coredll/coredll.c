@@ -507,7 +507,7 @@ BOOL CloseHandle(HANDLE h)
  * a DEVDETAIL message (device class GUID, reserved, fAttached at byte 20, name length at 24, UTF-16
  * name at 28) named "SDCard" for the card and "DSK1:" for the stick, as the CE storage drivers do. */
 
-#define MAX_QUEUES 8
+#define MAX_QUEUES 256
 #define QUEUE_BASE 0x7000
 #define NOTIFY_OFFSET 0x800
 #define WAIT_OBJECT_0 0
