@@ -70,11 +70,10 @@ namespace RENRIDOR.Tests
                     bool typ1Plug = mode.Button.EndsWith("Typ 1");
                     sim.Set("r_pp_ev", typ1Plug ? "150" : "220");
                     sim.Set("typ1_button", "released");
-                    // the test plan polls the plug for the unlock button (up to 30 s): the operator presses it
+                    // the test plan asks for the unlock button and polls the plug (up to 30 s): the operator presses it
                     List<string> result = RunMode(app, mode.Button, texts =>
                     {
-                        int row = texts.IndexOf("Typ 1 Verriegelung");
-                        if (typ1Plug && row >= 0 && texts[row + 1] != "")
+                        if (texts.Contains("Bitte Entriegelungstaste betätigen!"))
                             sim.Set("typ1_button", "pressed");
                     });
                     Assert.Equal(mode.Button + ": " + mode.Rows, mode.Button + ": " + string.Join("|", result.TakeWhile(t => t != "Testzeit")));

@@ -25,6 +25,7 @@ namespace RENRIDOR.App.Forms.Tests
         private TelverenList valueList;
         private TelverenButtonSmallDark pauseButton;
         private TelverenButtonSmallDark stopButton;
+        private TelverenLabel infoLabel;
         private Timer refreshTimer;
         private Procedure procedure;
         private TelverenListTestTime testTime;
@@ -117,6 +118,13 @@ namespace RENRIDOR.App.Forms.Tests
                 return;
             }
             valueList.Refresh();
+            // Hinweise der Messung an den Prüfer (z. B. "Bitte Entriegelungstaste betätigen!")
+            string info = procedure.InfoMessage ?? "";
+            if (infoLabel.Text != info)
+            {
+                infoLabel.Text = info;
+                infoLabel.Refresh();
+            }
             if (procedure.State.CurrentState == ProcedureState.State.STOPPED)
             {
                 refreshTimer.Enabled = false;
@@ -217,6 +225,16 @@ namespace RENRIDOR.App.Forms.Tests
             this.mainPanel.Size = new Size(800, 339);
             this.pauseButton = CreateFooterButton("pauseButton", "Pause", 4, this.pauseButton_Click);
             this.stopButton = CreateFooterButton("stopButton", "Stopp", 670, this.stopButton_Click);
+            this.infoLabel = new TelverenLabel();
+            this.infoLabel.AutoTranslate = false;
+            this.infoLabel.Font = new Font("Microsoft Sans Serif", 11F, FontStyle.Bold);
+            this.infoLabel.ForeColor = Color.White;
+            this.infoLabel.HorizontalAlign = TelverenHorizontalAlign.Center;
+            this.infoLabel.Location = new Point(130, 8);
+            this.infoLabel.Name = "infoLabel";
+            this.infoLabel.Size = new Size(534, 44);
+            this.infoLabel.Text = "";
+            this.footerPanel.Controls.Add(this.infoLabel);
             this.footerPanel.Size = new Size(800, 64);
             this.refreshTimer = new Timer();
             this.refreshTimer.Interval = 300;
