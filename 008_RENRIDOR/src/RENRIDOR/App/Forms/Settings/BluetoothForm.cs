@@ -206,19 +206,11 @@ namespace RENRIDOR.App.Forms.Settings
 
         private TelverenButtonSmallDark CreateFooterButton(string name, string text, int x, EventHandler click)
         {
-            TelverenButtonSmallDark button = new TelverenButtonSmallDark();
-            button.AutoTranslate = true;
+            TelverenButtonSmallDark button = CreateFooterButton(name, text, x, click, 120);
             button.ButtonStyle = TelverenButtonStyle.ImageAndText;
-            button.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold);
             button.ForeColor = System.Drawing.Color.White;
-            button.Location = new System.Drawing.Point(x, 8);
-            button.Name = name;
-            button.Size = new System.Drawing.Size(120, 44);
-            button.Text = text;
             button.TextHAlign = TelverenHorizontalAlign.Center;
             button.TextVAlign = TelverenTextVerticalAlign.Middle;
-            button.Click += click;
-            this.footerPanel.Controls.Add(button);
             return button;
         }
 

@@ -139,20 +139,6 @@ namespace RENRIDOR.App.Forms.Tests
             return button;
         }
 
-        private TelverenButtonSmallDark CreateFooterButton(string name, string text, int x, EventHandler click)
-        {
-            TelverenButtonSmallDark button = new TelverenButtonSmallDark();
-            button.AutoTranslate = true;
-            button.Font = new Font("Microsoft Sans Serif", 11F, FontStyle.Bold);
-            button.Location = new Point(x, 8);
-            button.Name = name;
-            button.Size = new Size(150, 44);
-            button.Text = text;
-            button.Click += click;
-            this.footerPanel.Controls.Add(button);
-            return button;
-        }
-
         private void InitializeComponent()
         {
             this.mainPanel.SuspendLayout();
@@ -163,10 +149,10 @@ namespace RENRIDOR.App.Forms.Tests
             this.evButton = CreateButton("evButton", 12 + 3 * 196, 176, this.evButton_Click);
             this.evButton.Text = "EV / Wallbox";
             this.mainPanel.Size = new Size(800, 339);
-            this.backButton = CreateFooterButton("backButton", "Zurück", 4, this.backButton_Click);
-            this.protectionClassButton = CreateFooterButton("protectionClassButton", "", 325, this.protectionClassButton_Click);
+            this.backButton = CreateFooterButton("backButton", "Zurück", 4, this.backButton_Click, 150);
+            this.protectionClassButton = CreateFooterButton("protectionClassButton", "", 325, this.protectionClassButton_Click, 150);
             this.protectionClassButton.AutoTranslate = false;
-            this.okButton = CreateFooterButton("okButton", "Fertig", 646, this.okButton_Click);
+            this.okButton = CreateFooterButton("okButton", "Fertig", 646, this.okButton_Click, 150);
             this.footerPanel.Size = new Size(800, 64);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;

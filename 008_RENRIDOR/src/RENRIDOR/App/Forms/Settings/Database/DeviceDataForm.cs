@@ -76,20 +76,6 @@ namespace RENRIDOR.App.Forms.Settings.Database
             Pop(1);
         }
 
-        private TelverenButtonSmallDark CreateFooterButton(string name, string text, int x, EventHandler click)
-        {
-            TelverenButtonSmallDark button = new TelverenButtonSmallDark();
-            button.AutoTranslate = true;
-            button.Font = new Font("Microsoft Sans Serif", 11F, FontStyle.Bold);
-            button.Location = new Point(x, 8);
-            button.Name = name;
-            button.Size = new Size(120, 44);
-            button.Text = text;
-            button.Click += click;
-            this.footerPanel.Controls.Add(button);
-            return button;
-        }
-
         private void InitializeComponent()
         {
             this.mainPanel.SuspendLayout();
