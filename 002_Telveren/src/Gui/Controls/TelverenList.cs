@@ -79,11 +79,20 @@ namespace Telveren.Gui.Controls
         public int ContentHeight { get; private set; }
 
         /// <summary>
-        /// Breite, die ein neuer Eintrag erhält.
+        /// Breite, die ein neuer Eintrag erhält. Eine angedockte Liste erhält ihre Größe erst beim
+        /// Layout ihres Containers; Einträge, die vorher entstehen, nehmen die Breite des Containers.
         /// </summary>
         internal int ItemWidth
         {
-            get { return Math.Max(Width, MinWidth); }
+            get
+            {
+                int width = Width;
+                if (Parent != null && (Dock == DockStyle.Fill || Dock == DockStyle.Top || Dock == DockStyle.Bottom))
+                {
+                    width = Parent.DisplayRectangle.Width;
+                }
+                return Math.Max(width, MinWidth);
+            }
         }
 
         public TelverenListItem SelectedItem

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Telveren.Gui.Controls;
 
@@ -118,6 +119,12 @@ namespace Telveren.Gui.Forms.Popup
             {
                 using (PopupForm popup = new PopupForm(kind, title, message, buttonTexts))
                 {
+                    // Opened from a click, the clicked control holds the mouse until the click
+                    // returns: every click would go back to it instead of to the popup's buttons.
+                    foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                    {
+                        ReleaseMouse(form);
+                    }
                     // Waits like ShowDialog, but leaves the screens enabled: Mono repaints a form that
                     // is enabled again with Refresh(), which the screens override to rebuild their
                     // lists (a list's selection would be gone once the popup is answered).
@@ -136,6 +143,18 @@ namespace Telveren.Gui.Forms.Popup
                     return popup.Answer;
                 }
             });
+        }
+
+        private static void ReleaseMouse(Control control)
+        {
+            if (control.Capture)
+            {
+                control.Capture = false;
+            }
+            foreach (Control child in control.Controls)
+            {
+                ReleaseMouse(child);
+            }
         }
 
         /// <summary>
