@@ -999,6 +999,11 @@ namespace Telveren.Gui.Forms
             this.FormBorderStyle = Globals.SimulateCeNotWorkingAtPC ? FormBorderStyle.FixedSingle : FormBorderStyle.None;
             Width += Globals.SimulateCeNotWorkingAtPC ? 20 : 0;
             Height += Globals.SimulateCeNotWorkingAtPC ? 40 : 0;
+            // A screen shown as a dialog covers the screen it is shown over, as every screen does.
+            if (Modal)
+            {
+                Location = Owner != null ? Owner.Location : Point.Empty;
+            }
         }
 
         /// <summary>

@@ -85,8 +85,11 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Einstellungen");
                 app.Run.Click("Benutzerverwaltung");
                 app.Run.Select("Admin");
-                List<string> shown = app.Run.ClickAndAnswer("Löschen", "OK");
-                Assert.Contains("Sie können sich nicht selber löschen.", shown);
+                // opened and answered by real taps: the answer closes the popup
+                app.Run.Tap("Löschen");
+                Assert.Contains("Sie können sich nicht selber löschen.", app.Run.WaitPopup(5000));
+                app.Run.Tap("OK");
+                Assert.Empty(app.Run.WaitPopup(1000));
                 Assert.Equal("0", app.Run.Sql("select IsDeleted from Users where id = 1"));
                 Assert.Contains("Admin", app.Run.Texts());
             }
@@ -209,9 +212,10 @@ namespace RENRIDOR.Tests
             using (var app = new App(true, "firstRun = true"))
             {
                 Assert.Equal("SetupForm1", app.Run.StartMainForm());
-                app.Run.Click("Weiter");
+                // real taps, the list of Setup2 on its first opening among them
+                app.Run.Tap("Weiter");
                 Assert.Equal("Setup2", app.Run.Screen());
-                app.Run.Click("Seriennummer:");
+                app.Run.Tap("Seriennummer:");
                 app.Run.Type("106000000042");
                 app.Run.Click("Fertig");
                 Assert.Equal("LoginForm", app.Run.ScreenName());

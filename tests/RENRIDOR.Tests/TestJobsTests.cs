@@ -410,6 +410,27 @@ namespace RENRIDOR.Tests
         }
 
         /// <summary>
+        /// Taps with the real mouse on the test's display (xdotool: move, press, 150 ms, release) where
+        /// a person taps: the open popup's answer or a button in its middle, a list row a quarter into
+        /// the list.
+        /// </summary>
+        public void Tap(string text)
+        {
+            System.Drawing.Point at = Invoke(() =>
+            {
+                Form popup = Popup();
+                Control control = popup != null ? All(popup).OfType<TelverenButton>().Single(b => b.Text == text) : Find(text);
+                TelverenListItem row = Row(control) as TelverenListItem;
+                if (row == null)
+                    return control.PointToScreen(new System.Drawing.Point(control.Width / 2, control.Height / 2));
+                return new System.Drawing.Point(row.Owner.PointToScreen(new System.Drawing.Point(row.Owner.Width / 4, 0)).X,
+                    row.PointToScreen(new System.Drawing.Point(0, row.Height / 2)).Y);
+            });
+            Device.Run("xdotool", "mousemove " + at.X + " " + at.Y + " mousedown 1 sleep 0.15 mouseup 1", 10000);
+            Thread.Sleep(500);
+        }
+
+        /// <summary>
         /// Calls the current screen's handler of that name, as the program's automatic test mode
         /// presses buttons; it runs on the UI thread after this returns, so dialogs it opens can be
         /// answered.

@@ -74,7 +74,14 @@ namespace Telveren.Gui.Controls
             {
                 e.Graphics.DrawRectangle(Pens.Gray, 0, 0, Width - 1, Height - 1);
             }
-            DrawText(e.Graphics, DisplayText, ClientRectangle, TextHAlign, TextVAlign, true);
+            // Ohne Bild (ein fehlendes bleibt ein leerer Platzhalter) stünde der für das Bild gedachte
+            // Text auf gleich hellem Grund; dann wird er in Schwarz oder Weiß geschrieben.
+            Color color = ForeColor;
+            if (Image == null && BackgroundImage == null && Math.Abs(ForeColor.GetBrightness() - BackColor.GetBrightness()) < 0.4f)
+            {
+                color = BackColor.GetBrightness() > 0.5f ? Color.Black : Color.White;
+            }
+            DrawText(e.Graphics, DisplayText, ClientRectangle, TextHAlign, TextVAlign, true, color);
             if (pressed)
             {
                 using (SolidBrush shade = new SolidBrush(Color.FromArgb(60, Color.Black)))

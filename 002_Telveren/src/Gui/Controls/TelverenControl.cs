@@ -235,7 +235,7 @@ namespace Telveren.Gui.Controls
         /// <summary>
         /// Schreibt den Text in das Rechteck mit der gegebenen Ausrichtung.
         /// </summary>
-        protected void DrawText(Graphics g, string text, Rectangle r, TelverenHorizontalAlign h, TelverenTextVerticalAlign v, bool wordWrap)
+        protected void DrawText(Graphics g, string text, Rectangle r, TelverenHorizontalAlign h, TelverenTextVerticalAlign v, bool wordWrap, Color? color = null)
         {
             if (string.IsNullOrEmpty(text))
             {
@@ -247,7 +247,7 @@ namespace Telveren.Gui.Controls
             flags |= v == TelverenTextVerticalAlign.Top ? TextFormatFlags.Top
                 : v == TelverenTextVerticalAlign.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.VerticalCenter;
             flags |= wordWrap ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine;
-            TextRenderer.DrawText(g, text, Font, r, Enabled ? ForeColor : Color.Gray, flags);
+            TextRenderer.DrawText(g, text, Font, r, Enabled ? color ?? ForeColor : Color.Gray, flags);
         }
     }
 }

@@ -88,6 +88,12 @@ namespace Telveren.Gui.Controls
                     return;
                 }
                 p.SetValue(PersistentObject, ConvertTo(value, p.PropertyType), null);
+                // Schließt sich eine Auswahl, baut der Bildschirm die Liste neu auf, noch bevor der
+                // Wert gesetzt ist: die Zeilen der Liste zeigen ihn dann erst nach diesem Neulesen.
+                if (Owner != null)
+                {
+                    Owner.FullRefresh();
+                }
                 Refresh();
                 if (ValueChanged != null)
                 {

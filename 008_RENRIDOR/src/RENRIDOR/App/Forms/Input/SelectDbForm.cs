@@ -48,9 +48,10 @@ namespace RENRIDOR.App.Forms.Input
         /// Lässt den Benutzer eine Prüfdatenbank wählen oder eine neue anlegen. Mit createNew wird
         /// ohne Auswahl gleich nach dem Namen der neuen Datenbank gefragt. True, wenn eine andere
         /// Datenbank gewählt wurde und nun Program.AppDb ist; eine neue Datenbank wird erst nach
-        /// der Namenseingabe angelegt und geöffnet (dann kehrt die Tastatur zum Aufrufer zurück).
+        /// der Namenseingabe angelegt und geöffnet (dann kehrt die Tastatur zum Aufrufer zurück, und
+        /// created zeigt sie dort an).
         /// </summary>
-        public static bool SelectAppDb(bool createNew)
+        public static bool SelectAppDb(bool createNew, Action created = null)
         {
             List<DbEntry> entries = new List<DbEntry>();
             if (!createNew)
@@ -83,6 +84,8 @@ namespace RENRIDOR.App.Forms.Input
                     {
                         if (name != null && !Updater.CreateAppDb(name))
                             InformationPopup.ShowError(Globals.Translator._("Die Datenbank $1 existiert bereits.", name));
+                        else if (name != null && created != null)
+                            created();
                     }
                     catch (Exception ex)
                     {

@@ -99,9 +99,9 @@ namespace RENRIDOR.App.Forms.Settings.Database
 
             //* Bold if highlighted
             if (higlightValue)
-                this.ValueLabel.Font = new System.Drawing.Font(this.ValueLabel.Font.ToString(), this.ValueLabel.Font.Size + 3.0f, System.Drawing.FontStyle.Bold);
+                this.ValueLabel.Font = new System.Drawing.Font(this.ValueLabel.Font.Name, this.ValueLabel.Font.Size + 3.0f, System.Drawing.FontStyle.Bold);
             else
-                this.ValueLabel.Font = new System.Drawing.Font(this.ValueLabel.Font.ToString(), this.ValueLabel.Font.Size, System.Drawing.FontStyle.Regular);
+                this.ValueLabel.Font = new System.Drawing.Font(this.ValueLabel.Font.Name, this.ValueLabel.Font.Size, System.Drawing.FontStyle.Regular);
 
             this.ValueLabel.Location = new System.Drawing.Point(this.KeyLabel.Width, 0);
             this.ValueLabel.MouseDown += new System.Windows.Forms.MouseEventHandler(OnMouseDown);

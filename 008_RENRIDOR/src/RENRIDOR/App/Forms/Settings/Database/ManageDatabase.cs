@@ -6,7 +6,6 @@ using Telveren;
 using Telveren.Gui.Controls;
 using Telveren.Gui.Forms;
 using Telveren.Gui.Forms.Input;
-using RENRIDOR.Core.Gui.Controls;
 
 namespace RENRIDOR.App.Forms.Settings.Database
 {
@@ -24,9 +23,9 @@ namespace RENRIDOR.App.Forms.Settings.Database
         private TelverenList telverenList;
         private TelverenButtonSmallDark saveButton;
         private TelverenButtonSmallDark backButton;
-        private TelverenListText customerItem;
-        private TelverenListText departmentItem;
-        private TelverenListText deviceItem;
+        private DatabaseListItem<Customer> customerItem;
+        private DatabaseListItem<Department> departmentItem;
+        private DatabaseListItem<Device> deviceItem;
         private Customer customer;
         private Department department;
         private Device device;
@@ -85,13 +84,13 @@ namespace RENRIDOR.App.Forms.Settings.Database
         public override void Refresh()
         {
             telverenList.Clear();
-            customerItem = new TelverenListText(telverenList, "Kunde", customer != null ? customer.ToString() : "", selectCustomer, true);
+            customerItem = new DatabaseListItem<Customer>(telverenList, "Kunde", customer, selectCustomer);
             telverenList.AddItem(customerItem, true);
             telverenList.AddSpacer(true);
-            departmentItem = new TelverenListText(telverenList, "Abteilung", department != null ? department.Name : "", selectDepartment, true);
+            departmentItem = new DatabaseListItem<Department>(telverenList, "Abteilung", department, selectDepartment, "Name");
             telverenList.AddItem(departmentItem, true);
             telverenList.AddSpacer(true);
-            deviceItem = new TelverenListText(telverenList, "Gerät", device != null ? device.ToString() : "", selectDevice, true);
+            deviceItem = new DatabaseListItem<Device>(telverenList, "Gerät", device, selectDevice);
             telverenList.AddItem(deviceItem, true);
             telverenList.AddSpacer(true);
             base.Refresh();

@@ -300,7 +300,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
         { 
             try
             {
-                if (Input.SelectDbForm.SelectAppDb(false))
+                if (Input.SelectDbForm.SelectAppDb(false, () => setNewAppDB(true)))
                 {
                     setNewAppDB(true);
                 }

@@ -56,7 +56,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
             this.telverenList = new TelverenList();
             this.telverenList.Location = new Point(0, 0);
             this.telverenList.Name = "telverenList";
-            this.telverenList.Size = new Size(540, 339);
+            this.telverenList.Size = new Size(545, 339);
             this.telverenList.Scrollable = true;
             this.telverenList.SelectableItems = true;
             this.telverenList.SelectedItemChanged += new System.EventHandler(this.telverenList_SelectedItemChanged);
