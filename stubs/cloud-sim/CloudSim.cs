@@ -7,7 +7,10 @@
 //    the update folder as a classic directory-browsing listing with absolute hrefs, and its files.
 // The licence stays in force: an account whose licence has ended gets license_is_expired = true from
 // user_session and 426 from every other call; a locked account gets 430; an unknown token 401; a wrong
-// login 400; project functions of a company without projects 413.
+// login 400; project functions of a company without projects 413. Every account's licence counts as
+// ended unless its license_until is a day not yet past: the shipped accounts have none (null in
+// state.json), and the stand-in sets none itself; only a test's own setup writes one into its copy
+// of state.json.
 // State lives in a data folder (default /FFSDISK/stubs/cloud, laid out by stubs/cloud-sim/setup.sh):
 //   state.json     the state (reloaded when changed on disk, rewritten after every change)
 //   blobs/         the files' bytes, one file per cloud file
@@ -48,7 +51,7 @@ namespace CloudSim
         public int company;
         public bool is_admin;
         public bool locked;
-        /// <summary>Last day of the licence, yyyy-MM-dd; expired from the next day on.</summary>
+        /// <summary>Last day of the licence, yyyy-MM-dd; expired from the next day on, and when none is given.</summary>
         public string license_until;
         public int? last_project;
     }

@@ -7,6 +7,8 @@
 #                             RENRIDOR_2.1.0 and Old Versions/RENRIDOR_2.0.0), requests.log
 #   <disk>/stubs/home/        the scratch HOME: a test certificate for localhost (cert/), trusted for
 #                             Mono (cert-sync --user) and given to HttpListener for port 18443 (httpcfg)
+# Every account's licence ends here, in kept data too (license_until null, as state.json ships
+# them): only a test's own setup, after this, writes one in force.
 # Existing data is kept. Mono programs that fetch from https://localhost:18443/ must run with
 # HOME=<disk>/stubs/home (or XDG_CONFIG_HOME=<disk>/stubs/home/.config) to trust the certificate.
 # Start the stand-in with stubs/cloud-sim/start.sh.
@@ -29,6 +31,7 @@ cp "$EXE" "$(dirname "$EXE")/Newtonsoft.Json.dll" "$PROGDIR/"
 
 # State and the seed databases (an app database at the admin database's DB-Version with one customer).
 [ -f "$DATA/state.json" ] || cp "$HERE/state.json" "$DATA/state.json"
+sed -i 's/"license_until": "[^"]*"/"license_until": null/' "$DATA/state.json"
 DBVERSION="$(sqlite3 "$DISK/DB/admin.db" "SELECT Value FROM Constants WHERE Name = 'DB-Version'" 2>/dev/null || true)"
 seed_db() {
     [ -f "$1" ] && return

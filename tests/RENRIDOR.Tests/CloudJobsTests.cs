@@ -32,7 +32,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void The_account_entered_in_the_settings_logs_in_at_the_next_cloud_action_and_the_token_is_stored()
         {
-            using (var app = new CloudApp(null, null))
+            using (var app = new CloudApp(null, null, "pruefer@example.com"))
             {
                 app.Run.Tap(Files);
                 Assert.Equal("BtecInfoForm", app.Run.WaitForm("BtecInfoForm"));
@@ -57,7 +57,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void The_open_test_database_is_uploaded_with_a_comment_and_shown_in_the_file_list()
         {
-            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go", "pruefer@example.com"))
             {
                 app.UserSql("create table if not exists UsersBtecComments (id integer primary key autoincrement, CommentIndex integer, Comment1 text, Comment2 text, Comment3 text, Comment4 text, Comment5 text, Comment6 text, Comment7 text, Comment8 text, Comment9 text, Comment10 text); insert into UsersBtecComments (id, Comment1) values (1, 'Halle 1')");
                 app.Run.Tap(Upload);
@@ -82,7 +82,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void A_database_made_from_a_project_is_downloaded_and_opened_as_the_app_database()
         {
-            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go", "pruefer@example.com"))
             {
                 app.Run.Tap(Create);
                 app.Run.WaitForm("SelectBtecProject");
@@ -102,7 +102,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void A_database_made_from_a_customer_is_downloaded_opened_and_removed_from_the_cloud()
         {
-            using (var app = new CloudApp("service@example.com", "Kunden2026"))
+            using (var app = new CloudApp("service@example.com", "Kunden2026", "service@example.com"))
             {
                 app.Run.Tap(Create);
                 app.Run.WaitForm("SelectBtecCustomer");
@@ -121,7 +121,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void A_file_deleted_from_the_list_is_gone_from_the_cloud_and_the_list()
         {
-            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go"))
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go", "pruefer@example.com"))
             {
                 app.Run.Tap(Files);
                 app.Run.WaitForm("BtecDBForm");
@@ -137,7 +137,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void A_wrong_password_opens_the_account_screen()
         {
-            using (var app = new CloudApp("pruefer@example.com", "falsch"))
+            using (var app = new CloudApp("pruefer@example.com", "falsch", null))
             {
                 app.Run.Tap(Files);
                 Assert.Contains("Zugriff verboten! Bitte überprüfen Sie Ihre Benutzerdaten", app.Run.WaitPopup(20000));
@@ -150,7 +150,7 @@ namespace RENRIDOR.Tests
         [Fact]
         public void An_expired_licence_shows_the_licence_message_and_nothing_is_uploaded()
         {
-            using (var app = new CloudApp("abgelaufen@example.com", "Alt2020"))
+            using (var app = new CloudApp("pruefer@example.com", "Start+2026&go", null))
             {
                 int before = app.State()["files"].Count();
                 app.Run.Tap(Upload);
@@ -165,6 +165,8 @@ namespace RENRIDOR.Tests
         /// <summary>
         /// A stand-in device of a plus model (smart menu) pointing at its own cloud stand-in, an open
         /// app database, the active user with the given cloud account, and the automatic test screen.
+        /// The stand-in answers every licence as ended; the test sets the licence of the account
+        /// named by licensed (if any) in force in its own state.json.
         /// </summary>
         sealed class CloudApp : IDisposable
         {
@@ -173,12 +175,18 @@ namespace RENRIDOR.Tests
             readonly AppDomain domain;
             readonly Process cloud;
 
-            public CloudApp(string email, string password)
+            public CloudApp(string email, string password, string licensed)
             {
                 Disk = Device.Create();
                 int port = FreePort();
                 if (email != null)
                     UserSql("update Users set CloudUserName = '" + email + "', cloudPassword = '" + password + "' where id = 1");
+                if (licensed != null)
+                {
+                    JObject state = State();
+                    state["accounts"].Cast<JObject>().Single(a => (string)a["email"] == licensed)["license_until"] = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+                    File.WriteAllText(Path.Combine(Disk, "stubs/cloud/state.json"), state.ToString());
+                }
 
                 var psi = new ProcessStartInfo("bash", Path.Combine(Device.Root, "stubs/cloud-sim/start.sh") + " " + Disk + " --http " + port + " --https 0")
                 { UseShellExecute = false, RedirectStandardOutput = true };
