@@ -127,6 +127,8 @@ namespace RENRIDOR.Tests
                 app.Run.WaitForm("BtecDBForm");
                 string name = (string)app.State()["files"].Cast<JObject>().First(f => (int)f["company"] == 1 && (int)f["project"] == 1)["file_name"];
                 Assert.Contains(name, app.Run.Texts());
+                // the header names the project whose files are listed
+                Assert.Contains((string)app.State()["projects"].Cast<JObject>().Single(p => (int)p["id"] == 1)["name"], app.Run.Texts());
 
                 Assert.True(app.Run.DeleteSelectedCloudFile(name));
                 Assert.DoesNotContain(app.State()["files"], f => (string)f["file_name"] == name);

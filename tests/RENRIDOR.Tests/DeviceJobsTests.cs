@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -11,6 +12,27 @@ namespace RENRIDOR.Tests
     /// </summary>
     public class DeviceJobsTests
     {
+        [Fact]
+        public void Overdue_devices_are_offered_by_the_date_shown_and_the_picked_one_is_selected()
+        {
+            using (var app = new TestJobsApp(false))
+            {
+                app.Run.CreateDbCustomerDevice("Werkstatt", "Muster GmbH", null);
+                app.Run.AddDevice("A-001", DateTime.Today.AddMonths(3));
+                app.Run.AddDevice("A-002", DateTime.Today.AddMonths(-11));
+                app.Run.AddDevice("A-003", DateTime.Today.AddMonths(6));
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Automatischer Test");
+                app.Run.Click("Überfällige Geräte");
+                Assert.Equal(DateTime.Today.ToString("dd.MM.yyyy"), app.Run.KeyboardText());
+                List<string> offered = app.Run.KeyboardChoices();
+                Assert.True(offered.Count == 1 && offered[0].Contains("A-002"), string.Join(" | ", offered));
+                app.Run.PickOnKeyboard("A-002");
+                Assert.Equal("Auto test", app.Run.WaitScreen("Auto test", 10));
+                Assert.Contains("A-002", app.Run.Texts());
+            }
+        }
+
         [Fact]
         public void Device_is_created_with_rule_set_and_test_run_edited_copied_with_the_next_auto_id_and_found_by_id_and_scanner()
         {

@@ -86,9 +86,9 @@ namespace RENRIDOR.Tests
                 app.Run.Click("Benutzerverwaltung");
                 app.Run.Select("Admin");
                 // opened and answered by real taps: the answer closes the popup
-                app.Run.Tap("Löschen");
+                app.Run.TapWithMouse("Löschen");
                 Assert.Contains("Sie können sich nicht selber löschen.", app.Run.WaitPopup(5000));
-                app.Run.Tap("OK");
+                app.Run.TapWithMouse("OK");
                 Assert.Empty(app.Run.WaitPopup(1000));
                 Assert.Equal("0", app.Run.Sql("select IsDeleted from Users where id = 1"));
                 Assert.Contains("Admin", app.Run.Texts());
@@ -139,15 +139,14 @@ namespace RENRIDOR.Tests
         {
             using (var app = new App(false))
             {
-                app.Run.AdminSql("insert into HelpCategories (Id, Name, Pos, parentId) values (2, 'Bedienung', 1, 1), (3, 'Tasten', 1, 2)");
                 app.Run.StartAt("MainMenu", 1);
                 app.Run.Click("Einstellungen");
                 app.Run.Click("Hilfe");
                 Assert.Equal("Help", app.Run.Screen());
-                Assert.Contains("Bedienung", app.Run.Texts());
-                Assert.DoesNotContain("Tasten", app.Run.Texts());
-                app.Run.Click("Bedienung");
-                Assert.Contains("Tasten", app.Run.Texts());
+                Assert.Contains("Isolationswiderstand", app.Run.Texts());
+                Assert.DoesNotContain("Misst den Ableitstrom des Prüflings.", app.Run.Texts());
+                app.Run.Click("Ableitstrom");
+                Assert.Contains("Misst den Ableitstrom des Prüflings.", app.Run.Texts());
             }
         }
 
@@ -213,9 +212,9 @@ namespace RENRIDOR.Tests
             {
                 Assert.Equal("SetupForm1", app.Run.StartMainForm());
                 // real taps, the list of Setup2 on its first opening among them
-                app.Run.Tap("Weiter");
+                app.Run.TapWithMouse("Weiter");
                 Assert.Equal("Setup2", app.Run.Screen());
-                app.Run.Tap("Seriennummer:");
+                app.Run.TapWithMouse("Seriennummer:");
                 app.Run.Type("106000000042");
                 app.Run.Click("Fertig");
                 Assert.Equal("LoginForm", app.Run.ScreenName());
@@ -450,11 +449,6 @@ namespace RENRIDOR.Tests
         public string Sql(string sql)
         {
             return Query(Path.Combine(disk, "DB", "user.db"), sql);
-        }
-
-        public string AdminSql(string sql)
-        {
-            return Query(Path.Combine(disk, "DB", "admin.db"), sql);
         }
     }
 }

@@ -414,7 +414,7 @@ namespace RENRIDOR.Tests
         /// a person taps: the open popup's answer or a button in its middle, a list row a quarter into
         /// the list.
         /// </summary>
-        public void Tap(string text)
+        public void TapWithMouse(string text)
         {
             System.Drawing.Point at = Invoke(() =>
             {
@@ -779,6 +779,37 @@ namespace RENRIDOR.Tests
             for (int i = 0; i < 50 && !Invoke(() => TelverenForm.Current is KeyboardForm); i++)
                 Thread.Sleep(100);
             return Invoke(() => ((KeyboardForm)TelverenForm.Current).Value);
+        }
+
+        /// <summary>A device of the active customer, due for its next test on that day.</summary>
+        public void AddDevice(string deviceId, DateTime nextTest)
+        {
+            Invoke(() =>
+            {
+                RENRIDOR.Core.Model.App.Device d = RENRIDOR.Core.Model.App.Device.Create(Program.ActiveCustomer, null, deviceId, null);
+                d.Geraete_Datum_Naechste_Pruefung = nextTest;
+                d.Save();
+            });
+        }
+
+        /// <summary>The entries the open keyboard offers.</summary>
+        public List<string> KeyboardChoices()
+        {
+            KeyboardText();
+            return Invoke(() => All(TelverenForm.Current).OfType<ListBox>().First().Items.Cast<object>().Select(o => o.ToString()).ToList());
+        }
+
+        /// <summary>Taps the keyboard's entry that shows the text, then OK.</summary>
+        public void PickOnKeyboard(string text)
+        {
+            Invoke(() =>
+            {
+                ListBox choices = All(TelverenForm.Current).OfType<ListBox>().First();
+                choices.SelectedIndex = choices.Items.Cast<object>().ToList().FindIndex(o => o.ToString().Contains(text));
+                PressOn(choices);
+                PressOn(All(TelverenForm.Current).OfType<TelverenButton>().Single(b => b.Text == "OK"));
+            });
+            Thread.Sleep(300);
         }
 
         /// <summary>Keys as a barcode scanner or keyboard types them: WM_CHAR to the focused control.</summary>

@@ -147,7 +147,11 @@ namespace Telveren.Gui.Controls
 
         #region Einträge hinzufügen
 
-        public void AddItem(TelverenListItem item, bool doRefresh = true)
+        /// <summary>
+        /// Zeigt item an; mit doRefresh liest es danach seine Werte neu (ohne: es behält, was der
+        /// Aufrufer ihm schon gesetzt hat).
+        /// </summary>
+        public void AddItem(TelverenListItem item, bool doRefresh = false)
         {
             Items.Add(item);
             AddToContent(item, item.Object, doRefresh);

@@ -312,7 +312,21 @@ INSERT INTO ViewQuestions (Id, Question, ViewLevel, IsDeleted) VALUES
   (5, 'Aufschriften vollständig', 2, 0);
 
 INSERT INTO HelpCategories (Id, Name, FallbackKey, DefaultPicture, Pos, parentId) VALUES
-  (1, 'root', NULL, NULL, 0, NULL);
+  (1, 'root', NULL, NULL, 0, NULL),
+  (2, 'Schutzleiterwiderstand', NULL, NULL, 1, 1),
+  (3, 'Isolationswiderstand', NULL, NULL, 2, 1),
+  (4, 'Schutzleiterstrom', NULL, NULL, 3, 1),
+  (5, 'Berührungsstrom', NULL, NULL, 4, 1),
+  (6, 'Ableitstrom', NULL, NULL, 5, 1),
+  (7, 'Funktionsprüfung', NULL, NULL, 6, 1),
+  (8, 'EV / Wallbox', NULL, NULL, 7, 1),
+  (9, 'Misst den Widerstand des Schutzleiters zwischen dem Schutzkontakt des Netzsteckers und den berührbaren leitfähigen Teilen des Prüflings (Schutzklasse I).', NULL, NULL, 1, 2),
+  (10, 'Misst den Widerstand zwischen den aktiven Leitern und dem Schutzleiter bzw. den berührbaren leitfähigen Teilen mit Gleichspannung.', NULL, NULL, 1, 3),
+  (11, 'Misst den Strom im Schutzleiter, während der Prüfling an Netzspannung betrieben wird.', NULL, NULL, 1, 4),
+  (12, 'Misst den Strom, der über berührbare leitfähige Teile zur Erde fließen kann, während der Prüfling betrieben wird.', NULL, NULL, 1, 5),
+  (13, 'Misst den Ableitstrom des Prüflings.', NULL, NULL, 1, 6),
+  (14, 'Betreibt den Prüfling an Netzspannung und zeigt Spannung, Strom und Leistung.', NULL, NULL, 1, 7),
+  (15, 'Prüft Ladeeinrichtungen für Elektrofahrzeuge (Mode 2 und Mode 3) über den EV-Adapter.', NULL, NULL, 1, 8);
 
 INSERT INTO TestProcedures (Id, parentId, ident, name, autoInstructions, prcdSpecificInstructions, ruleSetSpecificInstructions, protectionClassSpecificInstructions, clawSpecific, treePhasesSpecific, isDistributionBoard, isMA3Specific, EvSpecific) VALUES
   (1, NULL, 'RPE', 'Schutzleiterwiderstand', 0, 0, 0, 0, 0, 0, 0, 0, 0),

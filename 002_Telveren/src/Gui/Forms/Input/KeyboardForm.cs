@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using Telveren.Gui.Controls;
 using Telveren.Tools;
@@ -31,6 +33,7 @@ namespace Telveren.Gui.Forms.Input
 
         private List<object> choices = new List<object>();
         private string displayProperty;
+        private string sortProperty;
         private object chosen;
         private Action<string, object> finish;
 
@@ -98,8 +101,11 @@ namespace Telveren.Gui.Forms.Input
         /// <summary>
         /// Opens the keyboard over the current screen. title and value are shown, choises (a list,
         /// or a single text) offers entries that match the typed text, displayProperty names the
-        /// member shown for an entry. For T other than string the callback gets the chosen entry. The other flags
-        /// are accepted for the callers and do not change the keyboard.
+        /// member shown for an entry. sortProperty (p12) names a member that orders the entries as
+        /// text, dates as yyyyMMdd (Device.SortOverDueStr): a typed date (Translator.DateFormat) then
+        /// offers the entries due by that date, as the overdue list of the hub wants. For T other
+        /// than string the callback gets the chosen entry. The other flags are accepted for the
+        /// callers and do not change the keyboard.
         /// </summary>
         public static void GetValue<T>(Action<T> callback, object title = null, object value = null, object p3 = null, object mask = null, object choises = null, bool p6 = false, bool p7 = false, bool p8 = false, object displayProperty = null, bool p10 = false, Func<object, object, object> p11 = null, object p12 = null, bool p13 = false, bool p14 = false, bool p15 = false, bool multiline = false)
         {
@@ -110,6 +116,7 @@ namespace Telveren.Gui.Forms.Input
                     instance = new KeyboardForm();
                 }
                 IEnumerable items = choises is string ? (((string)choises).Length > 0 ? new string[] { (string)choises } : null) : choises as IEnumerable;
+                instance.sortProperty = p12 as string;
                 instance.Prepare(title == null ? "" : title.ToString(), value == null ? null : value.ToString(), items, displayProperty as string, multiline);
                 instance.finish = (text, item) =>
                 {
@@ -144,6 +151,8 @@ namespace Telveren.Gui.Forms.Input
             {
                 foreach (object item in items)
                     choices.Add(item);
+                if (sortProperty != null)
+                    choices = choices.OrderBy(item => SortKey(item), StringComparer.Ordinal).ToList();
             }
             chosen = null;
             finish = null;
@@ -242,6 +251,12 @@ namespace Telveren.Gui.Forms.Input
             inputBox.SelectionLength = 0;
         }
 
+        private string SortKey(object item)
+        {
+            object key = ClassTools.Resolve(item, sortProperty);
+            return key == null ? "" : key.ToString();
+        }
+
         private string Display(object item)
         {
             object shown = displayProperty != null ? ClassTools.Resolve(item, displayProperty) : item;
@@ -253,12 +268,15 @@ namespace Telveren.Gui.Forms.Input
             if (choices.Count == 0)
                 return;
             string typed = inputBox.Text.Trim().ToLower();
+            DateTime date;
+            string dueBy = sortProperty != null && Globals.Translator != null && DateTime.TryParseExact(typed, Globals.Translator.DateFormat,
+                CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? date.ToString("yyyyMMdd") : null;
             choicesList.BeginUpdate();
             choicesList.Items.Clear();
             foreach (object item in choices)
             {
                 string shown = Display(item);
-                if (typed.Length == 0 || shown.ToLower().Contains(typed))
+                if (typed.Length == 0 || shown.ToLower().Contains(typed) || (dueBy != null && string.CompareOrdinal(SortKey(item), dueBy) <= 0))
                     choicesList.Items.Add(new Choice(item, shown));
             }
             choicesList.EndUpdate();
