@@ -171,6 +171,20 @@ namespace Telveren.Gui.Controls
             return null;
         }
 
+        /// <summary>
+        /// Unter Mono sperrt ein Dialog (ShowDialog) den Bildschirm darunter und gibt ihn wieder frei;
+        /// dabei liest jedes Steuerelement darauf seine Werte neu (Refresh, das Listenzeilen
+        /// überschreiben). Auf dem Gerät behalten sie, was ihr Bildschirm gesetzt hat (das Projekt
+        /// in BtecDBForm); das Refresh des Bildschirms selbst bleibt.
+        /// </summary>
+        protected override void OnParentEnabledChanged(EventArgs e)
+        {
+            if (!(Parent is Form))
+            {
+                base.OnParentEnabledChanged(e);
+            }
+        }
+
         protected override void OnClick(EventArgs e)
         {
             if (!IgnoreClickEvent)
