@@ -47,6 +47,13 @@ namespace RENRIDOR.Tests
                 }
                 Assert.True(shows(label), "header: '" + label + "', chip: " + charge() + " %\n" + run.Logs());
                 Assert.Equal("Resources.Icons.statusBattery.png", run.Header()[1]);
+
+                // the mains line, as the software update checks it, follows the server's reading
+                Assert.False(run.OnBattery());
+                File.WriteAllText(Path.Combine(disk, "stubs", "DIO1.txt"), "00\n");
+                for (int i = 0; i < 100 && !run.OnBattery(); i++)
+                    Thread.Sleep(100);
+                Assert.True(run.OnBattery());
             }
             finally
             {
@@ -69,6 +76,11 @@ namespace RENRIDOR.Tests
         {
             SetupObject.Instance.Nennkapazität = 2600;
             BatteryThread.Start();
+        }
+
+        public bool OnBattery()
+        {
+            return RENRIDOR.Core.Application.Hardware.Battery.Instance.OnBattery;
         }
 
         /// <summary>The current screen's battery text and icon.</summary>

@@ -15,7 +15,8 @@ namespace RENRIDOR.App {
     /// Akkuanzeige in der Kopfzeile. Das Akku-Programm liest den Ladezustandsbaustein und antwortet
     /// auf TCP 9998 auf "&lt;Nennkapazität&gt;;false" mit dem Akkuzustand als JSON. Program.Main beendet
     /// beim Start ein noch laufendes; hier wird es neu gestartet (wie comPort den Communicator), dann
-    /// alle 2 s abgefragt und der Ladestand in Prozent im aktuellen Fenster gezeigt (UpdateBattery).
+    /// alle 2 s abgefragt und der Ladestand in Prozent im aktuellen Fenster gezeigt (UpdateBattery);
+    /// ob das Gerät am Netz ist, erhält Battery.Instance.
     /// Es bedient nur den ersten Client seiner Laufzeit.
     /// </summary>
     public static class BatteryThread {
@@ -47,7 +48,11 @@ namespace RENRIDOR.App {
                         // die erste Messung des Programms dauert einige Sekunden
                         client.ReceiveTimeout = 30000;
                     }
-                    Show(Request(client.GetStream()));
+                    exchangeBatteryData data = Request(client.GetStream());
+                    // der Netzbetrieb, wie ihn das Update prüft (Battery.OnBattery)
+                    bool onBattery;
+                    if (bool.TryParse(data.OnBattery, out onBattery)) Battery.Instance.OnBattery = onBattery;
+                    Show(data);
                 } catch (Exception ex) {
                     Globals.Logger.Debug("Akku: " + ex.Message);
                     if (client != null) client.Close();
