@@ -48,6 +48,7 @@ namespace Telveren
         public UARTProtocolInterface (SerialPort sp) {
             _serial_port = sp;
             _serial_port.DataReceived += new SerialDataReceivedEventHandler(Sp_DataReceived);
+            SerialReceiver.Start(_serial_port);
         }
 
         /// <summary>

@@ -37,7 +37,6 @@ namespace RENRIDOR.Tests
                     var port = new SerialPort(link);
                     var bbl = new BBL(port);
                     bbl.StateChanged += (s, e) => states.Add(e);
-                    Device.RaiseDataReceived(port);
                     bbl.Connect();
                     WaitFor(states, BBL.BootLoaderState.CONNECTED);
                     Assert.True(bbl.Flash(firmware));

@@ -253,13 +253,10 @@ namespace RENRIDOR.Tests
 
     /// <summary>
     /// The program's side for the Bluetooth and storage jobs: TestJobsRunner's screens and globals,
-    /// plus the device threads, the replies of the printer (Mono raises no DataReceived: the
-    /// handlers the program subscribed are raised when the stand-in sent bytes) and the scanner's keys.
+    /// plus the device threads and the scanner's keys.
     /// </summary>
     public class BluetoothRunner : TestJobsRunner
     {
-        readonly List<System.Threading.Timer> raisers = new List<System.Threading.Timer>();
-        bool stopped;
 
         /// <summary>Bluetooth on and connecting automatically, with the printer a previous session chose.</summary>
         public void UseBluetooth(string knownPrinter)
@@ -288,34 +285,16 @@ namespace RENRIDOR.Tests
 
         /// <summary>
         /// Starts the threads as the program's start does, in the program's folder (Mono opens the
-        /// port "COM7" there), and raises the printer's DataReceived handlers once its port is open.
+        /// port "COM7" there).
         /// </summary>
         public void StartDeviceThreads(string disk)
         {
             System.Environment.CurrentDirectory = Path.Combine(disk, "startup", "Programm");
             Initializer.StartDeviceThreads();
-            new Thread(() =>
-            {
-                System.IO.Ports.SerialPort raised = null;
-                while (!stopped)
-                {
-                    System.IO.Ports.SerialPort port = AslPrinter.SerialPort;
-                    if (port != null && port != raised && port.IsOpen)
-                    {
-                        lock (raisers)
-                            raisers.Add(Device.RaiseDataReceived(port));
-                        raised = port;
-                    }
-                    Thread.Sleep(20);
-                }
-            }) { IsBackground = true }.Start();
         }
 
         public void StopDeviceThreads()
         {
-            stopped = true;
-            lock (raisers)
-                raisers.ForEach(t => t.Dispose());
             Briberen.DeviceNotificationsThread.StopThread();
             if (BluetoothHelper.Instance.Thread.IsAlive)
                 BluetoothHelper.Instance.Thread.Abort();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Ports;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -109,29 +108,6 @@ namespace RENRIDOR.Tests
             Thread unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (Exception) { } }) { IsBackground = true };
             unload.Start();
             unload.Join(20000);
-        }
-
-        /// <summary>Mono's SerialPort raises no DataReceived: the test raises the handlers the program
-        /// subscribed whenever the stand-in has sent bytes.</summary>
-        public static Timer RaiseDataReceived(SerialPort port)
-        {
-            object key = typeof(SerialPort).GetField("data_received", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port);
-            var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component)
-                .GetProperty("Events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(port, null);
-            object busy = new object();
-            return new Timer(o =>
-            {
-                if (!Monitor.TryEnter(busy))
-                    return;
-                try
-                {
-                    var handler = events[key] as SerialDataReceivedEventHandler;
-                    if (handler != null && port.IsOpen && port.BytesToRead > 0)
-                        handler(port, null);
-                }
-                catch (Exception) { }
-                finally { Monitor.Exit(busy); }
-            }, null, 20, 20);
         }
     }
 }

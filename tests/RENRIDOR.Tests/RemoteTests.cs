@@ -197,8 +197,6 @@ namespace RENRIDOR.Tests
     /// <summary>The program's side: the board link and the remote controller as the program starts them.</summary>
     public class RemoteRunner : GaugeRunner
     {
-        Timer raise;
-
         public void Start(string disk)
         {
             Globals.SystemEnvironment = new Briberen.CeEnvironment();
@@ -214,7 +212,6 @@ namespace RENRIDOR.Tests
                 System.Environment.CurrentDirectory = folder;
             }
             Assert.True(RemotePort.Instance.IsOpen, "COM2 not open");
-            raise = Device.RaiseDataReceived(RemotePort.Instance);
         }
 
         public bool IsRemote()
@@ -224,7 +221,6 @@ namespace RENRIDOR.Tests
 
         public void Stop()
         {
-            raise.Dispose();
             var procedure = RENRIDOR.Core.Application.Procedure.Procedure.current;
             if (procedure != null)
                 procedure.Stop();

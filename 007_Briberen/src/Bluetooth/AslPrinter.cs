@@ -267,6 +267,7 @@ namespace Briberen.Bluetooth
                 serialPort.Open();
 
                 serialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
+                SerialReceiver.Start(serialPort);
 
                 Instance = this;
                 //Reset

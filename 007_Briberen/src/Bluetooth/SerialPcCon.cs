@@ -204,6 +204,7 @@ namespace Briberen.Bluetooth
                         SerialPortFixer.Execute(PORTCOM);
                         SerialPort.Open();
                         SerialPort.DataReceived += SerialPort_DataReceived;
+                        SerialReceiver.Start(SerialPort);
 
                         Instance = this;
                         Write("Hello World");

@@ -83,6 +83,7 @@ namespace RENRIDOR.Core.Application.Hardware
 				thread.Abort();
 				throw new Exception($"Failed to open Port");
 			}
+			Telveren.SerialReceiver.Start(this);
 			Thread.Sleep(500);
 			Write("\x1B@");//Initialize
 			Write("\x1BX" + Convert.ToChar(4) + $"{BAUD_RATE},N,{DATA_BIT},{(int)STOP_BIT}");

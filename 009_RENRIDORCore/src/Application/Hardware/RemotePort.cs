@@ -88,6 +88,7 @@ namespace RENRIDOR.Core.Application.Hardware
                 // instance keeps no timer and Write or receive fail later.
                 ReadTimeout = Telveren.Environment.ShortenTimeouts ? 5 : 2000;
                 WriteTimeout = Telveren.Environment.ShortenTimeouts ? 5 : 2000;
+                SerialReceiver.Start(this);
             }
             catch (Exception ex)
             {
