@@ -167,7 +167,7 @@ namespace RENRIDOR.App.Forms.Tests
                 Device device = Sequence.Device;
                 DateTime? next = NextTestDate;
                 printer.WriteLine(Globals.Translator._(IsReview ? "Letzte Prüfung" : "Test beendet"));
-                printer.SideAlign(Globals.Translator._("Prüfling"), device != null ? device.Geraete_ID : "-");
+                printer.SideAlign(Globals.Translator._("Prüfling"), device != null && device.Geraete_ID != null ? device.Geraete_ID : "-");
                 if (device != null && !string.IsNullOrEmpty(device.Geraete_Bezeichnung))
                     printer.WriteLine(device.Geraete_Bezeichnung);
                 printer.SideAlign(Globals.Translator._("Prüfdatum"), Globals.Translator.FormatDate(Sequence.StartDate));
