@@ -1,5 +1,5 @@
 // Stand-in for the ASL MT102 Bluetooth label printer behind the tester's virtual port COM7, for
-// stubs/asl-printer/start.sh, which connects it with socat to a pseudo-terminal named COM7.
+// stubs/asl-printer/start.sh, which runs one for each connection to the printer's TCP port.
 // It reads what the program sends on standard input, appends every byte to the capture file
 // (the "printed" paper, control codes included), and answers the requests AslPrinter waits for on
 // standard output: "GS I n" (read setting n) with the setting's bytes, "ESC X n ..." (write

@@ -9,7 +9,8 @@
  *   DIO1.txt        the digital-IO lines of "DIO1:" as one hex byte (bit 6 = mains present, e.g. 40)
  *   clock.txt       seconds the device clock is set off this machine's clock (SetSystemTime)
  *   backlight.txt   the display backlight level last set through ExtEscape (0 bright .. 4095 dark)
- *   btports.txt     the virtual Bluetooth COM ports registered (handle, port, device address)
+ *   btports.txt     the virtual Bluetooth COM ports registered (handle, port, device address, pid of
+ *                   the link to the device; bthandle.txt: the last handle given)
  *   power.txt       every SetSystemPowerState request, one line each
  * The storage media (device notifications) are the folders /SDCard and /Hard Disk (see below).
  * Strings come as UTF-8 (Mono's default marshalling) or UTF-16 (MarshalAs LPWStr); both are read.
@@ -25,6 +26,10 @@
 #include <unistd.h>
 #include <pthread.h>
 #include <dirent.h>
+#include <fcntl.h>
+#include <signal.h>
+#include <spawn.h>
+#include <sys/wait.h>
 #include <sys/sysinfo.h>
 #include <sys/time.h>
 
@@ -652,25 +657,85 @@ typedef struct {
     int32_t uiportflags;
 } PORTEMUPortParams;
 
+/* The TCP port on 127.0.0.1 that plays the device's serial service, from the Bluetooth stand-in's
+   device list bluetooth.txt ("address;name;class;port;..."); 0 when it has none. */
+static int device_port(unsigned long long device)
+{
+    char text[4096], *p, *save;
+    unsigned long long address;
+    int port;
+    if (read_state("bluetooth", text, sizeof text) < 0) return 0;
+    for (p = strtok_r(text, "\n", &save); p != NULL; p = strtok_r(NULL, "\n", &save))
+        if (sscanf(p, " %llx ;%*[^;];%*[^;];%d", &address, &port) == 2 && address == device) return port;
+    return 0;
+}
+
+/* The link of a registered port to its device: socat connects to the device's TCP port and makes a
+   pseudo-terminal named like the port (e.g. COM7) in the current folder, where Mono opens it. It
+   ends, and the name goes, when the port is deregistered or the device ends the connection. */
+static pid_t link_port(const char *name, int tcp)
+{
+    extern char **environ;
+    char device[48], pty[64];
+    char *argv[] = { "socat", device, pty, NULL };
+    posix_spawn_file_actions_t actions;
+    pid_t pid;
+    int i;
+    snprintf(device, sizeof device, "tcp:127.0.0.1:%d", tcp);
+    snprintf(pty, sizeof pty, "pty,raw,echo=0,link=%s", name);
+    posix_spawn_file_actions_init(&actions);
+    for (i = 0; i < 3; i++) posix_spawn_file_actions_addopen(&actions, i, "/dev/null", O_RDWR, 0);
+    posix_spawn_file_actions_addclosefrom_np(&actions, 3);
+    if (posix_spawnp(&pid, "socat", &actions, NULL, argv, environ) != 0) pid = 0;
+    posix_spawn_file_actions_destroy(&actions);
+    for (i = 0; pid > 0 && i < 40 && access(name, F_OK) != 0 && waitpid(pid, NULL, WNOHANG) == 0; i++) usleep(50000);
+    return pid;
+}
+
+/* Ends the link of a deregistered port, if it still runs (it may be left from an earlier program). */
+static void unlink_port(pid_t pid)
+{
+    char path[32], comm[16] = "";
+    FILE *f;
+    snprintf(path, sizeof path, "/proc/%d/comm", (int)pid);
+    f = fopen(path, "r");
+    if (f == NULL) return;
+    if (fgets(comm, sizeof comm, f) == NULL) comm[0] = 0;
+    fclose(f);
+    if (strcmp(comm, "socat\n") == 0 && kill(pid, SIGTERM) == 0) waitpid(pid, NULL, 0);
+}
+
 /* A registration lasts until it is deregistered, also across program restarts (as on the device),
-   so it is kept in the device's btports.txt: "<handle> <port> <address>" per line. */
+   so it is kept in the device's btports.txt: "<handle> <port> <address> <pid>" per line. A handle is
+   not given twice, so a stale handle a program kept never meets another registration. A device with
+   a TCP port in bluetooth.txt is linked to the port's name (link_port). */
 HANDLE RegisterBluetoothCOMPort(const void *type, int32_t index, const PORTEMUPortParams *pep)
 {
-    char prefix[16], port[24], text[4096], line[96], *p;
+    char prefix[16], name[20], port[24], text[4096], line[96], *p;
     long handle, max = 0x9000;
+    unsigned long long device;
+    int tcp;
+    pid_t pid = 0;
     if (pep == NULL || index < 0 || index > 9) { set_error(ERROR_INVALID_PARAMETER); return NULL; }
     arg_string(type, prefix, sizeof prefix);
-    snprintf(port, sizeof port, "%s%d:", prefix, index);
+    snprintf(name, sizeof name, "%s%d", prefix, index);
+    snprintf(port, sizeof port, "%s:", name);
+    device = (unsigned long long)pep->device & 0xFFFFFFFFFFFFULL;
     pthread_mutex_lock(&lock);
     if (read_state("btports", text, sizeof text) < 0) text[0] = 0;
     for (p = strtok(text, "\n"); p != NULL; p = strtok(NULL, "\n")) {
-        char name[24];
-        if (sscanf(p, "%ld %23s", &handle, name) != 2) continue;
-        if (strcmp(name, port) == 0) { pthread_mutex_unlock(&lock); set_error(ERROR_ALREADY_EXISTS); return NULL; }
+        char other[24];
+        if (sscanf(p, "%ld %23s", &handle, other) != 2) continue;
+        if (strcmp(other, port) == 0) { pthread_mutex_unlock(&lock); set_error(ERROR_ALREADY_EXISTS); return NULL; }
         if (handle > max) max = handle;
     }
-    snprintf(line, sizeof line, "%ld %s %012llX\n", max + 1, port, (unsigned long long)pep->device & 0xFFFFFFFFFFFFULL);
+    if (read_state("bthandle", line, sizeof line) > 0 && atol(line) > max) max = atol(line);
+    tcp = device_port(device);
+    if (tcp > 0) pid = link_port(name, tcp);
+    snprintf(line, sizeof line, "%ld %s %012llX %d\n", max + 1, port, device, (int)pid);
     if (write_state("btports", "a", line) != 0) { pthread_mutex_unlock(&lock); set_error(ERROR_FILE_NOT_FOUND); return NULL; }
+    snprintf(line, sizeof line, "%ld\n", max + 1);
+    write_state("bthandle", "w", line);
     pthread_mutex_unlock(&lock);
     set_error(ERROR_SUCCESS);
     return (HANDLE)(intptr_t)(max + 1);
@@ -680,12 +745,16 @@ HANDLE DeregisterBluetoothCOMPort(HANDLE h)
 {
     char text[4096], rest[4096], *p;
     long handle;
-    int found = 0;
+    int found = 0, pid = 0;
     pthread_mutex_lock(&lock);
     if (read_state("btports", text, sizeof text) < 0) text[0] = 0;
     rest[0] = 0;
     for (p = strtok(text, "\n"); p != NULL; p = strtok(NULL, "\n")) {
-        if (sscanf(p, "%ld", &handle) == 1 && handle == (long)(intptr_t)h) { found = 1; continue; }
+        if (sscanf(p, "%ld", &handle) == 1 && handle == (long)(intptr_t)h) {
+            found = 1;
+            if (sscanf(p, "%*s %*s %*s %d", &pid) == 1 && pid > 0) unlink_port(pid);
+            continue;
+        }
         strncat(rest, p, sizeof rest - strlen(rest) - 2);
         strcat(rest, "\n");
     }

@@ -68,11 +68,13 @@ fi
 if [ ! -f "$STUBS/bluetooth.txt" ]; then
     cat > "$STUBS/bluetooth.txt" <<'BT'
 # address ; name ; class of device ; TCP port on 127.0.0.1 for its serial service (0 = none) ; PIN ; SDP record
-00126F0A1B2C;ASL MT102-BT;000680;0;1234;
+00126F0A1B2C;ASL MT102-BT;000680;9995;1234;
 00126F0A1B2D;BarCode Scanner;000540;0;;35080900013503191124
-0019E1A2B3C4;RENRIDOR-PC;000104;0;;
+0019E1A2B3C4;RENRIDOR-PC;000104;9994;;
 BT
 fi
+# an older list gets the serial services of the printer and the PC
+sed -i 's/^\(00126F0A1B2C;ASL MT102-BT;000680;\)0;/\19995;/; s/^\(0019E1A2B3C4;RENRIDOR-PC;000104;\)0;/\19994;/' "$STUBS/bluetooth.txt"
 if [ ! -f "$STUBS/regseed.exe" ] || [ "$HERE/regseed.cs" -nt "$STUBS/regseed.exe" ]; then
     mcs -nologo -out:"$STUBS/regseed.exe" "$HERE/regseed.cs"
 fi
@@ -155,7 +157,8 @@ done
 # The SD card of the stand-in device is the folder SDCard beside FFSDISK; it counts as inserted while
 # /SDCard points at it (ln -sfn "<folder>/SDCard" /SDCard) and as removed when that link is gone (the
 # USB stick likewise as /Hard Disk). The coredll stand-in reports both as device notifications. The
-# Bluetooth printer's port COM7 is started with stubs/asl-printer/start.sh (capture: stubs/printer.bin).
+# Bluetooth printer's serial service (127.0.0.1:9995) is started with stubs/asl-printer/start.sh
+# (capture: stubs/printer.bin), the PC's (127.0.0.1:9994) with stubs/remote-pc/bluetooth-pc.sh.
 mkdir -p "$(dirname "$DISK")/SDCard"
 # --- end storage media -------------------------------------------------------------------------------
 

@@ -56,6 +56,36 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
+        public void Pc_link_connects_from_the_bluetooth_screen_in_place_of_the_printer_and_takes_the_pcs_bytes()
+        {
+            using (var app = new BluetoothApp(false, true))
+            using (Process pc = Process.Start(new ProcessStartInfo("bash", Path.Combine(Device.Root, "stubs/remote-pc/bluetooth-pc.sh"))
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true }))
+            {
+                app.Run.UseBluetooth(PrinterAddress);
+                app.Run.StartDeviceThreads(app.Disk);
+                Assert.True(app.Run.WaitPrinter(60), app.Run.Logs());
+                app.Run.StartAt("SettingsMenu");
+                app.Run.ClickEntry("Bluetooth");
+                app.Run.Press("searchButton_Click");
+                // the printer holds COM7: it lets go, and the PC's port COM7 is registered and opened
+                app.Run.ClickEntry("RENRIDOR-PC (0019E1A2B3C4)");
+                char[] hello = new char[11];
+                Assert.True(System.Threading.Tasks.Task.Run(() => pc.StandardOutput.ReadBlock(hello, 0, hello.Length)).Wait(60000), app.Run.Logs());
+                Assert.Equal("Hello World", new string(hello));
+                Assert.True(app.Run.WaitPcReceived("", 10), app.Run.Logs());
+                Thread.Sleep(1000);
+                Assert.Contains("Drucker: -", app.Run.Texts());
+                Assert.Contains("PC-Verbindung: RENRIDOR-PC (0019E1A2B3C4)", app.Run.Texts());
+                // what the PC sends reaches SerialPcCon's DataReceived handler; its XOFF holds the program's sending
+                pc.StandardInput.Write("PC\u0013");
+                pc.StandardInput.Flush();
+                Assert.True(app.Run.WaitPcReceived("PC\u0013", 10));
+                Assert.False(app.Run.PcMaySend());
+            }
+        }
+
+        [Fact]
         public void Known_printer_missing_from_the_search_leaves_the_program_running_and_the_icon_off()
         {
             using (var app = new BluetoothApp(false, true))
@@ -189,8 +219,8 @@ namespace RENRIDOR.Tests
             if (withPrinter)
             {
                 printer = Process.Start(new ProcessStartInfo("bash", Path.Combine(Device.Root, "stubs/asl-printer/start.sh") + " "
-                    + Path.Combine(Disk, "startup", "Programm") + " " + Path.Combine(Disk, "stubs", "printer.bin")) { UseShellExecute = false });
-                for (int i = 0; i < 100 && !File.Exists(Path.Combine(Disk, "startup", "Programm", "COM7")); i++)
+                    + Path.Combine(Disk, "stubs", "printer.bin")) { UseShellExecute = false });
+                for (int i = 0; i < 100 && !Device.BoardListening(9995); i++)
                     Thread.Sleep(100);
             }
             if (withBoard)
@@ -238,7 +268,8 @@ namespace RENRIDOR.Tests
         {
             try { Run.StopDeviceThreads(); } catch (Exception) { }
             try { Run.Stop(); } catch (Exception) { }
-            foreach (Process p in new[] { board, printer })
+            // with the stand-ins go the links of the Bluetooth ports the program registered (socat, see stubs/coredll)
+            foreach (Process p in new[] { board, printer }.Concat(Device.Started("socat")))
             {
                 if (p == null)
                     continue;
@@ -303,6 +334,18 @@ namespace RENRIDOR.Tests
         public bool WaitPrinter(int seconds)
         {
             return Wait(() => BluetoothHelper.Instance.Printer != null && TelverenForm.HasBluetooth, seconds);
+        }
+
+        /// <summary>Waits until the PC link is connected and SerialPcCon has received that text.</summary>
+        public bool WaitPcReceived(string text, int seconds)
+        {
+            return Wait(() => BluetoothHelper.Instance.PcConn != null
+                && Encoding.GetEncoding("iso-8859-1").GetString(SerialPcCon.Instance.Buffer.ToArray().SelectMany(b => b).ToArray()).Contains(text), seconds);
+        }
+
+        public bool PcMaySend()
+        {
+            return SerialPcCon.ShouldSend;
         }
 
         /// <summary>Waits for the Bluetooth thread's first search and its update of the header state.</summary>

@@ -48,14 +48,14 @@ namespace RENRIDOR.Tests
             return Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + " " + args, timeout);
         }
 
-        /// <summary>Whether a program listens on the measuring board's fixed port 127.0.0.1:9999.</summary>
-        public static bool BoardListening()
+        /// <summary>Whether a program listens on the measuring board's fixed port 127.0.0.1:9999 (or on that port).</summary>
+        public static bool BoardListening(int port = 9999)
         {
             try
             {
                 using (var client = new TcpClient())
                 {
-                    client.Connect("127.0.0.1", 9999);
+                    client.Connect("127.0.0.1", port);
                     return true;
                 }
             }

@@ -161,28 +161,33 @@ namespace RENRIDOR.App.Forms.Settings
             try
             {
                 BluetoothHelper helper = BluetoothHelper.Instance;
-                AslPrinter printer = socket as AslPrinter;
-                if (printer != null)
+                // Drucker und PC-Verbindung teilen sich COM7: vor jeder Verbindung werden beide gelöst;
+                // ein Verbindungsversuch des Hintergrund-Threads wartet, bis diese steht (ASLConnectSyncObject).
+                lock (AslPrinter.ASLConnectSyncObject)
                 {
                     if (helper.Printer != null)
                     {
                         helper.Printer.Close();
                         helper.Printer = null;
                     }
-                    printer.Connect();
-                    helper.Printer = printer;
-                }
-                else
-                {
-                    InTheHandSocket device = (InTheHandSocket)socket;
                     if (helper.PcConn != null)
                     {
                         helper.PcConn.Close();
                         helper.PcConn = null;
                     }
-                    SerialPcCon pc = new SerialPcCon(device.BluetoothDeviceInfo);
-                    pc.Connect();
-                    helper.PcConn = pc;
+                    AslPrinter printer = socket as AslPrinter;
+                    if (printer != null)
+                    {
+                        printer.Connect();
+                        helper.Printer = printer;
+                    }
+                    else
+                    {
+                        InTheHandSocket device = (InTheHandSocket)socket;
+                        SerialPcCon pc = new SerialPcCon(device.BluetoothDeviceInfo);
+                        pc.Connect();
+                        helper.PcConn = pc;
+                    }
                 }
                 connected = true;
             }
