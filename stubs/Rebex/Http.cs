@@ -197,6 +197,9 @@ namespace Rebex.Net
             r.Credentials = Credentials;
             r.Proxy = creator.Proxy != null ? creator.Proxy.ToWebProxy() : null;
             if (ContentLength >= 0) r.ContentLength = ContentLength;
+            // Callers that only look at a response's status leave it open; Rebex has no per-host
+            // limit of open connections that would then hold up every later request.
+            r.ServicePoint.ConnectionLimit = int.MaxValue;
             foreach (string name in headers.AllKeys)
             {
                 string value = headers[name];

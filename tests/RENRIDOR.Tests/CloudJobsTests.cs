@@ -115,6 +115,10 @@ namespace RENRIDOR.Tests
                 Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
                 Assert.Equal("Bäckerei Sonne", app.Run.AppSql("select Kunden_Name from Kunden"));
                 Assert.DoesNotContain(app.State()["files"], f => (string)f["file_name"] == Path.GetFileName(db));
+
+                // the next cloud action gets through: the calls before hold up no connection
+                app.Run.Tap(Files);
+                Assert.Equal("BtecDBForm", app.Run.WaitForm("BtecDBForm"));
             }
         }
 
