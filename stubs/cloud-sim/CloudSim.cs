@@ -21,6 +21,7 @@
 // https needs the certificate that setup.sh registers under its scratch HOME, so run it with that HOME)
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -630,7 +631,45 @@ namespace CloudSim
             if (source == null)
                 return Reply.Error(404, "Not Found", "The company holds no data yet.");
             CloudFile f = NewExport(a, c, null, source, args);
+            KeepCustomers(Path.Combine(dataDir, f.blob), state.customers.Where(x => x.company == c.id && ids.Contains(x.id) != inverse).ToList());
             return Reply.Json(202, new { task_name = "export_customers", task_id = f.id });
+        }
+
+        /// <summary>
+        /// The export holds the chosen customers: the source's other customers go with their
+        /// departments and devices, and a chosen one the source doesn't hold is added from the
+        /// cloud's values (name, street, postcode, town, customer number).
+        /// </summary>
+        static void KeepCustomers(string file, List<Customer> chosen)
+        {
+            using (SQLiteConnection db = new SQLiteConnection("Data Source=\"" + file + "\";Version=3;"))
+            {
+                db.Open();
+                List<long[]> held = new List<long[]>();
+                using (SQLiteCommand query = new SQLiteCommand("SELECT Kunden_Index, ifnull(Kunden_cloud_id, 0) FROM Kunden", db))
+                using (SQLiteDataReader row = query.ExecuteReader())
+                    while (row.Read())
+                        held.Add(new long[] { row.GetInt64(0), row.GetInt64(1) });
+                foreach (long[] k in held.Where(k => !chosen.Any(x => x.id == k[1])))
+                    foreach (string sql in new[] { "DELETE FROM Geraete WHERE Geraete_Kunden_Index = @p0", "DELETE FROM Departments WHERE customerId = @p0", "DELETE FROM Kunden WHERE Kunden_Index = @p0" })
+                        Execute(db, sql, k[0]);
+                foreach (Customer x in chosen.Where(x => !held.Any(k => k[1] == x.id)))
+                {
+                    Func<string, string> v = key => { string value; return x.values.TryGetValue(key, out value) ? value : null; };
+                    Execute(db, "INSERT INTO Kunden (Kunden_Name, Kunden_Strasse, Kunden_PLZ, Kunden_Wohnort, Kunden_Nummer, Kunden_cloud_id) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                        v("202"), v("221"), v("222"), v("223"), v("228"), x.id);
+                }
+            }
+        }
+
+        static void Execute(SQLiteConnection db, string sql, params object[] values)
+        {
+            using (SQLiteCommand command = new SQLiteCommand(sql, db))
+            {
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                command.ExecuteNonQuery();
+            }
         }
 
         static Reply SignUrl(HttpListenerRequest request, Company c, int id)

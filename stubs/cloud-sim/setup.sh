@@ -27,7 +27,7 @@ if [ -z "$EXE" ]; then
     dotnet build -nologo -v q "$HERE/CloudSim.csproj" >&2
     EXE="$HERE/bin/Debug/CloudSim.exe"
 fi
-cp "$EXE" "$(dirname "$EXE")/Newtonsoft.Json.dll" "$PROGDIR/"
+cp "$EXE" "$(dirname "$EXE")"/{Newtonsoft.Json.dll,System.Data.SQLite.dll,System.Data.SQLite.dll.config} "$PROGDIR/"
 
 # State and the seed databases (an app database at the admin database's DB-Version with one customer).
 [ -f "$DATA/state.json" ] || cp "$HERE/state.json" "$DATA/state.json"

@@ -106,14 +106,15 @@ namespace RENRIDOR.Tests
             {
                 app.Run.Tap(Create);
                 app.Run.WaitForm("SelectBtecCustomer");
-                app.Run.Select("K-2001");
+                app.Run.Select("K-2002");
                 app.Run.Tap("OK");
                 app.Run.WaitForm("AutoTestForm", 90000);
 
+                // the chosen customer, not the one the company's data begin with
                 string db = app.Run.AppDb();
-                Assert.Matches(@"^K-2001\d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
+                Assert.Matches(@"^K-2002\d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.db$", Path.GetFileName(db));
                 Assert.Equal(Path.GetFileName(db), app.Run.Setting("DB_NAME"));
-                Assert.Equal("Bäckerei Sonne", app.Run.AppSql("select Kunden_Name from Kunden"));
+                Assert.Equal("Autohaus Nord", app.Run.AppSql("select group_concat(Kunden_Name) from Kunden"));
                 Assert.DoesNotContain(app.State()["files"], f => (string)f["file_name"] == Path.GetFileName(db));
 
                 // the next cloud action gets through: the calls before hold up no connection
