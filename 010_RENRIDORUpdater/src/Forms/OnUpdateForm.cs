@@ -21,6 +21,8 @@ namespace RENRIDOR.Updater.Forms
             this.infoLabel.Text = "Software-Update wird installiert.\nBitte Gerät nicht ausschalten!";
             this.ClientSize = new Size(800, 480);
             this.FormBorderStyle = FormBorderStyle.None;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = Point.Empty;
             this.Controls.Add(this.infoLabel);
             this.Text = "Update";
             this.ResumeLayout(false);
