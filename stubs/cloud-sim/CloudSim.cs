@@ -625,13 +625,14 @@ namespace CloudSim
             JObject json = JObject.Parse(Encoding.UTF8.GetString(body));
             List<int> ids = json["ids_list"] != null ? json["ids_list"].Select(t => (int)t).ToList() : new List<int>();
             bool inverse = json["inverse"] != null && json["inverse"].Type == JTokenType.Boolean && (bool)json["inverse"];
-            if (!state.customers.Any(x => x.company == c.id && ids.Contains(x.id) != inverse))
+            List<Customer> chosen = state.customers.Where(x => x.company == c.id && ids.Contains(x.id) != inverse).ToList();
+            if (chosen.Count == 0)
                 return Reply.Error(404, "Not Found", "No such customer.");
             CloudFile source = Source(state.files.Where(x => x.company == c.id));
             if (source == null)
                 return Reply.Error(404, "Not Found", "The company holds no data yet.");
             CloudFile f = NewExport(a, c, null, source, args);
-            KeepCustomers(Path.Combine(dataDir, f.blob), state.customers.Where(x => x.company == c.id && ids.Contains(x.id) != inverse).ToList());
+            KeepCustomers(Path.Combine(dataDir, f.blob), chosen);
             return Reply.Json(202, new { task_name = "export_customers", task_id = f.id });
         }
 
