@@ -89,12 +89,16 @@ namespace Telveren.Gui.Controls
                 }
                 p.SetValue(PersistentObject, ConvertTo(value, p.PropertyType), null);
                 // Schließt sich eine Auswahl, baut der Bildschirm die Liste neu auf, noch bevor der
-                // Wert gesetzt ist: die Zeilen der Liste zeigen ihn dann erst nach diesem Neulesen.
+                // Wert gesetzt ist: die Zeilen der Liste zeigen ihn dann erst nach diesem Neulesen
+                // (das diese Zeile mit einschließt).
                 if (Owner != null)
                 {
                     Owner.FullRefresh();
                 }
-                Refresh();
+                else
+                {
+                    Refresh();
+                }
                 if (ValueChanged != null)
                 {
                     ValueChanged(this, EventArgs.Empty);
