@@ -996,7 +996,11 @@ namespace Telveren.Gui.Forms
         {
             base.OnLoad(e);
             ApplyStyles(base.Controls);
+            Size clientSize = ClientSize;
             this.FormBorderStyle = Globals.SimulateCeNotWorkingAtPC ? FormBorderStyle.FixedSingle : FormBorderStyle.None;
+            // Mono keeps the outer size when the border goes, which widens the screen past the
+            // display's right edge: the screen keeps its designed width (the height stays as before).
+            ClientSize = new Size(clientSize.Width, ClientSize.Height);
             Width += Globals.SimulateCeNotWorkingAtPC ? 20 : 0;
             Height += Globals.SimulateCeNotWorkingAtPC ? 40 : 0;
             // A screen shown as a dialog covers the screen it is shown over, as every screen does.

@@ -91,9 +91,15 @@ namespace RENRIDOR.Tests
                 app.Run.Type("A-0007");
                 Assert.Contains("A-0007", app.Run.Texts());
                 Assert.DoesNotContain("A-0008", app.Run.Texts());
+                // or picked from the keyboard's list, which shows ident number and designation
                 app.Run.SelectRow("DeviceItem1");
-                app.Run.Scan("LIEF-12;A-0008\r");
+                app.Run.Press("selectDeviceByCode");
+                app.Run.PickOnKeyboard("A-0008 - Schlagbohrmaschine");
                 Assert.Contains("A-0008", app.Run.Texts());
+                Assert.DoesNotContain("A-0007", app.Run.Texts());
+                app.Run.SelectRow("DeviceItem1");
+                app.Run.Scan("LIEF-12;A-0007\r");
+                Assert.Contains("A-0007", app.Run.Texts());
                 // an unknown code offers a new device with that ident number
                 app.Run.Scan("B-0001\r");
                 Assert.Contains("Es wurde kein Gerät unter dieser ID B-0001 gefunden. Möchten Sie ein neues Gerät anlegen?", app.Run.AnswerPopup("Ja"));

@@ -94,6 +94,8 @@ namespace RENRIDOR.Tests
                 // the protective conductor limit is set below the stand-in's 0.12 Ω
                 app.Run.TapRow("RPE");
                 Assert.True(app.Run.Texts().Contains("RPE VDE 0701-0702 (Ω)"), app.Run.Diag());
+                // the limit as its row formats it
+                Assert.Contains("0.3", app.Run.Texts());
                 app.Run.Click("RPE VDE 0701-0702 (Ω)");
                 app.Run.Type("0,1");
                 Assert.True(app.Run.Screen() == "ThresholdForm", app.Run.Diag());

@@ -121,7 +121,7 @@ namespace RENRIDOR.Tests
                 Thread.Sleep(2000);
                 app.Run.Press("stopButton_Click");
                 Assert.True(app.Run.WaitScreen("ProcedureResult", 10) == "ProcedureResult", app.Run.Diag());
-                Assert.Contains("Prüfling in Ordnung!", app.Run.Texts());
+                Assert.True(app.Run.ShownWhole("Prüfling in Ordnung!"), app.Run.Diag());
                 app.Run.Press("backButton_Click");
                 Assert.Equal("VDEMenu", app.Run.WaitScreen("VDEMenu", 10));
                 app.Run.Click("Fertig");
@@ -663,6 +663,17 @@ namespace RENRIDOR.Tests
         public List<string> Texts()
         {
             return Invoke(() => Texts(TelverenForm.Current));
+        }
+
+        /// <summary>True when the label with that text has room for all of it at its font.</summary>
+        public bool ShownWhole(string text)
+        {
+            return Invoke(() =>
+            {
+                Control label = Find(text);
+                System.Drawing.Size needed = TextRenderer.MeasureText(label.Text, label.Font);
+                return needed.Width <= label.Width && needed.Height <= label.Height;
+            });
         }
 
         public List<string> VisibleButtons()

@@ -175,13 +175,18 @@ namespace Telveren.Gui.Controls
         /// Unter Mono sperrt ein Dialog (ShowDialog) den Bildschirm darunter und gibt ihn wieder frei;
         /// dabei liest jedes Steuerelement darauf seine Werte neu (Refresh, das Listenzeilen
         /// überschreiben). Auf dem Gerät behalten sie, was ihr Bildschirm gesetzt hat (das Projekt
-        /// in BtecDBForm); das Refresh des Bildschirms selbst bleibt.
+        /// in BtecDBForm); das Refresh des Bildschirms selbst bleibt. Neu gezeichnet wird trotzdem,
+        /// so dass freigegebene Schaltflächen nicht grau bleiben.
         /// </summary>
         protected override void OnParentEnabledChanged(EventArgs e)
         {
             if (!(Parent is Form))
             {
                 base.OnParentEnabledChanged(e);
+            }
+            else
+            {
+                Invalidate(true);
             }
         }
 

@@ -146,13 +146,13 @@ namespace Telveren.Gui.Controls
             return value == null ? "" : Convert.ToString(value, CultureInfo.CurrentCulture);
         }
 
-        public override void Refresh()
+        /// <summary>
+        /// Schreibt den Wert in die Zeile; Unterklassen mit eigener Anzeige (MapThreshold setzt
+        /// den Text selbst vor base.Refresh) rufen es nicht.
+        /// </summary>
+        protected void ShowValue()
         {
-            if (ValueLabel != null)
-            {
-                ValueLabel.Text = FormatValue(Value);
-            }
-            base.Refresh();
+            ValueLabel.Text = FormatValue(Value);
         }
 
         private void ItemClickEvent(object sender, EventArgs e)
@@ -210,6 +210,12 @@ namespace Telveren.Gui.Controls
 
         public List<string> Dictionary { get; set; }
         public IMask Mask { get; set; }
+
+        public override void Refresh()
+        {
+            ShowValue();
+            base.Refresh();
+        }
 
         protected virtual bool MultiLine
         {
@@ -339,6 +345,12 @@ namespace Telveren.Gui.Controls
         public List<T> Dictionary { get; set; }
         public bool AllowNull { get; set; }
 
+        public override void Refresh()
+        {
+            ShowValue();
+            base.Refresh();
+        }
+
         protected override void ItemClick()
         {
             object current = Value;
@@ -363,6 +375,12 @@ namespace Telveren.Gui.Controls
         protected override string FormatValue(object value)
         {
             return value is DateTime ? ((DateTime)value).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture) : base.FormatValue(value);
+        }
+
+        public override void Refresh()
+        {
+            ShowValue();
+            base.Refresh();
         }
     }
 }

@@ -587,10 +587,11 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                                         String.Format("   Background: {0} ", t.IsBackground) +
                                         String.Format("   Thread ID: {0} ", t.ManagedThreadId));
                                     Logger.Debug(this.Name + "Thread ID: " + System.Threading.Thread.CurrentThread.ManagedThreadId);
-                                    // The match is exact, and it throws if two devices share an
-                                    // ID; that exception is logged and nothing is selected, which
-                                    // also leaves the start button hidden.
-                                    Device device = devices.SingleOrDefault(c => c.Geraete_ID == name);
+                                    // The typed ID or the picked entry (ID and designation) must
+                                    // match exactly, and it throws if two devices share an ID; that
+                                    // exception is logged and nothing is selected, which also leaves
+                                    // the start button hidden.
+                                    Device device = devices.SingleOrDefault(c => c.Geraete_ID == name || c.ToString() == name);
                                     if (device != null)
                                     {
                                         ShowWait(Translator._("Lade Prüfling..."));
