@@ -152,7 +152,10 @@ namespace Telveren.Gui.Controls
         /// </summary>
         protected void ShowValue()
         {
-            ValueLabel.Text = FormatValue(Value);
+            if (ValueLabel != null)
+            {
+                ValueLabel.Text = FormatValue(Value);
+            }
         }
 
         private void ItemClickEvent(object sender, EventArgs e)
