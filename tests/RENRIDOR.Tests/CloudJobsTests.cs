@@ -236,7 +236,7 @@ namespace RENRIDOR.Tests
                     cloud.Kill();
                 cloud.WaitForExit(5000);
                 cloud.Dispose();
-                // the program's screens may still be in a modal loop: close them without waiting
+                // the program's screens may still be in a modal loop: they are closed from the UI thread's queue
                 try { Run.Stop(); } catch (Exception) { }
                 Device.Unload(domain);
             }
@@ -274,7 +274,7 @@ namespace RENRIDOR.Tests
 
         public override void Stop()
         {
-            Later(() =>
+            EndUiThread(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
                     form.Close();

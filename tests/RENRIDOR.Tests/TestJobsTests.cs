@@ -336,12 +336,26 @@ namespace RENRIDOR.Tests
             // after an install the program has ended its UI thread itself
             if (!thread.IsAlive)
                 return;
-            Invoke(() =>
+            EndUiThread(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     form.Hide();
                 Application.ExitThread();
             });
+        }
+
+        /// <summary>
+        /// Ends the UI thread before the program's domain is unloaded (Mono can abort the process when
+        /// the unload aborts that thread in the middle of a window call): the screens are closed until
+        /// the thread has ended, as a screen may open a popup when its dialog closes; at most 10 s.
+        /// </summary>
+        protected void EndUiThread(Action close)
+        {
+            for (int i = 0; i < 20 && thread.IsAlive; i++)
+            {
+                Later(close);
+                thread.Join(500);
+            }
         }
 
         /// <summary>
