@@ -13,7 +13,10 @@ for class in $(grep -ho "^    public class [A-Za-z0-9]*Tests\b" tests/RENRIDOR.T
     for try in 1 2; do
         timeout -k 30 600 dotnet test RENRIDOR.sln --no-build --filter "FullyQualifiedName~RENRIDOR.Tests.$class." 2>&1 | tee "$out"
         status=${PIPESTATUS[0]}
-        [ $status -ne 0 ] && [ $try -eq 1 ] && { [ $status -eq 124 ] || grep -q "Test Run Aborted" "$out"; } && echo "$class: test host crashed or hung, run again" && continue
+        if [ $status -ne 0 ] && [ $try -eq 1 ] && { [ $status -eq 124 ] || grep -q "Test Run Aborted" "$out"; }; then
+            echo "$class: test host crashed or hung, run again"
+            continue
+        fi
         [ $status -eq 0 ] || failed="$failed $class"
         break
     done

@@ -333,9 +333,7 @@ namespace RENRIDOR.Tests
 
         public virtual void Stop()
         {
-            // after an install the program has ended its UI thread itself
-            if (!thread.IsAlive)
-                return;
+            // after an install the program has ended its UI thread itself: nothing is left to close
             EndUiThread(() =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
