@@ -139,10 +139,14 @@ namespace Telveren
             // DISCONNECTED.
             if (BootLoaderState.DISCONNECTED == _state)
             {
-                // The port opens at the last requested rate, not at the baudRate argument, because
-                // _desired_baud_rate keeps its value across connections. A rate-change command is
-                // sent only when the argument differs from it.
+                // The port opens at the default rate, where the target loader starts after a
+                // reset. A rate-change command is sent only when the argument differs from it.
+                _desired_baud_rate = BaudRates.BR9K6;
                 OpenSerialPort(GetBaudRate(_desired_baud_rate));
+                if (!_serialport.IsOpen)
+                {
+                    return;
+                }
 
                 CreateUartPrototcolInterface();
 
@@ -221,6 +225,7 @@ namespace Telveren
         #region private Members
         protected virtual void Dispose(bool disposing)
         {
+            _timer.Dispose();
             if (_serialport.IsOpen)
             {
                 _serialport.Close();
@@ -573,13 +578,13 @@ namespace Telveren
         #endregion
         #region timer stuff
         /// <summary>
-        /// The timer is periodic, so it fires again every timespan until StopConnectionMonitor
-        /// runs. A BSL_VERSION or CHANGE_BAUD_RATE command is therefore resent every 2000 ms, and a
-        /// timeout ERROR is repeated each period.
+        /// The timer fires once after timespan unless StopConnectionMonitor runs first. A
+        /// BSL_VERSION or CHANGE_BAUD_RATE command is resent every 2000 ms because each resend
+        /// restarts the monitor, and a timeout ERROR is reported once.
         /// </summary>
         private void StartConnectionMonitor(int timespan)
         {
-            _timer.Change(timespan, timespan);
+            _timer.Change(timespan, Timeout.Infinite);
         }
         private void StopConnectionMonitor()
         {
