@@ -129,12 +129,9 @@ namespace Telveren.Core.Data
                 }
                 else
                 {
-                    if (tcheck == typeof(Telveren.Core.Data.IPersistent))
+                    if (obj is Telveren.Core.Data.IPersistent)
                     {
-                        if (tcheck == m_MyType)
-                        {
-                            return Where == ((Telveren.Core.Data.IPersistent)obj).PrimaryWhere;
-                        }
+                        return tcheck == m_MyType && Where == ((Telveren.Core.Data.IPersistent)obj).PrimaryWhere;
                     }
                     else if (tcheck == typeof(PersistentObject))
                     {
@@ -164,11 +161,19 @@ namespace Telveren.Core.Data
 
         public static bool operator ==(PrimaryKey o1, object o2)
         {
+            if ((object)o1 == null)
+            {
+                return o2 == null;
+            }
             return o1.Equals(o2);
         }
 
         public static bool operator !=(PrimaryKey o1, object o2)
         {
+            if ((object)o1 == null)
+            {
+                return o2 != null;
+            }
             return !o1.Equals(o2);
         }
     }
