@@ -26,7 +26,9 @@ namespace Telveren.Core.Logging
 
         public static Queue<MsgObject> LogQueue = new Queue<MsgObject>();
 
-        public readonly object LogQueueSyncObject = new object();
+        private static readonly object s_LogQueueLock = new object();
+
+        public readonly object LogQueueSyncObject = s_LogQueueLock;
         public bool LogQueueProcessRunning = false;
         private readonly object LogSyncObject = new object();
         
