@@ -81,8 +81,8 @@ namespace RENRIDOR_Cloud_Test
                     save2File("BatteryThread.txt", "New request available");
                     try
                     {
-                        nwStream.Read(bytes, 0, bytes.Length);
-                        string message = Encoding.Default.GetString(bytes, 0, bytes.Length);
+                        int bytesRead = nwStream.Read(bytes, 0, bytes.Length);
+                        string message = Encoding.Default.GetString(bytes, 0, bytesRead);
                         save2File("BatteryThread.txt", "Message: " + message + "\n");
                         string[] splitMessage = message.Split(';');
                         if (splitMessage.Length > 0 && (splitMessage[1].Contains("true") || splitMessage[1].Contains("True")))
