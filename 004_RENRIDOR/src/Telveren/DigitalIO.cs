@@ -406,8 +406,7 @@ namespace Telveren
               ref lpNumberOfBytesWritten,
               System.IntPtr.Zero);
 
-            // The Win32Exception is caught right here, so Write returns normally even when the
-            // device write fails.
+            // A failed device write is passed on to the caller as a Win32Exception.
             if (ret == 0)
             {
                 try
@@ -418,7 +417,7 @@ namespace Telveren
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
             }
 
@@ -450,10 +449,10 @@ namespace Telveren
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
-            // After a failed read the buffer still holds its initial 0, so every line reads as
-            // low.
+            // A failed read throws above instead of returning the buffer's initial 0.
             return (byte)lpBuffer[0];
         }
 
@@ -471,8 +470,8 @@ namespace Telveren
             }
 
 
-            // Only DIO1 and DIO2 map to their own names; every other DigitalIOPort value opens
-            // "DIO3:".
+            // DIO1 and DIO2 are named explicitly; every other DigitalIOPort value opens the device
+            // of its own number.
             if (deviceName == DigitalIOPort.DIO1)
             {
                 devicename = "DIO1:";
@@ -483,7 +482,7 @@ namespace Telveren
             }
             else
             {
-                devicename = "DIO3:";
+                devicename = "DIO" + (int)deviceName + ":";
             }
 
 
@@ -507,14 +506,14 @@ namespace Telveren
                 try
                 {
                     // The error code is fetched first, before anything can overwrite it. The
-                    // exception is caught below, so the constructor finishes with a zero handle.
+                    // handle is reset to zero and the exception is passed on to the caller.
                     int errCode = Marshal.GetLastWin32Error();
                     m_iptrDigitalIOFileHandle = IntPtr.Zero;
                     throw new Win32Exception(errCode);
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
             }
         }
