@@ -812,6 +812,10 @@ namespace Telveren.Gui.Forms
         /// </summary>
         private void DEBUG_AUTOMATIK_MODUS()
         {
+            if (Current == null)
+            {
+                return;
+            }
             if (Current.Name.Equals("AutoTestForm"))
             {
                 DEBUG_AUTOMATIK_AutoTestForm();
