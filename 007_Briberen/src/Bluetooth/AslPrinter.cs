@@ -449,6 +449,7 @@ namespace Briberen.Bluetooth
                 catch (Exception ex)
                 {
                     Globals.Logger.LogException(ex);
+                    throw;
                 }
             }
             /// <summary>
@@ -1039,25 +1040,27 @@ namespace Briberen.Bluetooth
                 result = new int?[5];
                 byte[] buffer = new byte[0];
                 buffer = GetConfig(ASL_LABEL_PRINT_OFFSET, 1);
-                result[0] = Convert.ToInt16(buffer[0]);
+                if (buffer.Length > 0)
+                    result[0] = Convert.ToInt16(buffer[0]);
                 new ManualResetEvent(false).WaitOne(10);
                 buffer = GetConfig(ASL_LABEL_LABEL_OFFSET, 2);
                 if (buffer.Length == 2)
                     result[1] = Convert.ToInt16(buffer[0]) + Convert.ToInt16(buffer[1]) * 256;
-                else
+                else if (buffer.Length > 0)
                     result[1] = Convert.ToInt16(buffer[0]);
                 buffer = GetConfig(ASL_LABEL_LABEL_LENGTH, 2);
                 if (buffer.Length == 2)
                     result[2] = Convert.ToInt16(buffer[0]) + Convert.ToInt16(buffer[1]) * 256;
-                else
+                else if (buffer.Length > 0)
                     result[2] = Convert.ToInt16(buffer[0]);
                 buffer = GetConfig(ASL_LABEL_PERFO_OFFSET, 2);
                 if (buffer.Length == 2)
                     result[3] = Convert.ToInt16(buffer[0]) + Convert.ToInt16(buffer[1]) * 256;
-                else
+                else if (buffer.Length > 0)
                     result[3] = Convert.ToInt16(buffer[0]);
                 buffer = GetConfig(ASL_LABEL_BLACKMARK_LEN, 1);
-                result[4] = Convert.ToInt16(buffer[0]);
+                if (buffer.Length > 0)
+                    result[4] = Convert.ToInt16(buffer[0]);
                 return result;
             }
 
@@ -1354,7 +1357,7 @@ namespace Briberen.Bluetooth
                     }
                     WriteText(text);
                     if (underline != null && (bool)underline) {
-                        Underlined = true;
+                        Underlined = false;
                     }
                     if (null
                         != pos2) {
