@@ -239,10 +239,10 @@ namespace Briberen
                 // integer.
                 pep.device = m_connectedDeviceEndPoint.Address.ToInt64();
                 pep.channel = RFCOMM_CHANNEL_MULTIPLE;
-                // The port name is split into a three-letter prefix and one digit at index 3, so
+                // The port name is split into a three-letter prefix and the number from index 3 on, so
                 // "COM7" becomes ("COM", 7). The name needs at least four characters.
                 string s = port.Substring(0,3);
-                int i = int.Parse(port[3].ToString());
+                int i = int.Parse(port.Substring(3));
                 VirtualPort = RegisterBluetoothCOMPort(s, i, ref pep);
                 // The static address, port and PIN are stored only when registration returns a
                 // non-zero handle, so they always describe the last port that was registered
