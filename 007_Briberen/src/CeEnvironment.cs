@@ -507,6 +507,7 @@ namespace Briberen
         public override void InvokeEnterKey()
         {
             keybd_event(VK_RETURN, 0, 0, 0);
+            keybd_event(VK_RETURN, 0, KEYEVENTF_KEYUP, 0);
         }
 
         
