@@ -459,15 +459,15 @@ namespace RENRIDOR.App
                         }
                         else if(property.PropertyType == typeof(long))
                         {
-                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " BIGINT NOT NULL");
+                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " BIGINT NOT NULL DEFAULT 0");
                         }
                         else if(property.PropertyType == typeof(int))
                         {
-                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " INT NOT NULL");
+                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " INT NOT NULL DEFAULT 0");
                         }
                         else if(property.PropertyType == typeof(DateTime))
                         {
-                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " INT NOT NULL");
+                            Program.AppDb.ExecuteStatement("ALTER TABLE Ergebnisse ADD COLUMN " + colname + " DATETIME NULL");
                         }
                         else if(property.PropertyType == typeof(string))
                         {
