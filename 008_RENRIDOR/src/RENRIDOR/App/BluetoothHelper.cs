@@ -224,6 +224,7 @@ namespace RENRIDOR.App
                 // The thread is created here but started only by Init; calling Init twice would
                 // try to start it again and throw.
                 thread = new Thread(Work);
+                thread.IsBackground = true;
                 thread.Name = "BluetoothHelper";
         }
 
@@ -261,9 +262,9 @@ namespace RENRIDOR.App
                     Logger.LogException(ex);
                 }        
             }
-            while (true)
+            while (isRunning)
             {
-                if (SystemData.Active.ActiveBluetooth)
+                if (SystemData.Active.ActiveBluetooth || activeConfig != SystemData.Active.ActiveBluetooth)
                 {
                     try
                     {
@@ -441,15 +442,16 @@ namespace RENRIDOR.App
                 try
                 {
                     UpdateBluetoothState();
-                    // A new event is created each pass and never set, so this is a plain 15 second
-                    // sleep.
-                    new System.Threading.ManualResetEvent(false).WaitOne(15000); //15 sec
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Any failure here is logged and the loop goes on with no delay.
+                    // Any failure here is logged and the loop still waits before the next pass.
                     Logger.Info("BluetoothHelper error 1: " + DateTime.Now.ToString());
+                    Logger.LogException(ex);
                 }
+                // A new event is created each pass and never set, so this is a plain 15 second
+                // sleep.
+                new System.Threading.ManualResetEvent(false).WaitOne(15000); //15 sec
             }
         }
 
