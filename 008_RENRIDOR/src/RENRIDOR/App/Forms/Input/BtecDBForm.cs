@@ -455,7 +455,7 @@ namespace RENRIDOR.App.Forms.Input
                     }
                 parameterCollection.Add("page=" + BtecPageOffset);
                 parameterCollection.Add("limit=" + ItemsPerPage);
-                parameterCollection.Add("file_type=\"1\"\\\"2\"" + ItemsPerPage);
+                parameterCollection.Add("file_type=\"1\"\\\"2\"");
 
                 result = btec.getData(btecCommands.readFileList, parameterCollection);
                 file = JsonConvert.DeserializeObject<btecFiles>(result);
@@ -910,7 +910,10 @@ namespace RENRIDOR.App.Forms.Input
                             File.Move(path, dbDir + "/" + fileEntry.file_name);
                             if (currentDb)
                             {
-                                Program.AppDb.Connect();
+                                if (Program.AppDb != null)
+                                {
+                                    Program.AppDb.Connect();
+                                }
                                 // The active database is replaced by a connection to the new file,
                                 // and the auto test form is told about it.
                                 Program.AppDb = new SqlLiteDb(dbDir + "/" + fileEntry.file_name);
