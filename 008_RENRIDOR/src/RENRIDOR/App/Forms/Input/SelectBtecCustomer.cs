@@ -95,11 +95,10 @@ namespace RENRIDOR.App.Forms.Input
                 json = btec.getData(btecCommands.getAllCustomer, param);
 
                 btecCustomer = JsonConvert.DeserializeObject<btecCustomer>(json);
-                // Integer division, so the +1 only matters when count is one below a multiple of
-                // the page size. With 10 items per page, a count of 19 gives 2 pages, 20 gives 2
-                // and 21 gives 2, so the last entry of a partly filled page can get no page of its
-                // own.
-                PageCount = (btecCustomer.count + 1) / Globals.ItemsPerPage;
+                // Integer division rounded up, so a partly filled last page gets a page of its
+                // own. With 10 items per page, a count of 19 gives 2 pages, 20 gives 2 and 21
+                // gives 3.
+                PageCount = (btecCustomer.count + Globals.ItemsPerPage - 1) / Globals.ItemsPerPage;
                 RefreshPage();
             }
             catch (Exception Ex)
@@ -173,9 +172,9 @@ namespace RENRIDOR.App.Forms.Input
                 rank++;
             }
             // Index 1 skips the top spacer added above, so the first customer label is selected.
-            // This needs at least one result; on an empty page ElementAt throws, and
-            // readActualCustomerList catches and logs it.
-            form.telverenList.SelectedItem = form.telverenList.Items.ElementAt(1);
+            // On an empty page only the top spacer exists, so nothing is selected.
+            if (form.telverenList.Items.Count > 1)
+                form.telverenList.SelectedItem = form.telverenList.Items.ElementAt(1);
             form.telverenList.ResumeDrawing();
         }
 
