@@ -277,7 +277,10 @@ namespace RENRIDOR.App.Forms.Input
                 if (telverenList.SelectedObject != null && telverenList.PerformClickEvent && (MousePosition.X - Location.X) >= Globals.NonClickAreaPercent * Width / 100)
                 {
                     if(alwaysDownloadFile)
-                        createFileFromProject_Click(sender, e);
+                    {
+                        if (getSelectedProjectID() > -1)
+                            createFileFromProject_Click(sender, e);
+                    }
                     else {
                         DialogResult = DialogResult.OK;
                         Close();
@@ -332,7 +335,7 @@ namespace RENRIDOR.App.Forms.Input
                     pos++;
                 }
                 // keines gefunden -> erstes Label
-                if (first == telverenList.SelectedItem)
+                if (first == telverenList.SelectedItem && telverenList.Items.Count > 1)
                 {
                     telverenList.SelectedItem = telverenList.Items.ElementAt(1);
                     telverenList.ScrollToPosition(0);
