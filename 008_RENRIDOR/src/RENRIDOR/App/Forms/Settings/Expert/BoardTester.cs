@@ -82,9 +82,20 @@ namespace RENRIDOR.App.Forms.Settings.Expert
                     senderCount++;
 
                 }
-            // senderCount reaches 3 only when all three attempts failed; the exception then leaves
-            // the click handler uncaught here.
-            if (senderCount == 3) throw new System.Exception("Konnte nicht senden.");
+            // senderCount reaches 3 only when all three attempts failed; the failure is then
+            // logged and reported without leaving the click handler.
+            if (senderCount == 3)
+            {
+                try
+                {
+                    Telveren.Globals.Logger.LogException(new System.Exception("Konnte nicht senden."));
+                    InformationPopup.ShowError(Telveren.Globals.Translator._("Konnte nicht senden."));
+                }
+                catch (System.Exception x)
+                {
+                    Telveren.Globals.Logger.LogException(x);
+                }
+            }
   
         }
 
