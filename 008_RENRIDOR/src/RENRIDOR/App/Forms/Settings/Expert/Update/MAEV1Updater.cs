@@ -110,12 +110,15 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
                     AddLog(Translator._("Update erfolgreich abgeschlossen"));
                     InformationPopup.Show(Translator._("Update erfolgreich abgeschlossen"));
                 }
-                else
+                else if (Constant.MAEV1Version.Equals(mv))
                 {
-                    // Reached both when versions match and when the flash fails, so a failed flash
-                    // also ends with this message.
+                    // Reached only when the versions match.
                     AddLog(Translator._("Die Firmware des Prüfgeräts ist aktuell. Ein Update ist nicht erforderlich."));
                     InformationPopup.Show(Translator._("Die Firmware des Prüfgeräts ist aktuell. Ein Update ist nicht erforderlich."));
+                }
+                else
+                {
+                    InformationPopup.ShowError(Translator._("Update ist fehlgeschlagen."));
                 }
             }
             catch (Exception ex)
