@@ -150,7 +150,8 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
                                                     File.Delete(Updater.UpdateFileHash);
 
                                                 string hashFile = fileInfo.Name;
-                                                hashFile = hashFile.Replace(".zip", ".txt");
+                                                int zipIndex = hashFile.IndexOf(".zip", StringComparison.OrdinalIgnoreCase);
+                                                hashFile = hashFile.Substring(0, zipIndex) + ".txt" + hashFile.Substring(zipIndex + 4);
                                                 if (File.Exists(fileInfo.DirectoryName + "/" + hashFile))
                                                 {
                                                     File.Copy(fileInfo.DirectoryName + "/" + hashFile, Updater.UpdateFileHash, true);
