@@ -138,7 +138,7 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
                                     using (System.IO.StreamReader reader = System.IO.File.OpenText(fileSource))
                                     {
                                         String[] lines = reader.ReadToEnd().Split('\n');
-                                        values = lines.Select(k => k.Split('=')).ToDictionary(key => key[0].Trim(), key => key[1].Trim());
+                                        values = lines.Where(k => k.IndexOf('=') != -1).Select(k => k.Split('=')).ToDictionary(key => key[0].Trim(), key => key[1].Trim());
                                     }
                                 }
                                 catch (Exception ex1)
@@ -484,7 +484,8 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
 
                         #region Download Description file
                         string filename = update.URL;
-                        filename = filename.Replace(".zip", ".txt");
+                        int zipIndex = filename.IndexOf(".zip", StringComparison.OrdinalIgnoreCase);
+                        filename = filename.Substring(0, zipIndex) + ".txt" + filename.Substring(zipIndex + 4);
 
                         bool DescriotnFileExists = false;
 
