@@ -27,8 +27,9 @@ namespace RENRIDOR.App.Forms.Settings.Sys
 
 		private void backButton_Click(object sender, EventArgs e)
 		{
-			// Saves the text as shown, which may be an out-of-range or non-numeric entry.
-			Config.SetSetting ("brightness", brightnessTextBox.Text);
+			// Saves the entry when it is a number from 0 to 100, else the brightness last applied.
+			int typed;
+			Config.SetSetting ("brightness", int.TryParse(brightnessTextBox.Text, out typed) && typed >= 0 && typed <= 100 ? typed.ToString() : SystemEnvironment.DisplayBrightnessPercent.ToString());
 			this.Pop(1);
 		}
 
