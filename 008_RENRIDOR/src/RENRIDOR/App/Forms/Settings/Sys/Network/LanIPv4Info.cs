@@ -124,15 +124,19 @@ namespace RENRIDOR.App.Forms.Settings.Sys.Network
         {
             // The callback runs on a worker thread, so the label update is marshalled to the
             // control's thread; exceptions are swallowed because the form may be gone by then.
-            UpdateServerAvailable.Invoke((Action)(() =>
+            try
             {
-                try
+                UpdateServerAvailable.Invoke((Action)(() =>
                 {
-                    UpdateServerAvailable.Labels[1].Text = updateServerAvailable ? Globals.Translator._("Ja") : Globals.Translator._("Nein");
-                    UpdateServerAvailable.Refresh();
-                }
-                catch (Exception) { }
-            }));
+                    try
+                    {
+                        UpdateServerAvailable.Labels[1].Text = updateServerAvailable ? Globals.Translator._("Ja") : Globals.Translator._("Nein");
+                        UpdateServerAvailable.Refresh();
+                    }
+                    catch (Exception) { }
+                }));
+            }
+            catch (Exception) { }
         }
 
 
@@ -179,12 +183,27 @@ namespace RENRIDOR.App.Forms.Settings.Sys.Network
 
         /// <summary>
         /// Called on completion of BeginGetResponse whether the server answered or failed
-        /// (including timeout), and EndGetResponse is never called, so any completion marks the
-        /// server reachable.
+        /// (including timeout); only a response, returned by EndGetResponse or carried by its
+        /// WebException, marks the server reachable.
         /// </summary>
         static void GetRequestStreamCallback(IAsyncResult asynchronousResult)
         {
-            updateServerAvailable = true;
+            try
+            {
+                HttpRequest req = (HttpRequest)asynchronousResult.AsyncState;
+                req.EndGetResponse(asynchronousResult).Close();
+                updateServerAvailable = true;
+            }
+            catch (WebException ex)
+            {
+                // A WebException that carries a response means the server answered.
+                updateServerAvailable = ex.Response != null;
+            }
+            catch (Exception ex)
+            {
+                Globals.Logger.LogException(ex);
+                updateServerAvailable = false;
+            }
             showUpdateServerAvailable();
         }
 
