@@ -28,10 +28,10 @@ namespace RENRIDOR.App.Forms.Tests.Auto
 			}
 			set
 			{
-                // Return early when the same customer name is set again, so choosing the current
+                // Return early when the same customer is set again, so choosing the current
                 // customer keeps the department, the device and the overdue timestamp. The match
-                // is on Kunden_Name, not on reference.
-                if (value != null && CustomerItem.ActiveItem != null && value.Kunden_Name == CustomerItem.ActiveItem.Kunden_Name)
+                // is on Kunden_Index and Kunden_Name, not on reference.
+                if (value != null && CustomerItem.ActiveItem != null && value.Kunden_Index == CustomerItem.ActiveItem.Kunden_Index && value.Kunden_Name == CustomerItem.ActiveItem.Kunden_Name)
 				    return;
 
 				// Only a genuinely different customer clears department and device. Clearing them
@@ -557,8 +557,8 @@ namespace RENRIDOR.App.Forms.Tests.Auto
 						// next due date equals that date plus the test interval in months. For
 						// example, tested today with a 12 month interval and next due in exactly
 						// 12 months. Compare by date, so a test earlier today still counts. The
-						// next due date is read without a HasValue check.
-						if (device.Geraete_Pruefdatum.HasValue && device.Geraete_Pruefdatum.Value.Date.ToString() == DateTime.Now.Date.ToString() && device.Geraete_Datum_Naechste_Pruefung.Value.Date.ToString() == device.Geraete_Pruefdatum.Value.Date.AddMonths(device.Geraete_Pruefintervall).ToString())
+						// next due date is read only when it is set.
+						if (device.Geraete_Pruefdatum.HasValue && device.Geraete_Pruefdatum.Value.Date.ToString() == DateTime.Now.Date.ToString() && device.Geraete_Datum_Naechste_Pruefung.HasValue && device.Geraete_Datum_Naechste_Pruefung.Value.Date.ToString() == device.Geraete_Pruefdatum.Value.Date.AddMonths(device.Geraete_Pruefintervall).ToString())
 						{
 							if (!QuestionPopup.ShowDialog(Translator._("Hinweis"), Translator._("Das Gerät wurde heute schon geprüft, möchten Sie es erneut prüfen?"), "Ja", "", "Nein"))
 							{
