@@ -78,12 +78,18 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                     if (Device != null)
                     {
                         Globals.Loading = true;
-                        Device.Refresh();
-                        if (!Device.Resolved)
-                            Device.ResolveRelations();
-                        SwitchTo("Edit device");
-                        EditDeviceForm.Instance.Device = Device;
-                        Globals.Loading = false;
+                        try
+                        {
+                            Device.Refresh();
+                            if (!Device.Resolved)
+                                Device.ResolveRelations();
+                            SwitchTo("Edit device");
+                            EditDeviceForm.Instance.Device = Device;
+                        }
+                        finally
+                        {
+                            Globals.Loading = false;
+                        }
                     }
                 }
                 else
