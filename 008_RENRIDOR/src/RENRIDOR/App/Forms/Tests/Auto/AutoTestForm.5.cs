@@ -425,6 +425,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                         if (CloudUser.last_project == null && CloudUser.company_enable_projects )    
                         {
                             InformationPopup.ShowError( Globals.Translator._( "Bitte zuerst ein Projekt auswählen" ) );
+                            cloudAccess.cloudActive = false;
                             return;
                         }
 
@@ -522,6 +523,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                                     }
                                     catch (Exception e)
                                     {
+                                        Program.AppDb = Config.GetDB();
                                         Globals.Logger.LogException(e);
                                         Globals.Loading = false;
                                         string fileName = System.IO.Path.GetFileName(client.lastCreatedBtecFile);
@@ -556,6 +558,7 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                                     }
                                     catch (Exception e)
                                     {
+                                        Program.AppDb = Config.GetDB();
                                         Globals.Logger.LogException(e);
                                         Globals.Loading = false;
                                         string fileName = System.IO.Path.GetFileName(client.lastCreatedBtecFile);
@@ -576,8 +579,8 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                     }
                     finally
                     {
-                           // Cleared here for downloads; for uploads bTecCallback clears it after
-                           // a successful upload.
+                           // Cleared here for downloads; for uploads bTecCallback clears it when
+                           // the upload reports back.
                            cloudAccess.cloudActive = false;
                     }
                     break;
@@ -662,9 +665,12 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                 this.Device.DataManager.Db = Program.AppDb;
 
             Globals.Loading = false;
-            // On failure only the rebinding happens and cloudAccess.cloudActive stays set.
+            // On failure only the rebinding happens and cloudAccess.cloudActive is cleared.
             if (!success)
+            {
+                cloudAccess.cloudActive = false;
                 return;
+            }
             Thread.Sleep(250);
             Application.DoEvents();
             InformationPopup.ShowInformationAsync(Globals.Translator.Translate("Information"), Globals.Translator.Translate("Datei erfolgreich hochgeladen", new object[0]));
