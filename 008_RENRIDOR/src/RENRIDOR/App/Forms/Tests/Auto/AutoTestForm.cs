@@ -549,8 +549,9 @@ namespace RENRIDOR.App.Forms.Tests.Auto
                 }
 
 
-                // The handler is attached on every activation without detaching, so each switch to
-                // this form adds another subscription to the click.
+                // The handler is detached before it is attached, so each switch to this form keeps
+                // a single subscription to the click.
+                burgerMenu.Click -= new EventHandler(burgerMenu_Click);
                 burgerMenu.Click += new EventHandler(burgerMenu_Click);
 
                 // Auto-ID is forced off when setup does not allow it, before CalculateAutoID runs
