@@ -127,7 +127,7 @@ namespace RENRIDOR.App.Forms.Tests
         /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="approval">One of approvals (if varying across a rating, one which is often set)</param>
         /// <param name="allowedValues">list of possible values, if this is a selectable (optional)</param>        
-        public ChangeAbleValue(string property, string name, string type, Approval approval, List<float> allowedValues) : this(property, name, type, new List<Approval>() { approval }, allowedValues) { }
+        public ChangeAbleValue(string property, string name, string type, Approval approval, List<float> allowedValues) : this(property, name, type, approval == null ? new List<Approval>() : new List<Approval>() { approval }, allowedValues) { }
 
         /// <summary>
         /// check approval of this threshold (if at least one is true the threshold should be shown)
