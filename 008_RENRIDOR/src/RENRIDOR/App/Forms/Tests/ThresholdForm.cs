@@ -301,6 +301,7 @@ namespace RENRIDOR.App.Forms.Tests
             threshold = new ChangeAbleValue("Threshold", "UA_gw_544_upeak", "Max. Peakwert VDE 0544-4 (V)", new List<Approval> { new Approval(PELVProcedure.Instance.Name, RuleSet.VDE_0544_4, null, PELVProcedure.Instance), new Approval(PELVProcedure.Instance.Name, RuleSet.VDE_0544_4, null, SchwProcedure.Instance) }, null, Irrelevant.Instance);
             // Changing the peak limit refreshes UaDC in the same way.
             threshold.ValueChanged += (o, e) => { UaDC.Refresh(); };
+            ChangeAbleValues.Add(threshold);
 
 
             //RCD AUSLÖSEZEIT TEST               
