@@ -580,6 +580,11 @@ namespace RENRIDOR.App {
                 } catch (Exception ex) {
                     Console.WriteLine(ex.ToString());
                     Console.WriteLine(ex.Message.ToString());
+                    try {
+                        Globals.HandleException(ex, false);
+                    } catch (Exception ex3) {
+                        Console.WriteLine(ex3.ToString());
+                    }
                 } catch {
                     Console.WriteLine("Exception in Main");
                 }
@@ -611,7 +616,7 @@ namespace RENRIDOR.App {
 
         private static void DisableWindowAnimation() {
             RegistryKey Sys = Registry.LocalMachine.OpenSubKey("System", true);
-            // Each value is written only if its current value is missing or not 1.
+            // Each value is written only if its current value is missing or differs.
             SetKey(Sys, "RegPersisted ", 1);
 
             Sys = Registry.LocalMachine.OpenSubKey(@"System\GWE", true);
@@ -651,12 +656,12 @@ namespace RENRIDOR.App {
         public static Stopwatch startStopWatch = new Stopwatch();
 
         /// <summary>
-        /// An existing value of exactly 1 is left untouched. A missing value or any other value is
-        /// overwritten with the given DWORD.
+        /// An existing value equal to the given value is left untouched. A missing value or any
+        /// other value is overwritten with the given DWORD.
         /// </summary>
         private static void SetKey(RegistryKey regKey, string name, int value) {
             Object CurVal = regKey.GetValue(name);
-            if (CurVal == null || (int)CurVal != 1) {
+            if (CurVal == null || (int)CurVal != value) {
                 regKey.SetValue(name, value, RegistryValueKind.DWord);
             }
         }
