@@ -204,9 +204,11 @@ namespace RENRIDOR.Core.Application.Hardware
                 }
                 catch (Exception)
                 {
-                    // After a failed write the helper is restarted. The stream fetched above still
-                    // belongs to the old client.
+                    // After a failed write the helper is restarted and the message is sent again
+                    // on the stream of the new client.
                     reinitializeTCPClient();
+                    stream = client.GetStream();
+                    stream.Write(message, 0, message.Length);
                 }
                 stream.Flush();
 
@@ -219,9 +221,8 @@ namespace RENRIDOR.Core.Application.Hardware
 
                     if (stream.DataAvailable && stream.CanRead)
                     {
-                        // Each read replaces the previous data rather than adding to it, so a
-                        // reply split across two reads only counts if one read holds the whole
-                        // frame.
+                        // Each read is added to the data received so far, so a reply split
+                        // across several reads is checked as a whole frame.
                         int receivedBytesCount = stream.Read(temp, 0, temp.Length);
 
                         if (receivedBytesCount == -1)
@@ -234,8 +235,10 @@ namespace RENRIDOR.Core.Application.Hardware
 
                             if (receivedBytesCount == GaugePort.BUFFERSIZE) Globals.Logger.Debug("What is going on");
 
-                            receiveData = new byte[receivedBytesCount];
-                            for (int i = 0; i < receivedBytesCount; i++) receiveData[i] = temp[i];
+                            byte[] joined = new byte[receiveData.Length + receivedBytesCount];
+                            Array.Copy(receiveData, joined, receiveData.Length);
+                            Array.Copy(temp, 0, joined, receiveData.Length, receivedBytesCount);
+                            receiveData = joined;
 
                             receivedResponse = CheckMessageComplete(receiveData);
                         }
