@@ -41,14 +41,21 @@ namespace RENRIDOR.Core.Application.Message
 
         public static MessageType GetPersistentType(Type t)
         {
-            // The check and the cache call are not atomic, and the Dictionary has no lock of its
-            // own. If CacheType fails, the type stays absent and Types[t] throws
-            // KeyNotFoundException.
-            if (!Types.ContainsKey(t))
+            // The check and the cache call are not atomic. If CacheType fails, the type stays
+            // absent and Types[t] throws KeyNotFoundException.
+            bool cached;
+            lock (Types)
+            {
+                cached = Types.ContainsKey(t);
+            }
+            if (!cached)
             {
                 CacheType(t);
             }
-            return Types[t];
+            lock (Types)
+            {
+                return Types[t];
+            }
         }
 
         internal static void CacheType(Type t)
@@ -60,7 +67,10 @@ namespace RENRIDOR.Core.Application.Message
                 try
                 {
                     MessageType ret = new MessageType(t);
-                    Types[t] = ret;
+                    lock (Types)
+                    {
+                        Types[t] = ret;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -82,7 +92,12 @@ namespace RENRIDOR.Core.Application.Message
             // Each constructor makes sure the concrete type's layout is cached before Size or
             // ByteStream look it up.
             Type t = GetType();
-            if (!Types.ContainsKey(t))
+            bool cached;
+            lock (Types)
+            {
+                cached = Types.ContainsKey(t);
+            }
+            if (!cached)
             {
                 CacheType(t);
             }
@@ -117,7 +132,7 @@ namespace RENRIDOR.Core.Application.Message
             {
                 int ret = 0;
                 Type t = GetType();
-                foreach (System.Reflection.PropertyInfo info in Types[t].MsgParts.Keys)
+                foreach (System.Reflection.PropertyInfo info in GetPersistentType(t).MsgParts.Keys)
                 {
                     ret += GetObjectSize(info);
                 }
@@ -133,9 +148,9 @@ namespace RENRIDOR.Core.Application.Message
                 // Size and this loop must both walk MsgParts in the same order.
                 byte[] ret = new byte[Size];
                 int i = 0;
-                foreach (System.Reflection.PropertyInfo info in Types[GetType()].MsgParts.Keys)
+                foreach (System.Reflection.PropertyInfo info in GetPersistentType(GetType()).MsgParts.Keys)
                 {
-                    MsgPart part = Types[GetType()].MsgParts[info];
+                    MsgPart part = GetPersistentType(GetType()).MsgParts[info];
                     int size = GetObjectSize(info);
                     if (info.PropertyType == typeof(byte[]))
                     {
@@ -181,7 +196,7 @@ namespace RENRIDOR.Core.Application.Message
                         throw new Exception("Value is null");
                     }
 
-                    foreach (KeyValuePair<System.Reflection.PropertyInfo, MsgPart> item in Types[GetType()].MsgParts)
+                    foreach (KeyValuePair<System.Reflection.PropertyInfo, MsgPart> item in GetPersistentType(GetType()).MsgParts)
                     {
                         info = item.Key;
                         part = item.Value;
