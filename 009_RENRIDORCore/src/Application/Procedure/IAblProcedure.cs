@@ -454,7 +454,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 {
                     if (Procedure.PRCDIsOff)
                     {
-                        if (Procedure.current.isMaev1Mode2())
+                        if (Procedure.current != null && Procedure.current.isMaev1Mode2())
                         {
                             // The flag stops a second sequencer thread from starting while one is
                             // still running, as this handler is called for each received value
