@@ -391,7 +391,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 {
                     if (PRCDIsOff)
                     {
-                        if (current.isMaev1Mode2())
+                        if (current != null && current.isMaev1Mode2())
                         {
                             // At most one sequencer thread is started; the short sleep gives it
                             // time to set the running flag before the next receive.
