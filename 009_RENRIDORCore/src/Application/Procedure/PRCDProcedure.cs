@@ -740,6 +740,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                     var lThread = new System.Threading.Thread(Maev1TestPlanSequencer)
                                         {Name = "EV-Thread"};
                                     lThread.Start();
+                                    System.Threading.Thread.Sleep(20);
                                 }
                             }
                         }
