@@ -1152,10 +1152,13 @@ namespace RENRIDOR.Core.Application.Procedure
                             // checked.
                             System.Threading.Thread.Sleep(5000);
 
-                            // Returns without clearing L_PE_1MOhm or restoring the timeout. Only
-                            // the finally block runs, and M_status is not sent again.
+                            // On a stop, the timeout is restored and L_PE_1MOhm is cleared and
+                            // sent before returning, so the adapter removes the fault.
                             if (ProcedureActive == false || Maev1StopAllSequences)
                             {
+                                M_status.timeout_in_ms = timeout;
+                                M_status.L_PE_1MOhm = false;
+                                Maev1CommInterface.StartErrorEV(M_status);
                                 Maev1TestPlanSeqRunning = false;
                                 Maev1StopAllSequences = false;
                                 return;
@@ -1239,6 +1242,9 @@ namespace RENRIDOR.Core.Application.Procedure
                             }
                             if (ProcedureActive == false || Maev1StopAllSequences)
                             {
+                                M_status.timeout_in_ms = timeout;
+                                M_status.L_PE_1MOhm = false;
+                                Maev1CommInterface.StartErrorEV(M_status);
                                 Maev1TestPlanSeqRunning = false;
                                 Maev1StopAllSequences = false;
                                 return;
