@@ -65,8 +65,8 @@ namespace RENRIDOR.Core.Application
         {
             get
             {
-                // Reports whether the thread exists, not shouldRun; it is cleared only after the
-                // join.
+                // Reports whether the thread exists, not shouldRun; it is cleared when the worker
+                // exits.
                 return !(thread == null);
             }
             set
@@ -78,16 +78,26 @@ namespace RENRIDOR.Core.Application
                     {
                         thread = new Thread(Schedule);
                         thread.Name = "Tasker";
+                        thread.IsBackground = true;
                         thread.Start();
                     }
                     if (!shouldRun && thread != null)
                     {
-                        // Waits at most 10 s for the current job; after that the thread reference
-                        // is dropped even if the thread still runs.
-                        thread.Join(10000);
-                        thread = null;
+                        // Waits at most 10 s for the current job, outside the lock; the worker
+                        // clears the thread reference itself when it exits.
+                        Thread stopping = thread;
+                        Monitor.Exit(syncThread);
+                        try
+                        {
+                            stopping.Join(10000);
+                        }
+                        finally
+                        {
+                            Monitor.Enter(syncThread);
+                        }
                         // Pending jobs are dropped when the tasker stops.
-                        jobs.Clear();
+                        if (!shouldRun)
+                            jobs.Clear();
                     }
                 }
             }
@@ -148,7 +158,7 @@ namespace RENRIDOR.Core.Application
                     {
                         Globals.Logger.LogException(e);
                     }
-                } while (shouldRun);
+                } while (KeepRunning());
             }
             catch (Exception ex)
             {
@@ -163,6 +173,18 @@ namespace RENRIDOR.Core.Application
                 else
                     Globals.HandleException(ex, false);
             } 
+        }
+
+        private bool KeepRunning()
+        {
+            lock (syncThread)
+            {
+                if (shouldRun)
+                    return true;
+                if (thread == Thread.CurrentThread)
+                    thread = null;
+                return false;
+            }
         }
 
         private void Idle()
