@@ -170,6 +170,7 @@ namespace RENRIDOR.Core.Data
                 this.m_Connection.Dispose();
                 this.m_Connection = null;
                 this.Connect();
+                this.sqlCommand.Connection = (SQLiteConnection)this.m_Connection;
             }
         }
 
@@ -379,6 +380,7 @@ namespace RENRIDOR.Core.Data
            
             // The Monitor lock is reentrant, so callers already holding lock(this) on the same
             // thread can enter here without deadlocking.
+            lock (this)
             lock (sm_Mutex)
             {
 
@@ -615,6 +617,7 @@ namespace RENRIDOR.Core.Data
                             throw oE;
                         }
                     }
+                    else throw;
                 }
                 if (LogStats && Globals.DataManager != null)
                 {
