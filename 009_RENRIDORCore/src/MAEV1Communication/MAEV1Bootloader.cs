@@ -430,7 +430,7 @@ namespace MAEV1Communication
             bool bStartReturn = false;
             MAEV1Bootloader ap_bootloader = new MAEV1Bootloader();
             // Steps run strictly in order: open, enter bootloader, flash, exit, close. Any step
-            // that fails returns at once and leaves the port open.
+            // that fails after the port opens closes it and returns at once.
             bStartReturn = ap_bootloader.FTD_OpenComPort();
 
             if (!bStartReturn)
@@ -441,18 +441,21 @@ namespace MAEV1Communication
 
             if (!bStartReturn)
             {
+                ap_bootloader.FTD_ClosePort();
                 return bStartReturn;
             }
             
             bStartReturn = ap_bootloader.BootloaderStartFlashing(filename);
             if (!bStartReturn)
             {
+                ap_bootloader.FTD_ClosePort();
                 return bStartReturn;
             }
 
             bStartReturn = ap_bootloader.BootloaderFinished();
             if (!bStartReturn)
             {
+                ap_bootloader.FTD_ClosePort();
                 return bStartReturn;
             }
 
