@@ -302,8 +302,8 @@ namespace MAEV1Communication
             {
                 return;
             }
-            // One recvMsg object is reused for every reply. Each enqueue adds the same reference,
-            // so a reader dequeuing late can see a newer reply's bytes.
+            // One recvMsg object is reused to take each reply. The reply is handed on inside the
+            // request object itself, so each caller receives the answer to its own message.
             MAEV1msg actualMaev1Msg = null, recvMsg = new MAEV1msg();
             DateTime nextKeepAliveMsg = DateTime.Now.AddSeconds(addTimeForNextKeepAliveMsg);
             DateTime closeCommPort = DateTime.Now.AddSeconds(addTimeForClosingPort);
@@ -479,9 +479,13 @@ namespace MAEV1Communication
                                             // Keep Alive if valid message is received
                                             Maev1KeepAliveMsgActive = true;
 
-                                            lock (ReceiveQueueLockObject)
+                                            if (actualMaev1Msg.waitForAnswer)
                                             {
-                                                ReceiveQueueFromMaev1.Enqueue(recvMsg);
+                                                actualMaev1Msg.rawMessage = recvMsg.rawMessage;
+                                                lock (ReceiveQueueLockObject)
+                                                {
+                                                    ReceiveQueueFromMaev1.Enqueue(actualMaev1Msg);
+                                                }
                                             }
                                             nextKeepAliveMsg = DateTime.Now.AddSeconds(addTimeForNextKeepAliveMsg);
                                             closeCommPort = DateTime.Now.AddSeconds(addTimeForClosingPort);
@@ -663,15 +667,17 @@ namespace MAEV1Communication
 
             }
 
-            // Replies are matched by queue order, not token. A reply arriving after this caller
-            // gave up is taken by the next caller that waits.
+            // Replies are matched to the queued request object. Replies ahead of it, such as ones
+            // whose callers gave up, are discarded.
             if (waitForAnswer)
             {
                 for (i = 0; i < 200; i++)
                 {
                     lock (ReceiveQueueLockObject)
                     {
-                        if (ReceiveQueueFromMaev1.Count > 0)
+                        while (ReceiveQueueFromMaev1.Contains(maev1msg) && ReceiveQueueFromMaev1.Peek() != maev1msg)
+                            ReceiveQueueFromMaev1.Dequeue();
+                        if (ReceiveQueueFromMaev1.Count > 0 && ReceiveQueueFromMaev1.Peek() == maev1msg)
                         {
                             maev1msg = ReceiveQueueFromMaev1.Dequeue();
                             if (maev1msg.rawMessage != null)
@@ -1471,9 +1477,8 @@ namespace MAEV1Communication
             int msglength = 0;
             byte token = 0;
 
-            // Frames shorter than 16000 bytes give an empty array, so only very large buffers are
-            // parsed.
-            if (data.Length < 16000)
+            // Frames shorter than the header give an empty array.
+            if (data.Length < HEADER_SIZE)
                 return retMessage;
 
             token = data[ii++];
@@ -2043,8 +2048,7 @@ namespace MAEV1Communication
 
 
         /// <summary>
-        /// The name argument is adjusted, but the port is created from selected_port, so the name
-        /// does not affect which port opens.
+        /// The name argument is adjusted and the port is created from it.
         /// </summary>
         public Boolean CreateOpenComPort(string name)
         {
@@ -2061,7 +2065,7 @@ namespace MAEV1Communication
                     name = "COM7:";
 
                 // class SerialPort for PC
-                port = new SerialPort(selected_port.ToString(), BaudRate, Parity.None, 8, StopBits.One);
+                port = new SerialPort(name, BaudRate, Parity.None, 8, StopBits.One);
                 port.Handshake = Handshake.None;
                 port.ReadTimeout = ReadTimeout;
                 port.WriteTimeout = WriteTimeout;
@@ -2419,7 +2423,7 @@ namespace MAEV1Communication
             {
                 ResistCalibration resistance = new ResistCalibration();
                 byte[] data = new byte[0];
-                byte[] recvBytes = SendProtocolToQueue(0x75, data, true, false, 0x05);
+                byte[] recvBytes = SendProtocolToQueue(0x75, data, true, false, 0x0D);
                 // The floats are read after the 3-byte header: offset at 3, gain at 7. A null or
                 // short reply throws and is logged, and the method returns null.
                 resistance.offset = (float)BitConverter.ToSingle(recvBytes, 3);
