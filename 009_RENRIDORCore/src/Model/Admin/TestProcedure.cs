@@ -782,8 +782,8 @@ namespace RENRIDOR.Core.Model.Admin
                 bool res = false;
                 foreach (TestOption option in this.AllOptions)
                 {
-                    // Every option and sub-option must already have a SelectedValue here, because
-                    // this loop fills in no defaults.
+                    // Every option must already have a SelectedValue here, because this loop
+                    // fills in no defaults. Sub-options left empty are skipped.
                     if (option.SelectedValue.Name == "Dreiphasenmessung")
                     {
                         res = true;
@@ -792,6 +792,7 @@ namespace RENRIDOR.Core.Model.Admin
                     {
                         foreach (TestOption subOption in option.SelectedValue.SubTest.AllOptions)
                         {
+                            if (subOption.SelectedValue == null) continue;
                             if (subOption.SelectedValue.Name == "Dreiphasenmessung")
                             {
                             	res = true;
@@ -817,6 +818,7 @@ namespace RENRIDOR.Core.Model.Admin
                     {
                         foreach (TestOption subOption in option.SelectedValue.SubTest.AllOptions)
                         {
+                            if (subOption.SelectedValue == null) continue;
                             if (subOption.SelectedValue.Name == "CEE-Leitungsadapter")
                             {
                             	res = true;
@@ -847,6 +849,7 @@ namespace RENRIDOR.Core.Model.Admin
                     {
                         foreach (TestOption subOption in option.SelectedValue.SubTest.AllOptions)
                         {
+                            if (subOption.SelectedValue == null) continue;
                             if (subOption.SelectedValue.Name == "CEE-Leitungsadapter")
                             {
                             	res = true;
