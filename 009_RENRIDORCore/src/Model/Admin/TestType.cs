@@ -206,10 +206,10 @@ namespace RENRIDOR.Core.Model.Admin
                 foreach (var item in resultList)
                 {
                     testType = item;
-                    if (testType.Name.Contains("Wiederholungsprüfung")) testType.Name = Translator._("Wiederholungsprüfung") + " " + Translator._("(VDE 0702)");
-                    if (testType.Name.Contains("Eingangsprüfung")) testType.Name = Translator._("Eingangsprüfung") + " " + Translator._("(VDE 0702)");
-                    if (testType.Name.Contains("Änderungsprüfung")) testType.Name = Translator._("Änderungsprüfung") + " " + Translator._("(VDE 0701)");
-                    if (testType.Name.Contains("Instandsetzungsprüfung")) testType.Name = Translator._("Instandsetzungsprüfung") + " " + Translator._("(VDE 0701)");
+                    if (testType.Name.Contains("Wiederholungsprüfung")) testType.Name = "Wiederholungsprüfung" + " " + "(VDE 0702)";
+                    if (testType.Name.Contains("Eingangsprüfung")) testType.Name = "Eingangsprüfung" + " " + "(VDE 0702)";
+                    if (testType.Name.Contains("Änderungsprüfung")) testType.Name = "Änderungsprüfung" + " " + "(VDE 0701)";
+                    if (testType.Name.Contains("Instandsetzungsprüfung")) testType.Name = "Instandsetzungsprüfung" + " " + "(VDE 0701)";
                 }
                 }
                 else
