@@ -84,7 +84,7 @@ namespace RENRIDOR.Core.Model.Admin
                     else if (this.PropType == "float")
                     {
                         // Throws if PropValue is null or not a valid number.
-                        value = float.Parse(this.PropValue);
+                        value = float.Parse(this.PropValue, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
