@@ -341,7 +341,9 @@ namespace RENRIDOR.Core.Model.Admin
             RISO1_gw_sk2_701 = ConvertToDouble(dr["RISO1_gw_sk2_701"]);
             RISO2_gw_sk2_701 = ConvertToDouble(dr["RISO2_gw_sk2_701"]);
             RISO3_gw_sk2_701 = ConvertToDouble(dr["RISO3_gw_sk2_701"]);
+            RISO1_gw_sk3_701 = ConvertToDouble(dr["RISO1_gw_sk3_701"]);
             RISO2_gw_sk3_701 = ConvertToDouble(dr["RISO2_gw_sk3_701"]);
+            RISO3_gw_sk3_701 = ConvertToDouble(dr["RISO3_gw_sk3_701"]);
             RISO1_gw_sk1_751 = ConvertToDouble(dr["RISO1_gw_sk1_751"]);
             RISO2_gw_sk1_751 = ConvertToDouble(dr["RISO2_gw_sk1_751"]);
             RISO3_gw_sk1_751_b = ConvertToDouble(dr["RISO3_gw_sk1_751_b"]);
@@ -451,13 +453,14 @@ namespace RENRIDOR.Core.Model.Admin
 
             Ev_gw_ErrorModeEDisconTime = ConvertToInt16(dr["Ev_gw_ErrorModeEDisconTime"]);
             Ev_gw_ErrorPeOpenDisconTime = ConvertToInt16(dr["Ev_gw_ErrorPeOpenDisconTime"]);
-            Ev_gw_ErrorDiShDisconTime = ConvertToInt16(dr["Ev_gw_ErrorDiShDisconTime"]);
+            Ev_gw_ErrorDiShDisconTime = ConvertToInt16(dr["Ev_Gw_ErrorDiShDisonTime"]);
             Ev_gw_MinTimeModeA = ConvertToInt16(dr["Ev_gw_MinTimeModeA"]);
             Ev_gw_MinTimeModeB = ConvertToInt16(dr["Ev_gw_MinTimeModeB"]);
             Ev_gw_MinTimeAfterFailure = ConvertToInt16(dr["Ev_gw_MinTimeAfterFailure"]);
 
             Ev_gw_Imax_AC_Mains_Plug = ConvertToDouble(dr["Ev_gw_Imax_AC_Mains_Plug"]);
             Ev_gw_Imax_AC_Car_Plug = ConvertToDouble(dr["Ev_gw_Imax_AC_Car_Plug"]);
+            Ev_gw_Connection_CP_Resist = ConvertToDouble(dr["Ev_gw_Connection_CP_Resist"]);
 
             // Hash is taken as stored. CurrentHash is not recomputed from the loaded values unless
             // it has not been read yet.
@@ -609,7 +612,7 @@ namespace RENRIDOR.Core.Model.Admin
         {
             get
             {
-                // The hash is computed once per instance and then reused. Setting properties,
+                // The hash is computed once and reused until InitFromCurrentSetting. Setting properties,
                 // calling fromRow or RoundDoubleValues afterwards does not change the value
                 // returned here.
                 if (!fCurrentHash.Equals("")) return fCurrentHash;
@@ -727,6 +730,8 @@ namespace RENRIDOR.Core.Model.Admin
             Timings.Instance.SaveTo(this);
             PRCDDCThreshold.Instance.SaveTo(this);
             EVThreshold.Instance.SaveTo(this);
+            fCurrentHash = "";
+            PersistentObjectCache = null;
         }
 
         public override void Delete()
@@ -782,8 +787,8 @@ namespace RENRIDOR.Core.Model.Admin
             bool isEqual = CurrentHash == other.CurrentHash;
             if (isEqual)
             {
-                // Each cache is filled once per instance with the column values at that moment.
-                // Later property changes are not seen by further comparisons.
+                // Each cache is filled once with the column values at that moment and kept until
+                // InitFromCurrentSetting. Other property changes are not seen by further comparisons.
                 BuildCache();
                 other.BuildCache();
                 // Do a ColumnCheck
