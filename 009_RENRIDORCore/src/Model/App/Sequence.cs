@@ -457,6 +457,7 @@ namespace RENRIDOR.Core.Model.App
             catch (Exception ex)
             {
                 Logger.Debug("sequence save " + ex.Message);
+                throw;
                
             }
         }
