@@ -57,7 +57,12 @@ namespace RENRIDOR.Core.Model.UserDB
               {
                 _all = DataManager.GetInstance("admin").GetAll<ViewQuestion>();
                 if (isUserDB)
+                {
                   _all.AddRange(DataManager.GetInstance("user").GetAll<ViewQuestion>());
+                  List<ViewQuestion> userAll = _all;
+                  _all = null;
+                  return userAll;
+                }
                 else
                 {
                   dbName = newDBName; 
