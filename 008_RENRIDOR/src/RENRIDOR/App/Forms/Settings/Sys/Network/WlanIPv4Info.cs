@@ -245,19 +245,26 @@ namespace RENRIDOR.App.Forms.Settings.Sys.Network
         {
             // Update-Server erreichbar ist in einem anderen Thread unterwegs
             // Datenzuweisung muss im GUI-Main Interrupt erfolgen!!!
-            UpdateServerAvailable.Invoke( new Action( () => {
-                try
-                {
-                    // Labels[1] is the value cell of the row added in reallyRefresh; index 0 holds
-                    // the caption.
-                    UpdateServerAvailable.Labels[1].Text = updateServerAvailable ? Translator._( "Ja" ) :
-                        Translator._( "Nein" );
-                    UpdateServerAvailable.Refresh();
-                }
-                catch ( Exception )
-                {
-                }
-            } ) );
+            try
+            {
+                UpdateServerAvailable.Invoke( new Action( () => {
+                    try
+                    {
+                        // Labels[1] is the value cell of the row added in reallyRefresh; index 0 holds
+                        // the caption.
+                        UpdateServerAvailable.Labels[1].Text = updateServerAvailable ? Translator._( "Ja" ) :
+                            Translator._( "Nein" );
+                        UpdateServerAvailable.Refresh();
+                    }
+                    catch ( Exception )
+                    {
+                    }
+                } ) );
+            }
+            catch ( Exception )
+            {
+                // The page may be gone when the answer comes.
+            }
         }
 
         /// <summary>
