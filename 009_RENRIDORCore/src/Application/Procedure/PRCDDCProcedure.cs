@@ -352,6 +352,7 @@ namespace RENRIDOR.Core.Application.Procedure
                                 if (!Procedure.Maev1TestPlanSeqRunning)
                                 {
                                     new System.Threading.Thread(Maev1TestPlanSequencer) { Name = "EV-Thread" }.Start();
+                                    System.Threading.Thread.Sleep(20);
                                 }
                             }
                         }

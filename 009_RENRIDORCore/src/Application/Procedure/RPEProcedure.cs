@@ -436,6 +436,7 @@ namespace RENRIDOR.Core.Application.Procedure {
                     if (!Procedure.Maev1TestPlanSeqRunning) {
                         Thread maev1Thread = new Thread(Maev1TestPlanSequencer) { Name = "EV-Thread" };
                         maev1Thread.Start();
+                        Thread.Sleep(20);
                     }
                 }
 
