@@ -485,7 +485,8 @@ namespace RENRIDOR.App.Forms.Input
                 }
 
                 // Index 0 is the top spacer, so element 1 is the first file entry.
-                btecFiles.SelectedItem = btecFiles.Items.ElementAt(1);
+                if (btecFiles.Items.Count > 1)
+                    btecFiles.SelectedItem = btecFiles.Items.ElementAt(1);
 
                 pageLabel.Text = BtecPageOffset + "/" + BtecPageCount;
                 prevButton.Enabled = BtecPageCount > 1;
@@ -546,7 +547,8 @@ namespace RENRIDOR.App.Forms.Input
             }
 
             // Element 0 is the top spacer; this selects the first file shown on the page.
-            localFiles.SelectedItem = localFiles.Items.ElementAt(1);
+            if (localFiles.Items.Count > 1)
+                localFiles.SelectedItem = localFiles.Items.ElementAt(1);
 
         }
 

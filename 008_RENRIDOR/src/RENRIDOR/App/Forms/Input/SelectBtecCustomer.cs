@@ -334,7 +334,7 @@ namespace RENRIDOR.App.Forms.Input
                 }
                 // The selection did not change, so the last label was already selected; wrap
                 // around to the first label.
-                if (orig == telverenList.SelectedItem)
+                if (orig == telverenList.SelectedItem && telverenList.Items.Count > 1)
                 {
                     // jump back to top
                     telverenList.SelectedItem = telverenList.Items.ElementAt(1);
