@@ -171,6 +171,7 @@ namespace Briberen
 
             m_thDeviceNotificationsThread = new Thread(new ThreadStart(DoWork));
             m_thDeviceNotificationsThread.Name = "DeviceNotification";
+            m_thDeviceNotificationsThread.IsBackground = true;
             m_thDeviceNotificationsThread.Start();
         }
 
