@@ -645,6 +645,7 @@ namespace MAEV1Communication
                 
                 Thread A = new Thread(Maev1Communicator);
                 A.Name = "MA-EV1-Communicator-Interface";
+                A.IsBackground = true;
                 A.Start();
             }
             lock (SendQueueLockObject)
