@@ -82,6 +82,18 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
+        public void Lan_page_says_the_update_server_is_not_reachable_while_it_is_down()
+        {
+            using (var app = new UpdateApp(false))
+            {
+                app.Run.StartAt("MainMenu");
+                app.Run.Click("Einstellungen");
+                app.Run.Click("LAN");
+                Assert.True(app.Run.WaitForRow("Update-Server erreichbar", "Nein"));
+            }
+        }
+
+        [Fact]
         public void On_battery_the_usb_update_is_refused()
         {
             using (var app = new UpdateApp(false))
