@@ -124,6 +124,34 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
+        public void Customers_beyond_the_first_page_are_reached_with_the_page_button()
+        {
+            using (var app = new CloudApp("service@example.com", "Kunden2026", "service@example.com"))
+            {
+                // 28 customers of the company: one page holds 25
+                JObject state = app.State();
+                JArray customers = (JArray)state["customers"];
+                JObject last = (JObject)customers.Last(c => (int)c["company"] == 2);
+                for (int i = 1; i <= 25; i++)
+                {
+                    JObject customer = (JObject)last.DeepClone();
+                    customer["id"] = 900 + i;
+                    customer["values"]["228"] = "K-9" + i.ToString("000");
+                    customers.Add(customer);
+                }
+                File.WriteAllText(Path.Combine(app.Disk, "stubs/cloud/state.json"), state.ToString());
+
+                app.Run.Tap(Create);
+                app.Run.WaitForm("SelectBtecCustomer");
+                Assert.Contains("1/2", app.Run.Texts());
+                app.Run.Tap(">>");
+                for (int i = 0; i < 100 && !app.Run.Texts().Contains("2/2"); i++)
+                    Thread.Sleep(100);
+                Assert.Contains("K-9025", app.Run.Texts());
+            }
+        }
+
+        [Fact]
         public void A_file_deleted_from_the_list_is_gone_from_the_cloud_and_the_list()
         {
             using (var app = new CloudApp("pruefer@example.com", "Start+2026&go", "pruefer@example.com"))
