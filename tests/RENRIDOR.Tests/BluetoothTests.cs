@@ -139,6 +139,11 @@ namespace RENRIDOR.Tests
                 Assert.Contains("\u001dh2\u001dk\u00074711\u00ff\r\n", report);
                 // the screen stays usable and the test can still be saved
                 Assert.Equal("Test completed", app.Run.Screen());
+
+                // a printer that is gone: the failed write is reported, not taken for printed
+                app.Run.ClosePrinterPort();
+                app.Run.Press("printButton_Click");
+                Assert.NotNull(app.Run.AnswerPopup("Drucken fehlgeschlagen", "OK"));
             }
         }
 
@@ -334,6 +339,12 @@ namespace RENRIDOR.Tests
         public bool WaitPrinter(int seconds)
         {
             return Wait(() => BluetoothHelper.Instance.Printer != null && TelverenForm.HasBluetooth, seconds);
+        }
+
+        /// <summary>Closes the program's port to the printer, as when the printer is gone.</summary>
+        public void ClosePrinterPort()
+        {
+            Invoke(() => Briberen.Bluetooth.AslPrinter.SerialPort.Close());
         }
 
         /// <summary>Waits until the PC link is connected and SerialPcCon has received that text.</summary>
