@@ -534,7 +534,7 @@ namespace RENRIDOR.Core.Application.Procedure
                             // A switched-off PRCD in MAEV1 mode 2 starts the test plan sequencer
                             // on its own thread, unless it is already running. The short sleep
                             // gives that thread time to start.
-                            if (RENRIDOR.Core.Application.Procedure.Procedure.current.isMaev1Mode2())
+                            if (RENRIDOR.Core.Application.Procedure.Procedure.current != null && RENRIDOR.Core.Application.Procedure.Procedure.current.isMaev1Mode2())
                             {
                                 if (!RENRIDOR.Core.Application.Procedure.Procedure.Maev1TestPlanSeqRunning)
                                 {

@@ -355,7 +355,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 {
                     if (PRCDIsOff)
                     {
-                        if (current.isMaev1Mode2())
+                        if (current != null && current.isMaev1Mode2())
                         {
                             // The flag keeps a second sequencer thread from starting on the next
                             // received values; the short sleep gives the new thread time to set

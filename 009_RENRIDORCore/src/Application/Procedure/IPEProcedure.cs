@@ -449,7 +449,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 {
                     if (PRCDIsOff)
                     {
-                        if (current.isMaev1Mode2())
+                        if (current != null && current.isMaev1Mode2())
                         {
                             // Guard keeps a second sequencer thread from starting while one is
                             // running.

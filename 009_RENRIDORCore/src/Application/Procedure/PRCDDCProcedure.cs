@@ -336,7 +336,7 @@ namespace RENRIDOR.Core.Application.Procedure
                 {
                     if (Procedure.PRCDIsOff)
                     {
-                        if (Procedure.current.isMaev1Mode2())
+                        if (Procedure.current != null && Procedure.current.isMaev1Mode2())
                         {
                             if (Procedure.EV_STHW_GOTO_STATE_A)
                             {

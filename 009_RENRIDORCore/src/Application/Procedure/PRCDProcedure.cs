@@ -716,7 +716,7 @@ namespace RENRIDOR.Core.Application.Procedure
                         // In EV mode 2 the device being off starts a worker thread instead of
                         // prompting. The Running flags keep a second thread from starting while
                         // one is still active.
-                        if (Procedure.current.isMaev1Mode2())
+                        if (Procedure.current != null && Procedure.current.isMaev1Mode2())
                         {
                             if (EV_STHW_GOTO_STATE_A)
                             {
