@@ -1,4 +1,4 @@
-// Namespaces that using directives of 009 (and the procedure files) name but that hold no type (surface.md 2.B).
+// Namespaces that using directives of 009 (and the procedure files) name but that hold no type.
 // An empty declaration lets those directives compile; nothing is declared in them.
 namespace Briberen.CANBUS.MAEV1 { }
 namespace HardwareController.HWController { }

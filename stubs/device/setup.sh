@@ -13,7 +13,7 @@ if [ -L /FFSDISK ] || [ ! -e /FFSDISK ]; then
     ln -sfn "$DISK" /FFSDISK
 fi
 install -m 755 "$HERE/Updater.bat" "$DISK/startup/Programm/Updater.bat"
-# --- RENRIDOR.App (issue 7): the built program installed as on the device -------------------------
+# --- RENRIDOR.App: the built program installed as on the device -----------------------------------
 # /FFSDISK/startup/Programm holds RENRIDOR.App.exe with its libraries (copied from the build output,
 # 008_RENRIDOR/bin/Debug, when it has been built), setup.ini beside the exe, the Logs folder and the
 # stand-ins of the device programs it starts: Beeper.exe (records each beep) and, in the device's
@@ -32,7 +32,7 @@ install -m 755 "$HERE/ndcucfg.exe" "$(dirname "$DISK")/Windows/ndcucfg.exe"
 # --- end RENRIDOR.App ---------------------------------------------------------------------------------
 echo "$DISK"
 
-# --- Databases (issue 3): admin.db and user.db from the SQL scripts shipped with RENRIDOR.Core,
+# --- Databases: admin.db and user.db from the SQL scripts shipped with RENRIDOR.Core,
 # created with sqlite3 only when missing, so data on an existing disk stays.
 SQL="$ROOT/009_RENRIDORCore/src/Data/Sql"
 for db in admin user; do
@@ -97,7 +97,7 @@ install -m 755 "$SIMEXE" "$DISK/startup/Programm/Communicator.exe"
 [ -f "$DISK/startup/Programm/Communicator.ini" ] ||
     sed 's/^# log = /log = /' "$SIM/Communicator.ini" > "$DISK/startup/Programm/Communicator.ini"
 
-# --- EV adapter MA-EV1 (issue 9: stubs/maev1-sim, stubs/ftd2xx) ------------------------------------
+# --- EV adapter MA-EV1 (stubs/maev1-sim, stubs/ftd2xx) ---------------------------------------------
 # The program reaches the adapter through FTD2XX.dll: its stand-in libFTD2XX.so is built beside the
 # program and forwards to the simulated adapter Maev1Sim.exe, installed in /FFSDISK/stubs with its
 # config maev1.ini (the simulated charging station; kept when it exists, tests may edit it), the
@@ -117,7 +117,7 @@ install -m 755 "$EVEXE" "$STUBS/Maev1Sim.exe"
 [ -f "$DISK/startup/Programm/MA-EV1.txt" ] || install -m 644 "$EVSIM/MA-EV1.txt" "$DISK/startup/Programm/MA-EV1.txt"
 # --- end EV adapter MA-EV1 --------------------------------------------------------------------------
 
-# --- Cloud API and update server (issues 13/14: stubs/cloud-sim) -----------------------------------
+# --- Cloud API and update server (stubs/cloud-sim) -------------------------------------------------
 # CloudSim.exe in /FFSDISK/stubs/cloud-sim, its data (state.json, blobs/, updates/ with test update
 # packages, requests.log) in /FFSDISK/stubs/cloud, and the scratch HOME /FFSDISK/stubs/home that holds
 # the test certificate for https://localhost:18443 (programs fetching from it need
@@ -129,7 +129,7 @@ grep -qi '^cloudURL *=' "$PROG/setup.ini" || printf '\ncloudURL = http://127.0.0
 grep -qi '^updateURL *=' "$PROG/setup.ini" || printf 'updateURL = https://localhost:18443/updates/\n' >> "$PROG/setup.ini"
 # --- end cloud API and update server ----------------------------------------------------------------
 
-# --- Software update (issue 14) --------------------------------------------------------------------
+# --- Software update -------------------------------------------------------------------------------
 # The helper programs of the install chain in the program folder, as on the device: RENRIDOR.Restart
 # (the program starts it after unpacking an update), RENRIDOR.Cleanup and RENRIDOR.Updater (both run
 # by Updater.bat). The device's root folders /Update (downloaded update, unpacked to /Update/Unzipped)
@@ -153,7 +153,7 @@ for LINK in Update "Hard Disk"; do
 done
 # --- end software update ----------------------------------------------------------------------------
 
-# --- Storage media and the Bluetooth printer (issue 11: stubs/coredll, stubs/asl-printer) ----------
+# --- Storage media and the Bluetooth printer (stubs/coredll, stubs/asl-printer) --------------------
 # The SD card of the stand-in device is the folder SDCard beside FFSDISK; it counts as inserted while
 # /SDCard points at it (ln -sfn "<folder>/SDCard" /SDCard) and as removed when that link is gone (the
 # USB stick likewise as /Hard Disk). The coredll stand-in reports both as device notifications. The
@@ -162,7 +162,7 @@ done
 mkdir -p "$(dirname "$DISK")/SDCard"
 # --- end storage media -------------------------------------------------------------------------------
 
-# --- Battery server (issue 15) ---------------------------------------------------------------------
+# --- Battery server --------------------------------------------------------------------------------
 # The program starts the battery server as /FFSDISK/startup/Programm/ST755BatteryApp.exe (the name its
 # start kills old copies by, Program.cs) and asks it on 127.0.0.1:9998; the built RENRIDOR.BatteryApp.exe
 # is installed there under that name, with its libraries when the program's are not there yet. It reads

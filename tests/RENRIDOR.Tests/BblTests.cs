@@ -11,7 +11,7 @@ using Xunit;
 
 namespace RENRIDOR.Tests
 {
-    /// <summary>BBL (001, job J28): a TI-TXT image flashed through the TI serial bootloader over a serial
+    /// <summary>BBL (001): a TI-TXT image flashed through the TI serial bootloader over a serial
     /// line, here a socat pseudo-terminal (stubs/maev1-sim/serial.sh) served by the simulated bootloader
     /// of stubs/maev1-sim, which keeps what it was flashed with in MA-EV1.image.txt.</summary>
     public class BblTests

@@ -19,7 +19,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// Bluetooth devices and storage media (issue 11) on a stand-in device: the device threads as
+    /// Bluetooth devices and storage media on a stand-in device: the device threads as
     /// the start code starts them (Initializer.StartDeviceThreads), the Bluetooth stand-in's devices
     /// (/FFSDISK/stubs/bluetooth.txt), the printer stand-in on COM7 (stubs/asl-printer) and the SD
     /// card as the folder /SDCard. The program's side runs in its own application domain

@@ -19,7 +19,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The cloud jobs (issue 13) from the automatic test screen's smart menu (entries 5 to 7) and the
+    /// The cloud jobs from the automatic test screen's smart menu (entries 5 to 7) and the
     /// cloud settings, against the cloud stand-in (stubs/cloud-sim) started by the test on its own
     /// port. The program's side runs in its own application domain with its own UI thread.
     /// </summary>

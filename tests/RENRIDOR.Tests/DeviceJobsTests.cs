@@ -8,7 +8,7 @@ namespace RENRIDOR.Tests
 {
     /// <summary>
     /// Devices under test, departments and test databases on the removable media, from the main
-    /// menu through the program's screens on a stand-in device (issue 8; TestJobsApp/TestJobsRunner).
+    /// menu through the program's screens on a stand-in device (TestJobsApp/TestJobsRunner).
     /// </summary>
     public class DeviceJobsTests
     {

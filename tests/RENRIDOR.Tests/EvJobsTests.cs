@@ -9,7 +9,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The EV jobs with the adapter MA-EV1 (issue 9) through the program's screens (TestJobsRunner)
+    /// The EV jobs with the adapter MA-EV1 through the program's screens (TestJobsRunner)
     /// against the board stand-in and the simulated adapter (stubs/maev1-sim over the D2XX stand-in):
     /// the EV test modes from the EV menu, the EV plan of the automatic test and the adapter's
     /// firmware update.

@@ -11,7 +11,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// Remote control (009 Remote, job J20): a PC (stubs/remote-pc) sends command lines over COM2, a
+    /// Remote control (009 Remote): a PC (stubs/remote-pc) sends command lines over COM2, a
     /// socat pseudo-terminal in the program's folder /FFSDISK/startup/Programm, and reads the answers.
     /// The program's side (RemoteController started as the program starts it, with the measuring-board
     /// stand-in) runs in its own application domain based in that folder, where setup.ini lies.

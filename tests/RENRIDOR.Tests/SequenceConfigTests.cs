@@ -5,7 +5,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The test sequence of a device as configured from the hub (issue 8): which steps run and the EV
+    /// The test sequence of a device as configured from the hub: which steps run and the EV
     /// fault tests (EditTestBitMaskForm, EditEVFailureTestBitMaskForm), its limits (ThresholdForm) and
     /// its visual check (EditDeviceQuestionsForm, ViewTestForm), each saved to the database and used
     /// by the next automatic test on the board stand-in (TestJobsApp, TestJobsRunner).

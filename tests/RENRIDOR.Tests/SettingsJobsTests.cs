@@ -19,7 +19,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The settings, service and user-management jobs (issue 10) through the program's screens, from
+    /// The settings, service and user-management jobs through the program's screens, from
     /// the main menu (or, for commissioning, from the main window's start) on a stand-in device. Each
     /// test runs the program's side in a fresh application domain (its singletons, registered screens
     /// and board link are per domain) with its own UI thread.

@@ -26,7 +26,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The test jobs from the main menu (issue 8) through the program's screens on a stand-in device
+    /// The test jobs from the main menu through the program's screens on a stand-in device
     /// with the measuring-board stand-in: test databases, customers, devices, test sequences and
     /// limits, the automatic test and a manual sequence. The program's side runs in a fresh
     /// application domain with its own UI thread (see TestJobsRunner).

@@ -16,7 +16,7 @@ using Xunit;
 namespace RENRIDOR.Tests
 {
     /// <summary>
-    /// The software update (issue 14) from the expert settings: over the network from the update
+    /// The software update from the expert settings: over the network from the update
     /// server stand-in (stubs/cloud-sim, https://localhost:18443/updates/) and from the stand-in USB
     /// stick ("/Hard Disk"), through the installer screen and the chain RENRIDOR.Restart, Updater.bat,
     /// RENRIDOR.Cleanup, RENRIDOR.Updater, AutoStart.exe of the package and the reboot request; the

@@ -1,4 +1,4 @@
-// Namespaces that using directives of 008 name but that hold no type (surface.md 2.B). An empty
+// Namespaces that using directives of 008 name but that hold no type. An empty
 // declaration lets those directives compile; nothing is declared in them.
 namespace BBL { }
 namespace BBL.Briberen { }
