@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using RENRIDOR.Core.Application.EV;
 using RENRIDOR.Core.Application.GaugeMessage;
 using RENRIDOR.Core.Application.Hardware;
 using RENRIDOR.Core.Model;
@@ -104,10 +105,10 @@ namespace RENRIDOR.Core.Application.Procedure
                 if (procedure != null && ProcedureActive)
                     procedure.OnControlValuesReceive(e);
             };
-            SystemReset = new ProcedureSender("SystemReset", 0x7E);
-            StartSender = new ProcedureSender("StartMessung", 0x7A);
-            StopSender = new ProcedureSender("StopMessung", 0x7B);
-            PauseSender = new ProcedureSender("UnterbrechungMessung", 0x7C);
+            SystemReset = new ProcedureSender("SystemReset", MAEV1constants.RecognitionIds.Control.SYSTEM_RESET);
+            StartSender = new ProcedureSender("StartMessung", MAEV1constants.RecognitionIds.Control.START_MESS);
+            StopSender = new ProcedureSender("StopMessung", MAEV1constants.RecognitionIds.Control.STOP_MESS);
+            PauseSender = new ProcedureSender("UnterbrechungMessung", MAEV1constants.RecognitionIds.Control.UNTERBR_MESS);
         }
 
         private static bool OnBoardFrame(object sender, GaugePort.CheckProtocolEventArgs e)

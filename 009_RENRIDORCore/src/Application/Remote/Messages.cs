@@ -192,7 +192,7 @@ namespace RENRIDOR.Core.Application.Remote
 
         public int Baudrate
         {
-            get { return string.IsNullOrEmpty(Text.Trim()) ? 115200 : int.Parse(Text.Trim(), CultureInfo.InvariantCulture); }
+            get { return string.IsNullOrEmpty(Text.Trim()) ? Hardware.RemotePort.HIGH_BAUD_RATE : int.Parse(Text.Trim(), CultureInfo.InvariantCulture); }
         }
     }
 
