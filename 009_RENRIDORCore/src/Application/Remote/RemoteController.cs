@@ -143,8 +143,7 @@ namespace RENRIDOR.Core.Application.Remote
                 RemoteProtocol.Pause.OnReceive += (s, e) => { Running().Pause(); Ok(); };
                 RemoteProtocol.Continue.OnReceive += (s, e) =>
                 {
-                    Procedure.Procedure procedure = Running();
-                    procedure.Start((ushort)Procedure.Procedure.TargetTime, false, true);
+                    Running().Start((ushort)Procedure.Procedure.TargetTime, false, true);
                     Ok();
                 };
                 RemoteProtocol.Reset.OnReceive += (s, e) => { Running().Reset(); Ok(); };

@@ -102,8 +102,7 @@ namespace RENRIDOR.App.Forms.Tests
             {
                 foreach (Procedure procedure in Sequence.Procedures)
                 {
-                    Procedure shown = procedure;
-                    resultList.AddItem(new ResultListEntry(resultList, procedure.FormatName(), procedure.IsTestOk, (s, e) => ShowProcedure(shown)), true);
+                    resultList.AddItem(new ResultListEntry(resultList, procedure.FormatName(), procedure.IsTestOk, (s, e) => ShowProcedure(procedure)), true);
                 }
             }
             resultList.ScrollToPosition(0);

@@ -80,8 +80,7 @@ namespace RENRIDOR.App.Forms.Tests
 
         private void stepButton_Click(object sender, EventArgs e)
         {
-            TestProcedure test = (TestProcedure)((Control)sender).Tag;
-            Program.ActiveTest = test;
+            Program.ActiveTest = (TestProcedure)((Control)sender).Tag;
             SwitchTo("ProcedurePreviewForm", true);
         }
 
