@@ -102,32 +102,32 @@ namespace RENRIDOR.App.Forms.Tests
         /// <summary>
         /// Constructor for many simple Thresholds. Not all parameters need to be filled (like a builder):
         /// </summary>
+        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="property">property of rule that has the approval, e.g. WarningBackCut</param>
         /// <param name="name">Title of Threshold in menu</param>
-        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="approval">One of approvals (if varying across a rating, one which is often set)</param> 
         /// <param name="rating">interface for determining fail vs passed (OK) (optional)</param>
-        public ChangeAbleValue(string property, string name, string type, Approval approval = null, IRating rating = null) : this(property, name, type, approval == null ? new List<Approval>() : new List<Approval>() { approval }, null, rating) { }
+        public ChangeAbleValue(string type, string property, string name, Approval approval = null, IRating rating = null) : this(type, property, name, approval == null ? new List<Approval>() : new List<Approval>() { approval }, null, rating) { }
 
         /// <summary>
         /// Constructor for a Timing item from scratch (use TimingThreshold when you want to change an existing one)
         /// </summary>
+        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="property">property of rule that has the approval, e.g. WarningBackCut</param>
         /// <param name="name">Title of Threshold in menu</param>
-        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="approval">One of approvals (if varying across a rating, one which is often set)</param> 
         /// <param name="mask">mask to check input (Integer, decimal, empty or date, use: RENRIDOR.Core.Gui.Masks), when empty Integer is chosen</param>
-        public ChangeAbleValue(string property, string name, string type, Approval approval, IMask mask) : this(property, name, type, approval == null ? new List<Approval>() : new List<Approval>() { approval }, null) { Mask = mask; }
+        public ChangeAbleValue(string type, string property, string name, Approval approval, IMask mask) : this(type, property, name, approval == null ? new List<Approval>() : new List<Approval>() { approval }, null) { Mask = mask; }
 
         /// <summary>
         /// Constructor for Thresholds from scratch, mainly for selectables (use MapThreshold when you want to change one in a property menu)
         /// </summary>
+        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="property">property of rule that has the approval, e.g. WarningBackCut</param>
         /// <param name="name">Title of Threshold in menu</param>
-        /// <param name="type">type of property: Threshold or Timing</param>
         /// <param name="approval">One of approvals (if varying across a rating, one which is often set)</param>
         /// <param name="allowedValues">list of possible values, if this is a selectable (optional)</param>        
-        public ChangeAbleValue(string property, string name, string type, Approval approval, List<float> allowedValues) : this(property, name, type, approval == null ? new List<Approval>() : new List<Approval>() { approval }, allowedValues) { }
+        public ChangeAbleValue(string type, string property, string name, Approval approval, List<float> allowedValues) : this(type, property, name, approval == null ? new List<Approval>() : new List<Approval>() { approval }, allowedValues) { }
 
         /// <summary>
         /// check approval of this threshold (if at least one is true the threshold should be shown)
