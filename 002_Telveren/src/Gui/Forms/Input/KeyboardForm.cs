@@ -101,13 +101,13 @@ namespace Telveren.Gui.Forms.Input
         /// <summary>
         /// Opens the keyboard over the current screen. title and value are shown, choises (a list,
         /// or a single text) offers entries that match the typed text, displayProperty names the
-        /// member shown for an entry. sortProperty (p12) names a member that orders the entries as
+        /// member shown for an entry. sortProperty names a member that orders the entries as
         /// text, dates as yyyyMMdd (Device.SortOverDueStr): a typed date (Translator.DateFormat) then
         /// offers the entries due by that date, as the overdue list of the hub wants. For T other
         /// than string the callback gets the chosen entry. The other flags are accepted for the
         /// callers and do not change the keyboard.
         /// </summary>
-        public static void GetValue<T>(Action<T> callback, object title = null, object value = null, object p3 = null, object mask = null, object choises = null, bool p6 = false, bool p7 = false, bool p8 = false, object displayProperty = null, bool p10 = false, Func<object, object, object> p11 = null, object p12 = null, bool p13 = false, bool p14 = false, bool p15 = false, bool multiline = false)
+        public static void GetValue<T>(Action<T> callback, object title = null, object value = null, object p3 = null, object mask = null, object choises = null, bool p6 = false, bool p7 = false, bool p8 = false, object displayProperty = null, bool p10 = false, Func<object, object, object> filter = null, object sortProperty = null, bool p13 = false, bool p14 = false, bool p15 = false, bool multiline = false)
         {
             UiThread.Run(() =>
             {
@@ -116,7 +116,7 @@ namespace Telveren.Gui.Forms.Input
                     instance = new KeyboardForm();
                 }
                 IEnumerable items = choises is string ? (((string)choises).Length > 0 ? new string[] { (string)choises } : null) : choises as IEnumerable;
-                instance.sortProperty = p12 as string;
+                instance.sortProperty = sortProperty as string;
                 instance.Prepare(title == null ? "" : title.ToString(), value == null ? null : value.ToString(), items, displayProperty as string, multiline);
                 instance.finish = (text, item) =>
                 {
