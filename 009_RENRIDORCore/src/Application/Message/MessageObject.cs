@@ -39,7 +39,7 @@ namespace RENRIDOR.Core.Application.Message
             EmptyMessage = new MessageObject();
         }
 
-        public static MessageType GetPersistentType(Type t)
+        public static MessageType GetMessageType(Type t)
         {
             // The check and the cache call are not atomic. If CacheType fails, the type stays
             // absent and Types[t] throws KeyNotFoundException.
@@ -132,7 +132,7 @@ namespace RENRIDOR.Core.Application.Message
             {
                 int ret = 0;
                 Type t = GetType();
-                foreach (System.Reflection.PropertyInfo info in GetPersistentType(t).MsgParts.Keys)
+                foreach (System.Reflection.PropertyInfo info in GetMessageType(t).MsgParts.Keys)
                 {
                     ret += GetObjectSize(info);
                 }
@@ -148,9 +148,9 @@ namespace RENRIDOR.Core.Application.Message
                 // Size and this loop must both walk MsgParts in the same order.
                 byte[] ret = new byte[Size];
                 int i = 0;
-                foreach (System.Reflection.PropertyInfo info in GetPersistentType(GetType()).MsgParts.Keys)
+                foreach (System.Reflection.PropertyInfo info in GetMessageType(GetType()).MsgParts.Keys)
                 {
-                    MsgPart part = GetPersistentType(GetType()).MsgParts[info];
+                    MsgPart part = GetMessageType(GetType()).MsgParts[info];
                     int size = GetObjectSize(info);
                     if (info.PropertyType == typeof(byte[]))
                     {
@@ -196,7 +196,7 @@ namespace RENRIDOR.Core.Application.Message
                         throw new Exception("Value is null");
                     }
 
-                    foreach (KeyValuePair<System.Reflection.PropertyInfo, MsgPart> item in GetPersistentType(GetType()).MsgParts)
+                    foreach (KeyValuePair<System.Reflection.PropertyInfo, MsgPart> item in GetMessageType(GetType()).MsgParts)
                     {
                         info = item.Key;
                         part = item.Value;

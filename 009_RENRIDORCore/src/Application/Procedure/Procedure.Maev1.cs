@@ -143,24 +143,24 @@ namespace RENRIDOR.Core.Application.Procedure
             return cp != null && cp.mw_chrg_state == state && Math.Abs(cp.mw_pwm_positive - volts) <= 1.0F;
         }
 
-        public bool MAEV1CheckModeA(MAEV1Data.AllMaEV1Data.MwData.MWDataCP dUTCPMwDat)
+        public bool MAEV1CheckModeA(MAEV1Data.AllMaEV1Data.MwData.MWDataCP cpData)
         {
-            return MAEV1CheckMode(dUTCPMwDat, 'A', 12.0F);
+            return MAEV1CheckMode(cpData, 'A', 12.0F);
         }
 
-        public bool MAEV1CheckModeB(MAEV1Data.AllMaEV1Data.MwData.MWDataCP dUTCPMwDat)
+        public bool MAEV1CheckModeB(MAEV1Data.AllMaEV1Data.MwData.MWDataCP cpData)
         {
-            return MAEV1CheckMode(dUTCPMwDat, 'B', 9.0F);
+            return MAEV1CheckMode(cpData, 'B', 9.0F);
         }
 
-        public bool MAEV1CheckModeC(MAEV1Data.AllMaEV1Data.MwData.MWDataCP dUTCPMwDat)
+        public bool MAEV1CheckModeC(MAEV1Data.AllMaEV1Data.MwData.MWDataCP cpData)
         {
-            return MAEV1CheckMode(dUTCPMwDat, 'C', 6.0F);
+            return MAEV1CheckMode(cpData, 'C', 6.0F);
         }
 
-        public bool MAEV1CheckModeD(MAEV1Data.AllMaEV1Data.MwData.MWDataCP dUTCPMwDat)
+        public bool MAEV1CheckModeD(MAEV1Data.AllMaEV1Data.MwData.MWDataCP cpData)
         {
-            return MAEV1CheckMode(dUTCPMwDat, 'D', 3.0F);
+            return MAEV1CheckMode(cpData, 'D', 3.0F);
         }
 
         #endregion
