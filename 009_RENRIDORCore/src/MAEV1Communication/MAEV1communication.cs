@@ -2427,8 +2427,8 @@ namespace MAEV1Communication
                 byte[] recvBytes = SendProtocolToQueue(0x75, data, true, false, 0x0D);
                 // The floats are read after the 3-byte header: offset at 3, gain at 7. A null or
                 // short reply throws and is logged, and the method returns null.
-                resistance.offset = (float)BitConverter.ToSingle(recvBytes, 3);
-                resistance.gain = (float)BitConverter.ToSingle(recvBytes, 7);
+                resistance.offset = BitConverter.ToSingle(recvBytes, 3);
+                resistance.gain = BitConverter.ToSingle(recvBytes, 7);
 
                 return resistance;
             }

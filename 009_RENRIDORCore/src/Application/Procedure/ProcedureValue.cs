@@ -408,8 +408,7 @@ namespace RENRIDOR.Core.Application.Procedure
 
             if( Value is byte[] )
             {
-                object _VALUE_ = Value;
-                result = (byte[]) ( _VALUE_ );
+                result = (byte[]) (object) Value;
             }
             else if( Value is byte )
             {
