@@ -41,8 +41,20 @@ namespace RENRIDOR.Core.Application.Message
 
         public static MessageType GetMessageType(Type t)
         {
-            // The check and the cache call are not atomic. If CacheType fails, the type stays
-            // absent and Types[t] throws KeyNotFoundException.
+            // If CacheType fails, the type stays absent and Types[t] throws KeyNotFoundException.
+            EnsureCached(t);
+            lock (Types)
+            {
+                return Types[t];
+            }
+        }
+
+        /// <summary>
+        /// Caches the type's layout unless it is cached already. The check and the cache call are
+        /// not atomic.
+        /// </summary>
+        static void EnsureCached(Type t)
+        {
             bool cached;
             lock (Types)
             {
@@ -51,10 +63,6 @@ namespace RENRIDOR.Core.Application.Message
             if (!cached)
             {
                 CacheType(t);
-            }
-            lock (Types)
-            {
-                return Types[t];
             }
         }
 
@@ -91,16 +99,7 @@ namespace RENRIDOR.Core.Application.Message
         {
             // Each constructor makes sure the concrete type's layout is cached before Size or
             // ByteStream look it up.
-            Type t = GetType();
-            bool cached;
-            lock (Types)
-            {
-                cached = Types.ContainsKey(t);
-            }
-            if (!cached)
-            {
-                CacheType(t);
-            }
+            EnsureCached(GetType());
         }
 
         protected int GetObjectSize(System.Reflection.PropertyInfo info)
@@ -148,9 +147,10 @@ namespace RENRIDOR.Core.Application.Message
                 // Size and this loop must both walk MsgParts in the same order.
                 byte[] ret = new byte[Size];
                 int i = 0;
-                foreach (System.Reflection.PropertyInfo info in GetMessageType(GetType()).MsgParts.Keys)
+                MessageType type = GetMessageType(GetType());
+                foreach (System.Reflection.PropertyInfo info in type.MsgParts.Keys)
                 {
-                    MsgPart part = GetMessageType(GetType()).MsgParts[info];
+                    MsgPart part = type.MsgParts[info];
                     int size = GetObjectSize(info);
                     if (info.PropertyType == typeof(byte[]))
                     {
