@@ -533,6 +533,11 @@ namespace Maev1Sim
                     break;
                 case 0x10: // RX data block: address (24 bit, low byte first), data
                     {
+                        if (c("flash_write", "ok") != "ok")
+                        {
+                            packet = new byte[] { 0x3B, 0x01 };   // flash write check failed
+                            break;
+                        }
                         uint addr = (uint)(cmd[1] | (cmd[2] << 8) | (cmd[3] << 16));
                         lock (a)
                         {

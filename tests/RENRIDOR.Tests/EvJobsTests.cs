@@ -184,6 +184,12 @@ namespace RENRIDOR.Tests
                 app.Run.StartAt("MAEV1Updater");
                 Assert.Contains("Die Firmware des Prüfgeräts ist aktuell. Ein Update ist nicht erforderlich.", Popup(app));
                 Assert.False(File.Exists(image));
+
+                // the bootloader refuses the blocks: the update fails
+                sim.Set("firmware", "0.9");
+                sim.Set("flash_write", "fails");
+                app.Run.StartAt("MAEV1Updater");
+                Assert.Contains("Update ist fehlgeschlagen.", Popup(app));
             }
         }
 

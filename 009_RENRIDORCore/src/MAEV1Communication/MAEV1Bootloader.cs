@@ -202,6 +202,7 @@ namespace MAEV1Communication
         private UInt32 _resetVector = UInt32.MaxValue;
         private UInt32 _programCounter = UInt32.MaxValue;
         private uint _count;
+        private bool _flashFailed;
         private DataChunk[] _flash_data;
         private float calculatedFlashProgress = 0f;
         /// <summary>
@@ -570,7 +571,7 @@ namespace MAEV1Communication
                 while (TriggerFlashCmd());
                 #endregion
 
-                bStartReturn = true;
+                bStartReturn = !_flashFailed;
             }
             
             else
@@ -683,9 +684,17 @@ namespace MAEV1Communication
                     }
                     #region Using old implementation of protocol
                     byte[] data = SendBootloaderProtocol(Bootloader.BSL_ID, CreateRXDatablockCmd(chunk), false, 20);            
-                    // _count only advances after a send, and a send that fails is not rechecked
-                    // here, so every block is attempted once in file order.
-                    _count++;
+                    // A block that is not acknowledged or that the BSL reports as failed (message
+                    // 3B other than 00) ends flashing, and the flash counts as failed.
+                    if (data == null || (data.Length > 1 && data[0] == 0x3B && data[1] != 0x00))
+                    {
+                        _flashFailed = true;
+                        RetFlashing = false;
+                    }
+                    else
+                    {
+                        _count++;
+                    }
                     #endregion
 
                 }
