@@ -150,9 +150,11 @@ namespace RENRIDOR.Tests
         }
 
         [Fact]
-        public void Saving_into_a_closed_connection_throws_the_database_error()
+        public void Saving_into_a_closed_connection_and_a_failing_query_throw_the_database_error()
         {
             var app = NewAppDb("app");
+            // Query hands queries on Geraete (and other tables) to GetDataTable
+            Assert.Throws<TelverenDatabaseException>(() => app.Db.GetValueByQuery("SELECT Unbekannt FROM Geraete", 0));
             app.Db.Disconnect();
             var manufacturer = app.Create<Manufacturer>();
             manufacturer.Name = "C";

@@ -225,8 +225,7 @@ namespace RENRIDOR.Core.Data
         public override DataTable GetDataTable(string sql)
         {
 
-            // A failing query returns null instead of throwing, so callers must check the result
-            // for null.
+            // A failing query throws as Query does, with the query text in the message.
             lock (this)
             {
 
@@ -236,9 +235,9 @@ namespace RENRIDOR.Core.Data
                         var dt = new DataTable();
                         da.Fill(dt);
                         return dt;
-                    } catch (Exception) 
+                    } catch (Exception e) 
                     {
-                        return null;
+                        throw new TelverenDatabaseException("Unable to execute query: " + sql, e);
                     
                     }
 
@@ -365,7 +364,7 @@ namespace RENRIDOR.Core.Data
             else
             {
                 // Queries on these tables go to GetDataTable. That call takes only this instance's
-                // lock and returns null on error, instead of logging stats or throwing.
+                // lock and logs no stats; on error it throws as the shared path does.
                 if (query.ToUpper().IndexOf("GRENZWERTE") > 0) return this.GetDataTable(query);
                 else if (query.ToUpper().IndexOf("FROM TRANSLATIONS") > 0) return this.GetDataTable(query);
                 else if (query.ToUpper().IndexOf("FROM SETTINGS") > 0) return this.GetDataTable(query);
