@@ -70,9 +70,17 @@ namespace RENRIDOR.Core.Application.Hardware
 		public void Open()
 		{
 			var mre = new ManualResetEvent(false);
+			Exception openError = null;
 			var thread = new Thread(new ThreadStart(new System.Action(() =>
 			{
-				base.Open();
+				try
+				{
+					base.Open();
+				}
+				catch (Exception ex)
+				{
+					openError = ex;
+				}
 				mre.Set();
 			}
 			)));
@@ -83,6 +91,8 @@ namespace RENRIDOR.Core.Application.Hardware
 				thread.Abort();
 				throw new Exception($"Failed to open Port");
 			}
+			if (openError != null)
+				throw new Exception($"Failed to open Port", openError);
 			Telveren.SerialReceiver.Start(this);
 			Thread.Sleep(500);
 			Write("\x1B@");//Initialize
