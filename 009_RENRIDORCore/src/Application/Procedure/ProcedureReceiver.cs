@@ -248,8 +248,8 @@ namespace RENRIDOR.Core.Application.Procedure
 		/// <summary>
 		/// Frame layout: a token byte, a big-endian 16-bit payload length, the payload, then two
 		/// more bytes. For example, 01 00 03 followed by three payload bytes and two more bytes is
-		/// 8 bytes long and gives a 3-byte payload. Input shorter than 5 bytes gives an empty
-		/// array.
+		/// 8 bytes long and gives a 3-byte payload. Input shorter than 5 bytes, or shorter than its
+		/// stated payload and the five frame bytes, gives an empty array.
 		/// </summary>
 		public static byte[] extractBytesReceived(byte[] data)
 		{
@@ -267,10 +267,9 @@ namespace RENRIDOR.Core.Application.Procedure
 				length += (ushort)(data[index]);
 				index++;
 
-				ret_array = new byte[length];
-
 				if (data.Length >= (length + 5))
 				{
+					ret_array = new byte[length];
 					for (i = 0; i < length; i++, index++)
 					{
 						ret_array[i] = data[index];

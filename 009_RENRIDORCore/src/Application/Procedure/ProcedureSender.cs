@@ -188,8 +188,8 @@ namespace RENRIDOR.Core.Application.Procedure
         /// <summary>
         /// Frame layout: byte 0 is the recognition id, bytes 1-2 are the payload length (high byte
         /// first), then the payload, then two trailing bytes that are not read. For example,
-        /// {0x92,0x00,0x01,0x06,c,c} gives len 1 and returns {0x06}. Fewer than 5 bytes returns an
-        /// empty array.
+        /// {0x92,0x00,0x01,0x06,c,c} gives len 1 and returns {0x06}. Fewer than 5 bytes, or fewer
+        /// than the stated payload and the five frame bytes, returns an empty array.
         /// </summary>
         public static byte[] extractBytesReceived( byte[] data )
         {
@@ -207,10 +207,10 @@ namespace RENRIDOR.Core.Application.Procedure
             len += data[ dataPointer++ ] << 8;
             len += data[ dataPointer++ ];
 
-            resultArray = new byte[ len ];
-
             if( data.Length < len + 5 ) //recognitionRead + length (3 Bytes)
                 return resultArray;
+
+            resultArray = new byte[ len ];
 
             // CRC is ignored
 
