@@ -252,8 +252,8 @@ namespace RENRIDOR.Core.Gui.Controls
 
                             MeasuredValue.Value = theValue;
                             Owner.SelectedItemsValue = theValue;
-                            Refresh();
                             MeasuredValue.Edited = true;
+                            Refresh();
                         }
                         catch (FormatException ex)
                         {
