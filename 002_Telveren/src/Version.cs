@@ -15,7 +15,7 @@ namespace Telveren
         }
 
         /// <summary>
-        /// The dotted number only; the updater removes the dots and compares it as a number.
+        /// The dotted number only; the updater compares it part by part.
         /// </summary>
         public override string ToString()
         {

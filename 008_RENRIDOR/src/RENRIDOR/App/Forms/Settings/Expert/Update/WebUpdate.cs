@@ -185,10 +185,10 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
 
                                 try
                                 {
-                                    STMVersion = STMVersion.Replace(".", "");
-                                    GUIVersion = GUIVersion.Replace(".", "");
-                                    BoardVersionString = BoardVersionString.Replace(".", "");
-                                    GUIVersionString = GUIVersionString.Replace(".", "");
+                                    STMVersion = VersionNumber(STMVersion);
+                                    GUIVersion = VersionNumber(GUIVersion);
+                                    BoardVersionString = VersionNumber(BoardVersionString);
+                                    GUIVersionString = VersionNumber(GUIVersionString);
                                 }
                                 catch (Exception ex1)
                                 {
@@ -274,6 +274,22 @@ namespace RENRIDOR.App.Forms.Settings.Expert.Update
                 UpdateURL result = UpdateAvailable ? (Config.GetSettingsValue("CurrentUpdateName") == updateURL.Name ? null : updateURL) : null;
                 return result;
           
+        }
+
+        /// <summary>
+        /// A dotted version as a number of three parts, two digits each after the first, so that
+        /// versions compare part by part: "1.9" gives 10900, "1.10" 11000, "2.1.0" 20100. An empty
+        /// version stays empty.
+        /// </summary>
+        private static string VersionNumber(string version)
+        {
+            if (version.Length == 0)
+                return version;
+            string[] parts = version.Split('.');
+            long number = 0;
+            for (int i = 0; i < 3; i++)
+                number = number * 100 + (i < parts.Length ? long.Parse(parts[i]) : 0);
+            return number.ToString();
         }
         #region Events
 
