@@ -42,7 +42,8 @@ namespace MAEV1Communication
         /// byte and, except for the baud-rate, load-PC and exit commands, the response packet. The
         /// reply may take up to readTimeouts read timeouts. It returns the packet's payload, the bare
         /// acknowledgement for the commands without a packet, or null when no or a negative
-        /// acknowledgement arrived. With waitForAnswer the whole raw reply is returned instead.
+        /// acknowledgement arrived or the BSL reports the command failed. With waitForAnswer the
+        /// whole raw reply is returned instead.
         /// </summary>
         private unsafe byte[] SendBootloaderProtocol(byte bSL_ID, byte[] command, bool waitForAnswer, int readTimeouts)
         {
@@ -83,7 +84,10 @@ namespace MAEV1Communication
             }
             // A core message (0x3B) other than 00 reports a failed command.
             if (packet.Length > 1 && packet[0] == 0x3B && packet[1] != 0x00)
+            {
                 Globals.Logger.Debug("MA EV 1: BSL command " + command[0].ToString("X2") + " failed: " + packet[1].ToString("X2"));
+                return null;
+            }
 
             if (waitForAnswer)
             {

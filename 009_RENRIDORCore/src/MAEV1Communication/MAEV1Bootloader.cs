@@ -684,9 +684,9 @@ namespace MAEV1Communication
                     }
                     #region Using old implementation of protocol
                     byte[] data = SendBootloaderProtocol(Bootloader.BSL_ID, CreateRXDatablockCmd(chunk), false, 20);            
-                    // A block that is not acknowledged or that the BSL reports as failed (message
-                    // 3B other than 00) ends flashing, and the flash counts as failed.
-                    if (data == null || (data.Length > 1 && data[0] == 0x3B && data[1] != 0x00))
+                    // A block that is not acknowledged or that the BSL reports as failed (no reply
+                    // from SendBootloaderProtocol) ends flashing, and the flash counts as failed.
+                    if (data == null)
                     {
                         _flashFailed = true;
                         RetFlashing = false;
